@@ -1,0 +1,15 @@
+namespace Talbevia.NX.Interop
+{
+    public enum InteropResponseStatus
+    {
+        /// <summary>
+        /// Implicit values follow declaration order, so reordering changes any numeric encoding.
+        /// </summary>
+        InProgress,
+        PendingWithAttachments,
+        Pending,
+        Success,
+        Failure,
+        RefreshingWorkbook
+    }
+}

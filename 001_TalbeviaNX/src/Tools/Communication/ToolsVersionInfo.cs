@@ -1,0 +1,7 @@
+namespace Talbevia.NX.Tools.Communication
+{
+    public class ToolsVersionInfo
+    {
+        public string Version { get; set; }
+    }
+}

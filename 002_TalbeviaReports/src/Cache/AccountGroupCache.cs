@@ -1,0 +1,30 @@
+using Talbevia.Reports.Data;
+using Talbevia.Reports.Service;
+using Talbevia.Reports.Database;
+
+namespace Talbevia.Reports.Cache
+{
+	internal class AccountGroupCache : CacheBase<AccountGroup>
+	{
+		public AccountGroupCache(AcumaticaConnection connection, ICancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) :
+			base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)
+		{
+		}
+
+		/// <summary>
+		/// Entries also carry a numeric ID, returned by GetID.
+		/// </summary>
+		public override bool HasSurrogate => true;
+
+		public override string GetKey(AccountGroup entry)
+		{
+			// Trailing spaces are trimmed so keys compare without padding.
+			return entry.AccountGroupCD.TrimEnd();
+		}
+
+		public override int GetID(AccountGroup entry)
+		{
+			return entry.AccountGroupID;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System.Collections.Immutable;
+using Talbevia.Reports.Cache;
+using Talbevia.Reports.Data;
+using Talbevia.Reports.Service;
+
+namespace Talbevia.Reports.Cache
+{
+    using Talbevia.Reports.Database;
+
+    internal class InventoryItemCache : CacheBase<InventoryItem>
+	{
+		public InventoryItemCache(AcumaticaConnection connection, ICancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) : base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)
+		{
+			HasSegmentedKey = true;
+		}
+
+		public override bool HasSurrogate => true;
+
+		public override string GetKey(InventoryItem entry)
+		{
+			// Trailing spaces are trimmed so padded codes from the database match the typed ones.
+			return entry.InventoryCD.TrimEnd();
+		}
+
+		public override int GetID(InventoryItem entry)
+		{
+			return entry.InventoryID;
+		}
+	}
+}

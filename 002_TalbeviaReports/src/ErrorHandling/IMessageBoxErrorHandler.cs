@@ -1,0 +1,12 @@
+using System;
+
+namespace Talbevia.Reports.ErrorHandling
+{
+public interface IMessageBoxErrorHandler
+{
+/// <summary>
+/// The owner window handle is optional and defaults to none.
+/// </summary>
+void HandleIfNeeded( Exception exception , IntPtr? owner = default );
+}
+}

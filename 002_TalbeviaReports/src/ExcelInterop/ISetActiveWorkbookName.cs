@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.ExcelInterop
+{
+public interface ISetActiveWorkbookName
+{
+/// <summary>
+/// Write side of the active workbook name.
+/// </summary>
+string ActiveWorkbookName { set; }
+}
+}

@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.ExcelInterop
+{
+public interface IUpdateWorkbookLastRefreshInfo
+{
+/// <summary>
+/// Records last refresh information in the named workbook.
+/// </summary>
+void UpdateWorkbookLastRefreshInfo( string workbookName );
+}
+}

@@ -1,0 +1,18 @@
+namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
+{
+    using System.Collections.Generic;
+    using Talbevia.Reports.Properties;
+
+    /// <summary>
+    /// The fixed codes 1, 2 and 3, each with its localized description.
+    /// </summary>
+    public class GetPotentialPostStatuses : IGetPotentialPostStatuses
+    {
+        public IEnumerable<IPotentialArgumentValue> GetAllPossibleValues()
+        {
+            yield return new PotentialArgumentValue($"{1}", Resources.PostStatusPostedOnly);
+            yield return new PotentialArgumentValue($"{2}", Resources.PostStatusUnpostedOnly);
+            yield return new PotentialArgumentValue($"{3}", Resources.PostStatusPostedAndUnposted);
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
+{
+    using System.Collections.Generic;
+    using Talbevia.Reports.Properties;
+
+    /// <summary>
+    /// 1 means ascending and -1 means descending.
+    /// </summary>
+    public class GetPotentialSortOrders : IGetPotentialSortOrders
+    {
+        public IEnumerable<IPotentialArgumentValue> GetAllPossibleValues()
+        {
+            yield return new PotentialArgumentValue($"{1}", Resources.Ascending);
+            yield return new PotentialArgumentValue($"{-1}", Resources.Descending);
+        }
+    }
+}

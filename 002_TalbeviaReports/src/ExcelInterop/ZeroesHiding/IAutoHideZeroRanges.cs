@@ -1,0 +1,17 @@
+using Microsoft.Office.Interop.Excel;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
+{
+    /// <summary>
+    /// Remembers selected ranges as worksheet-scoped names so they can be re-checked and hidden or
+    /// unhidden after later recalculations.
+    /// </summary>
+    public interface IAutoHideZeroRanges
+    {
+        void AddToAutoHideUnhide(Range range, RowsOrColumnsOrientation orientation);
+        void ForgetAutoHideRangesOnWorksheet(Worksheet worksheet);
+        Task ProcessAutoHideRangesInActiveWorkbookAsync(HideZeroRangesSameRangeRepeatedProcessingMode repeatedProcessingMode, CancellationToken? cancellationToken = default);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.Filesystem
+{
+public interface IIsWebDavOrSharePointPath
+{
+/// <summary>
+/// True when the path points to WebDAV or SharePoint storage.
+/// </summary>
+bool IsWebDavOrSharePointPath( string path );
+}
+}

@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.Filesystem
+{
+public interface ISanitizeFilename
+{
+/// <summary>
+/// Returns a file name usable on the file system.
+/// </summary>
+string Sanitize( string filename );
+}
+}

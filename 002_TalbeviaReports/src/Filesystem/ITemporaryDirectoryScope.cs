@@ -1,0 +1,12 @@
+using System;
+
+namespace Talbevia.Reports.Filesystem
+{
+/// <summary>
+/// Disposing removes the temporary directory this scope owns.
+/// </summary>
+public interface ITemporaryDirectoryScope : IDisposable
+{
+string DirectoryPath { get; }
+}
+}

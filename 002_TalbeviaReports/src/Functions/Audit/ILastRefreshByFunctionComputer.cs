@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.Functions.Audit
+{
+public interface ILastRefreshByFunctionComputer
+{
+/// <summary>
+/// Value returned by the last refresh by worksheet function.
+/// </summary>
+string Compute( );
+}
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+using Talbevia.Reports.Ranges;
+
+namespace Talbevia.Reports.Functions.RangeExpansion
+{
+public interface IExpandEntityRangeToDescriptionSequenceBase< TEntity >
+{
+/// <summary>
+/// Pairs each expanded range item with the text chosen by the selector.
+/// </summary>
+Task< IEnumerable< ( RangeItem< TEntity > , string ) > > ComputeAsync( string range , Func< TEntity , string > valueSelector );
+}
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading;
+using Talbevia.Reports.Util.Concurrency;
+using Talbevia.Reports.Util.ResourceManagement;
+
+namespace Talbevia.Reports.Functions.Tracking
+{
+    /// <summary>
+    /// Counts worksheet functions in progress and publishes each change; the count starts at 0.
+    /// </summary>
+    public class ActiveFunctionsCountObservable : ManagedDisposableBase, IActiveFunctionsCountObservable
+    {
+        private readonly BehaviorSubject<int> _activeFunctionsCountSubject = new BehaviorSubject<int>(0);
+        private readonly IDefaultScheduler _defaultScheduler;
+        private int _activeFunctionsCount;
+
+        public ActiveFunctionsCountObservable(IDefaultScheduler defaultScheduler)
+        {
+            _defaultScheduler = defaultScheduler;
+        }
+
+        /// <summary>
+        /// Changes are delivered on the default scheduler, not the thread that started or finished
+        /// the function.
+        /// </summary>
+        public IObservable<int> ActiveFunctionsCount => _activeFunctionsCountSubject.ObserveOn(_defaultScheduler);
+        public int CurrentActiveFunctionsCount => _activeFunctionsCount;
+
+        public void OnFunctionFinished()
+        {
+            Interlocked.Decrement(ref _activeFunctionsCount);
+            // The field is read again after the decrement, so under concurrent calls the published
+            // value can belong to another call; the sequence may repeat or skip values.
+            _activeFunctionsCountSubject.OnNext(_activeFunctionsCount);
+        }
+
+        public void OnFunctionStarted()
+        {
+            Interlocked.Increment(ref _activeFunctionsCount);
+            _activeFunctionsCountSubject.OnNext(_activeFunctionsCount);
+        }
+
+        protected override void OnDispose()
+        {
+            _activeFunctionsCountSubject.Dispose();
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Talbevia.Reports.GeneralLedger
+{
+    public interface IGetHistoryCombinationsWithActivityOrBalanceInPeriodInterval
+    {
+        /// <summary>
+        /// The tuple set holds each branch, account, subaccount and ledger combination at most
+        /// once. Both period bounds are inclusive.
+        /// </summary>
+        Task<ISet<(string branch, string account, string subaccount, string ledger)>> GetAsync(string ledgerRange, string branchRange, string accountRange, string subaccountRange, string startPeriodInclusive, string endPeriodInclusive, bool shouldIncludeInactive);
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Talbevia.Reports
+{
+    /// <summary>
+    /// Workers are serialized through one semaphore; disposing the locker releases it.
+    /// </summary>
+    public interface IAsyncSemaphoreLocker : IDisposable
+    {
+        Task LockAsync(Action worker);
+        Task LockAsync(Func<Task> worker);
+        Task LockAsync(Func<Task> worker, CancellationToken cancellationToken);
+    }
+}

@@ -1,0 +1,14 @@
+using System.Threading.Tasks;
+
+namespace Talbevia.Reports.Inquiry
+{
+    public interface IGetInquiryTableName
+    {
+        string GetTableNamePrefix(string inquiryName);
+        /// <summary>
+        /// The table name depends on the filter as well, so different filters can map to different
+        /// tables.
+        /// </summary>
+        Task<string> GetTableNameAsync(IInquiryOptionSet inquiryOptionSet, string filter);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Talbevia.Reports.RestApi
+{
+    public enum AuthorizationHeadersUsage
+    {
+        /// <summary>
+        /// Controls whether a request carries the authorization headers.
+        /// </summary>
+        Exclude,
+        Include
+    }
+}

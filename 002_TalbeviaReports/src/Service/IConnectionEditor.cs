@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Talbevia.Reports.Service
+{
+    public interface IConnectionEditor
+    {
+        /// <summary>
+        /// Returns true when the user confirms the dialog.
+        /// </summary>
+        bool Show(ConnectionEditMode mode, AcumaticaConnection connection, IEnumerable<string> allConnectionNames);
+        bool IsSamePasswordForAllTenants { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Threading.Tasks;
+using Talbevia.Reports.Functions.InvokeActions;
+
+namespace Talbevia.Reports.SoapApi
+{
+    public interface ILoginSoap
+    {
+        /// <summary>
+        /// Returns a SOAP screen client that has already logged in with the connection.
+        /// </summary>
+        Task<AcumaticaSoap.ScreenSoap> LoginAsync(IAcumaticaConnection connection);
+    }
+}

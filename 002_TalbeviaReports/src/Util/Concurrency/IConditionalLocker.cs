@@ -1,0 +1,12 @@
+using System;
+
+namespace Talbevia.Reports.Util.Concurrency
+{
+    public interface IConditionalLocker
+    {
+        /// <summary>
+        /// The action runs under the lock only when the predicate is true.
+        /// </summary>
+        void LockAndExecuteIf(Func<bool> predicate, Action action);
+    }
+}

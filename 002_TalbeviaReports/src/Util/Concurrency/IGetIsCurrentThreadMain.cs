@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.Util.Concurrency
+{
+    public interface IGetIsCurrentThreadMain
+    {
+        /// <summary>
+        /// True when the caller runs on the main thread.
+        /// </summary>
+        bool IsCurrentThreadMain { get; }
+    }
+}

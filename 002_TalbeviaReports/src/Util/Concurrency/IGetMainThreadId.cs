@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.Util.Concurrency
+{
+    public interface IGetMainThreadId
+    {
+        /// <summary>
+        /// Stores the id of the host's main thread.
+        /// </summary>
+        int MainThreadId { get; }
+    }
+}

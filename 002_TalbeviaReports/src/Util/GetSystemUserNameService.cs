@@ -1,0 +1,9 @@
+using System;
+
+namespace Talbevia.Reports.Util
+{
+    public class GetSystemUserNameService : IGetSystemUserName
+    {
+        public string SystemUserName => Environment.UserName;
+    }
+}

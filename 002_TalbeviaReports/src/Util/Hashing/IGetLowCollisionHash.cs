@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Talbevia.Reports.Util.Hashing
+{
+    public interface IGetLowCollisionHash
+    {
+        /// <summary>
+        /// Builds one hash string from all of the values.
+        /// </summary>
+        string GetLowCollisionHash(IEnumerable<string> values);
+    }
+}

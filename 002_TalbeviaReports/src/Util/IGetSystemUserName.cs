@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.Util
+{
+    public interface IGetSystemUserName
+    {
+        /// <summary>
+        /// Returns the user name as reported by the system.
+        /// </summary>
+        string SystemUserName { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using Talbevia.Reports.Service;
+
+namespace Talbevia.Reports.ViewModel
+{
+    public interface IConnectionListViewModelFactory
+    {
+        /// <summary>
+        /// Wraps the connection in a list item view model.
+        /// </summary>
+        IConnectionListViewModel Create(AcumaticaConnection acumaticaConnection);
+    }
+}

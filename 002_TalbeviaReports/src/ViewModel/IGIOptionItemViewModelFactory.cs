@@ -1,0 +1,12 @@
+using Talbevia.Reports.Service;
+
+namespace Talbevia.Reports.ViewModel
+{
+    public interface IGIOptionItemViewModelFactory
+    {
+        /// <summary>
+        /// Builds an item from the connection and its option set.
+        /// </summary>
+        IGIOptionItemViewModel Create(IAcumaticaConnection connection, IInquiryOptionSet option);
+    }
+}

@@ -1,0 +1,18 @@
+using Talbevia.Reports.Mvvm;
+using Talbevia.Reports.Service;
+using Talbevia.Reports.ViewModel.Design;
+
+namespace Talbevia.Reports.ViewModel.Locators
+{
+    /// <summary>
+    /// Gives the designer a sample view model for the inquiry options editor.
+    /// </summary>
+    public class GIOptionsEditorViewModelLocator
+        : ViewModelLocatorBase<IGIOptionEditorViewModel>
+    {
+        public GIOptionsEditorViewModelLocator()
+        {
+            DesigntimeViewModel = new GIOptionEditorDesignViewModel();
+        }
+    }
+}

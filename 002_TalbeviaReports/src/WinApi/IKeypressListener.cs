@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.WinApi
+{
+    public interface IKeypressListener
+    {
+        /// <summary>
+        /// Returns whether the listener handled the key press.
+        /// </summary>
+        bool HandlePress();
+    }
+}

@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace Talbevia.Reports.Writeback.GLBudgetWriteback
+{
+	/// <summary>
+	/// Uploads a general ledger budget, reporting progress as it goes.
+	/// </summary>
+	interface IGLBudgetUpload
+	{
+		Task UploadAsync(GLBudget budgets, IReportProgress progress);
+	}
+}

@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
+{
+	/// <summary>
+	/// Runs a project forecast upload, reporting progress through the given sink.
+	/// </summary>
+	public interface IProjectForecastUpload
+	{
+		Task UploadAsync(IReportProgress reportProgress);
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Talbevia.Reports.ExcelInterop.Concurrency
+{
+	/// <inheritdoc />
+	public class GetCurrentThreadIdService : IGetCurrentThreadId
+	{
+		/// <inheritdoc />
+		public int CurrentThreadId => System.Environment.CurrentManagedThreadId;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Talbevia.Reports.ExcelInterop.Concurrency;
+
+public interface IGetCurrentThreadId
+{
+    /// <summary>
+    /// Managed id of the calling thread.
+    /// </summary>
+    int CurrentThreadId { get; }
+}

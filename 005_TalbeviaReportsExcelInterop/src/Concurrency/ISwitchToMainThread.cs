@@ -1,0 +1,9 @@
+namespace Talbevia.Reports.ExcelInterop.Concurrency;
+
+public interface ISwitchToMainThread
+{
+    /// <summary>
+    /// Await to continue on the main thread.
+    /// </summary>
+    IAwaiter YieldAsync();
+}

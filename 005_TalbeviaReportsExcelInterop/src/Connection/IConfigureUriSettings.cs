@@ -1,0 +1,7 @@
+namespace Talbevia.Reports.ExcelInterop.Connection
+{
+    public interface IConfigureUriSettings
+    {
+        void Configure();
+    }
+}

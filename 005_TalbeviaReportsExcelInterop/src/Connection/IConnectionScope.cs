@@ -1,0 +1,16 @@
+using System;
+using Autofac;
+
+namespace Talbevia.Reports.ExcelInterop.Connection;
+
+public interface IConnectionScope : IAsyncDisposable
+{
+    /// <summary>
+    /// Container of the services scoped to this connection.
+    /// </summary>
+    IComponentContext Context { get; }
+    /// <summary>
+    /// Clears cached state only when the scope asks for it.
+    /// </summary>
+    void ClearCacheIfNeeded();
+}

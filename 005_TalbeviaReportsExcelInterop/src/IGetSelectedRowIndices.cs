@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace Talbevia.Reports.ExcelInterop
+{
+    public interface IGetSelectedRowIndices
+    {
+        /// <summary>
+        /// Row indices covered by the current selection.
+        /// </summary>
+        IReadOnlyCollection<int> SelectedRowIndices { get; }
+    }
+}

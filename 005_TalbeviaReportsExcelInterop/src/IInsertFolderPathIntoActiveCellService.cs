@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.ExcelInterop
+{
+    public interface IInsertFolderPathIntoActiveCellService
+    {
+        /// <summary>
+        /// Writes a chosen folder path into the active cell.
+        /// </summary>
+        void Insert();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Talbevia.Reports.ExcelInterop;
+
+public interface IIsActiveCellInsideTable
+{
+    /// <summary>
+    /// True when the active cell lies inside any table.
+    /// </summary>
+    bool IsActiveCellInsideAnyTable { get; }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Talbevia.Reports.ExcelInterop
+{
+    public interface ISetActiveWindowHandle
+    {
+        /// <summary>
+        /// Write-only side of the active window handle.
+        /// </summary>
+        IntPtr ActiveWindowHandle { set; }
+    }
+}

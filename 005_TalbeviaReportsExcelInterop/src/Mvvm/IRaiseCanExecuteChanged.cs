@@ -1,0 +1,9 @@
+namespace Talbevia.Reports.ExcelInterop.Mvvm;
+
+public interface IRaiseCanExecuteChanged
+{
+    /// <summary>
+    /// Makes bound controls query CanExecute again.
+    /// </summary>
+    void RaiseCanExecuteChanged();
+}

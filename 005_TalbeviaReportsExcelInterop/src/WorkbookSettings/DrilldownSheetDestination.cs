@@ -1,0 +1,11 @@
+namespace Talbevia.Reports.ExcelInterop.WorkbookSettings
+{
+   /// <summary>
+   /// The stored numbers must stay as they are so VB6 reports read the same values.
+   /// </summary>
+   public enum DrilldownSheetDestination  //Must align with VB6 reports for compatibility!
+   {
+      CurrentWorkbook = 0,
+      NewWorkbook = 1
+   }
+}

@@ -1,0 +1,3 @@
+namespace Talbevia.Reports.ExcelInterop.WorkbookSettings
+{
+}
