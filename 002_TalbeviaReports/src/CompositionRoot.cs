@@ -17,6 +17,7 @@ using Talbevia.Reports.Core.NamedPipe;
 using Talbevia.Reports.Distribution;
 using Talbevia.Reports.Drilldown;
 using Talbevia.Reports.ErrorHandling;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.IntelliSense;
 using Talbevia.Reports.ExcelInterop.IntelliSense.Listeners;
@@ -48,7 +49,7 @@ using Talbevia.Reports.Startup;
 using Talbevia.Reports.Templates;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
-using Talbevia.Reports.Util.Hashing;
+using Talbevia.Reports.Core.Util.Hashing;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Util.StringSimilarity;
 using Talbevia.Reports.View;
@@ -65,6 +66,9 @@ using ITryCoerceToBoolean = Talbevia.Reports.Functions.Common.ITryCoerceToBoolea
 using ITryCoerceToDateTime = Talbevia.Reports.Functions.Common.ITryCoerceToDateTime;
 using TryCoerceToBooleanService = Talbevia.Reports.Functions.Common.TryCoerceToBooleanService;
 using TryCoerceToDateTimeService = Talbevia.Reports.Functions.Common.TryCoerceToDateTimeService;
+using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.Core.Concurrency;
+using Talbevia.Reports.Core.Filesystem;
 
 namespace Talbevia.Reports
 {

@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Talbevia.Reports
+namespace Talbevia.Reports.Core.Concurrency
 {
     /// <summary>
     /// Workers are serialized through one semaphore; disposing the locker releases it.

@@ -1,6 +1,6 @@
 using System.Threading;
 
-namespace Talbevia.Reports
+namespace Talbevia.Reports.Core.Util
 {
     /// <summary>
     /// Operations check CancellationToken so the user can stop a long report.

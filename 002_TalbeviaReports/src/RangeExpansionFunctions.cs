@@ -6,6 +6,7 @@ using Talbevia.Reports.Functions.Registration;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Util;
 using System.Runtime.CompilerServices;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports
 {

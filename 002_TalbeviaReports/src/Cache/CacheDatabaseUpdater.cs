@@ -9,6 +9,7 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Database;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Cache
 {

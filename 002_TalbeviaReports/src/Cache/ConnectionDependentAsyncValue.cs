@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.Concurrency;
 
 namespace Talbevia.Reports.Cache
 {

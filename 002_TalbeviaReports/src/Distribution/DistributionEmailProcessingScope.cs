@@ -7,6 +7,8 @@ using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Filesystem;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.Core.Filesystem;
 
 namespace Talbevia.Reports.Distribution
 {

@@ -12,6 +12,7 @@ using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.Concurrency;
 using TalbeviaException = Talbevia.Reports.TalbeviaException;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Distribution
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Talbevia.Reports.ErrorHandling;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.EnumerableExtensions;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Distribution
 {

@@ -10,6 +10,7 @@ using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Drilldown;
 

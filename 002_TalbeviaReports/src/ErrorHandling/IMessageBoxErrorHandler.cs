@@ -1,6 +1,6 @@
 using System;
 
-namespace Talbevia.Reports.ErrorHandling
+namespace Talbevia.Reports.Core.ErrorHandling
 {
 public interface IMessageBoxErrorHandler
 {

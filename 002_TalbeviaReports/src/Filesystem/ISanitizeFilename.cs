@@ -1,4 +1,4 @@
-namespace Talbevia.Reports.Filesystem
+namespace Talbevia.Reports.Core.Filesystem
 {
 public interface ISanitizeFilename
 {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Talbevia.Reports.Filesystem
+namespace Talbevia.Reports.Core.Filesystem
 {
 /// <summary>
 /// Disposing removes the temporary directory this scope owns.

@@ -1,5 +1,6 @@
 using System;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.FinancialPeriods
 {

@@ -1,4 +1,5 @@
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.FinancialPeriods
 {

@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.Concurrency;
 
 namespace Talbevia.Reports.RestApi
 {

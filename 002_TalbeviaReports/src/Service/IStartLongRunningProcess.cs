@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Talbevia.Reports.Mvvm;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Service
 {

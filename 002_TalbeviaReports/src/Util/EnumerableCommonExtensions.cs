@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Talbevia.Reports.Util.EnumerableExtensions;
+using Talbevia.Reports.Core.Util.EnumerableExtensions;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     public static class EnumerableCommonExtensions
     {

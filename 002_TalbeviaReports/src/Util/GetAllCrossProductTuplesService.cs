@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     /// <summary>
     /// Builds every combination taking one value from each dimension, with the first dimension

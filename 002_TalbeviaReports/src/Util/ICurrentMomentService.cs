@@ -1,6 +1,6 @@
 using System;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     public interface ICurrentMomentService
     {

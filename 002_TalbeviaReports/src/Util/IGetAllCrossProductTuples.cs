@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     public interface IGetAllCrossProductTuples
     {

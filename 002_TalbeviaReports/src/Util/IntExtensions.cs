@@ -1,6 +1,7 @@
 using System;
+using System.Globalization;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     public static class IntExtensions
     {
@@ -13,6 +14,14 @@ namespace Talbevia.Reports.Util
             {
                 action();
             }
+        }
+
+        /// <summary>
+        /// Formats with the invariant culture; a null format gives the general format.
+        /// </summary>
+        public static string ToInvariantString(this int value, string format = null)
+        {
+            return value.ToString(format, CultureInfo.InvariantCulture);
         }
     }
 }

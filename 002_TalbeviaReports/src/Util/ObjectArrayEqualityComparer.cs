@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Util
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     public static class StringEnumerableExtensions
     {

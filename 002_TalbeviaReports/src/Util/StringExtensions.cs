@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     public static class StringExtensions
     {
@@ -11,6 +12,14 @@ namespace Talbevia.Reports.Util
         {
             return input
                 .AppendIf(!input.EndsWith("/"), "/");
+        }
+
+        /// <summary>
+        /// Removes one trailing "/", if there is one; "/a/" gives "/a" and "/" gives "".
+        /// </summary>
+        public static string RemoveTrailingSlash(this string input)
+        {
+            return input.EndsWith("/") ? input.Substring(0, input.Length - 1) : input;
         }
 
         public static string ReplaceCaseInsensitive(this string input, string search, string replacement)
@@ -122,6 +131,27 @@ namespace Talbevia.Reports.Util
         public static string EnquoteIn(this string text, char character)
         {
             return $"{character}{text}{character}";
+        }
+
+        public static string ToDoubleQuoted(this string text)
+        {
+            return text.EnquoteIn('"');
+        }
+
+        /// <summary>
+        /// Doubles every double quote, as Excel formulas expect inside a quoted string literal.
+        /// </summary>
+        public static string EscapeDoubleQuotesForExcel(this string text)
+        {
+            return text.Replace("\"", "\"\"");
+        }
+
+        /// <summary>
+        /// Parses with the invariant culture; text that is not an integer throws.
+        /// </summary>
+        public static int ParseAsInt(this string text)
+        {
+            return int.Parse(text, NumberStyles.Integer, CultureInfo.InvariantCulture);
         }
 
         public static string SubstringBetweenInclusive(this string text, int startingIndex, int endingIndex)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Talbevia.Reports.Util
+namespace Talbevia.Reports.Core.Util
 {
     public static class TwoDimensionalArrayExtensions
     {
@@ -57,6 +57,26 @@ namespace Talbevia.Reports.Util
             for (var rowIndex = 0; rowIndex < rowCount; rowIndex++)
             {
                 yield return matrix[rowIndex, columnIndex];
+            }
+        }
+
+        /// <summary>
+        /// Calls the action with every (row, column) index pair, row by row, honouring non-zero
+        /// lower bounds; the bounds are read once, before the first call.
+        /// </summary>
+        public static void EnumerateIndices<TElement>(this TElement[,] matrix, Action<int, int> action)
+        {
+            int firstDimensionLowerBound = matrix.GetLowerBound(0);
+            int firstDimensionUpperBound = matrix.GetUpperBound(0);
+            int secondDimensionLowerBound = matrix.GetLowerBound(1);
+            int secondDimensionUpperBound = matrix.GetUpperBound(1);
+
+            for (int i = firstDimensionLowerBound; i <= firstDimensionUpperBound; i++)
+            {
+                for (int j = secondDimensionLowerBound; j <= secondDimensionUpperBound; j++)
+                {
+                    action(i, j);
+                }
             }
         }
     }

@@ -16,8 +16,10 @@ using Talbevia.Reports.Service;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.ErrorHandling;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.ViewModel
 {

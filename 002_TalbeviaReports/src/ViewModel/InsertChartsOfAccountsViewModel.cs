@@ -10,6 +10,7 @@ using Autofac;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.ErrorHandling;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Mvvm;
 using Talbevia.Reports.Mvvm.Services;

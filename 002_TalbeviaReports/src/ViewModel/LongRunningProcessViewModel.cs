@@ -5,12 +5,14 @@ using System.Threading.Tasks;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Talbevia.Reports.ErrorHandling;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.ProgressReporting;
 using Talbevia.Reports.Mvvm;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.Concurrency;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.ViewModel
 {

@@ -7,6 +7,7 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense
     using Talbevia.Reports.Util;
     using Talbevia.Reports.Util.ResourceManagement;
     using Talbevia.Reports.WinApi;
+    using Talbevia.Reports.Core.Util;
 
     /// <summary>
     /// Handles the insert-best-match key by retyping the current argument as the top suggestion

@@ -9,6 +9,7 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense
     using System.Linq;
     using Talbevia.Reports.Connection;
     using Talbevia.Reports.Util;
+    using Talbevia.Reports.Core.Util;
 
     /// <summary>
     /// Chooses the suggestion source for the argument under the cursor. The switch arms are tested

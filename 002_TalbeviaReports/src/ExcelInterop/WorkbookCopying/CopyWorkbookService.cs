@@ -15,6 +15,7 @@ using Talbevia.Reports.Properties;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
 using ListObject = Microsoft.Office.Interop.Excel.ListObject;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
 {

@@ -6,6 +6,7 @@ using Talbevia.Reports.Service;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.View;
 using Talbevia.Reports.ViewModel;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 {

@@ -1,6 +1,7 @@
 using Talbevia.Reports.Database;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Functions.Audit
 {

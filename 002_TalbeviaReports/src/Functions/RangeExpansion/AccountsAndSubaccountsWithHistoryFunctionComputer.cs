@@ -6,6 +6,7 @@ using Talbevia.Reports.Functions.Common;
 using Talbevia.Reports.FinancialPeriods;
 using Talbevia.Reports.GeneralLedger;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Functions.RangeExpansion
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Talbevia.Reports.Ranges;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Functions.RangeExpansion
 {

@@ -4,6 +4,7 @@ using System.Text;
 using Talbevia.Reports.Functions.Common;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Functions.RangeExpansion
 {

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading.Tasks;
+using Talbevia.Reports.Core.Concurrency;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

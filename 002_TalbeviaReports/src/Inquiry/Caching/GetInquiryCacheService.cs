@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.Concurrency;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

@@ -16,6 +16,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.Core.Concurrency;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using GalaSoft.MvvmLight.Threading;
 using Talbevia.Reports.ErrorHandling;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.Exceptions.MetadataEntityNotFoundException;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Service;

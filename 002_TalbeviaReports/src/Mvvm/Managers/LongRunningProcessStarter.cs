@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.View;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Mvvm.Managers
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
 
-namespace Talbevia.Reports.Util.Concurrency
+namespace Talbevia.Reports.Core.Concurrency
 {
     /// <summary>
     /// Async double-checked locking: the predicate is tested before and after taking the semaphore.

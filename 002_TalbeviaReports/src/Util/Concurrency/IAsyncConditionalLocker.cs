@@ -2,7 +2,7 @@ using System;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace Talbevia.Reports.Util.Concurrency
+namespace Talbevia.Reports.Core.Concurrency
 {
     public interface IAsyncConditionalLocker : IDisposable
     {

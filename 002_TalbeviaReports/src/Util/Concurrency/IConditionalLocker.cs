@@ -1,6 +1,6 @@
 using System;
 
-namespace Talbevia.Reports.Util.Concurrency
+namespace Talbevia.Reports.Core.Concurrency
 {
     public interface IConditionalLocker
     {

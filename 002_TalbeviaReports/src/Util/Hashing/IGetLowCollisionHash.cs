@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Talbevia.Reports.Util.Hashing
+namespace Talbevia.Reports.Core.Util.Hashing
 {
     public interface IGetLowCollisionHash
     {

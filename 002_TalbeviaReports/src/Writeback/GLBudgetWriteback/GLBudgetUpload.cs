@@ -7,6 +7,7 @@ using Autofac;
 using Talbevia.Reports.AcumaticaSoap;
 using Talbevia.Reports.Connection.AcumaticaVersion;
 using Talbevia.Reports.SoapApi;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 {

@@ -5,6 +5,7 @@ using Microsoft.Office.Interop.Excel;
 using System.Threading.Tasks;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.ErrorHandling;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Shared.Models;
@@ -13,6 +14,7 @@ using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Properties;
 using Settings = Talbevia.Reports.Properties.Settings;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Writeback.GLWriteback
 {

@@ -10,6 +10,7 @@ using Talbevia.Reports.Functions;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service.Adapters;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
 {

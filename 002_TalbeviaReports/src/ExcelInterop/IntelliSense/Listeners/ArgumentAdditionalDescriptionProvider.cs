@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
 {

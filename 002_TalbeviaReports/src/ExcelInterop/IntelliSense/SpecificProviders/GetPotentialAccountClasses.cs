@@ -3,6 +3,7 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
     using System.Collections.Generic;
     using Talbevia.Reports.Data;
     using Talbevia.Reports.Util;
+    using Talbevia.Reports.Core.Util;
 
     /// <summary>
     /// Account class suggestions come from the cached account classes. Codes are trimmed, and a

@@ -5,6 +5,7 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
     using System.Collections.Generic;
     using System.Threading.Tasks;
     using Talbevia.Reports.Util.Concurrency;
+    using Talbevia.Reports.Core.Concurrency;
 
     /// <summary>
     /// Loads values once in the background. Until the load finishes, callers get null, and

@@ -7,6 +7,7 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.Util;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
 {

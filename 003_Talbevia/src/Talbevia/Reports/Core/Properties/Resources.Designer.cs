@@ -42,6 +42,11 @@ namespace Talbevia.Reports.Core.Properties
             get { return ResourceManager.GetString("AwaitingCalculationToFinish", resourceCulture); }
         }
 
+        public static string BlueprintForWorksheetP0HasParameterP1ButNoSuchCustomColumn
+        {
+            get { return ResourceManager.GetString("BlueprintForWorksheetP0HasParameterP1ButNoSuchCustomColumn", resourceCulture); }
+        }
+
         public static string CalculationsInProgress
         {
             get { return ResourceManager.GetString("CalculationsInProgress", resourceCulture); }
@@ -75,6 +80,11 @@ namespace Talbevia.Reports.Core.Properties
         public static string CouldNotGetMicrosoftGraphApiAccessToken
         {
             get { return ResourceManager.GetString("CouldNotGetMicrosoftGraphApiAccessToken", resourceCulture); }
+        }
+
+        public static string CouldNotOpenWorkbookUnderPathP0
+        {
+            get { return ResourceManager.GetString("CouldNotOpenWorkbookUnderPathP0", resourceCulture); }
         }
 
         public static string CouldNotReadAutoFilterInfoOnP0
@@ -247,6 +257,11 @@ namespace Talbevia.Reports.Core.Properties
             get { return ResourceManager.GetString("DontShowThisAgain", resourceCulture); }
         }
 
+        public static string ErrorInCellP0
+        {
+            get { return ResourceManager.GetString("ErrorInCellP0", resourceCulture); }
+        }
+
         public static string ErrorOccurredInvokingVbaRefreshCallbackP0
         {
             get { return ResourceManager.GetString("ErrorOccurredInvokingVbaRefreshCallbackP0", resourceCulture); }
@@ -342,9 +357,19 @@ namespace Talbevia.Reports.Core.Properties
             get { return ResourceManager.GetString("InvalidTemplate", resourceCulture); }
         }
 
+        public static string LicenseVerificationKey
+        {
+            get { return ResourceManager.GetString("LicenseVerificationKey", resourceCulture); }
+        }
+
         public static string ListNotFoundInTemplate
         {
             get { return ResourceManager.GetString("ListNotFoundInTemplate", resourceCulture); }
+        }
+
+        public static string MoreThanOneRangeWithNameP0ExistsInWorkbook
+        {
+            get { return ResourceManager.GetString("MoreThanOneRangeWithNameP0ExistsInWorkbook", resourceCulture); }
         }
 
         public static string MustSaveFileBeforeSaveCopyWithoutFormulas
@@ -357,9 +382,34 @@ namespace Talbevia.Reports.Core.Properties
             get { return ResourceManager.GetString("NoFormulasFileSuffix", resourceCulture); }
         }
 
+        public static string NoRangeByReferenceP0
+        {
+            get { return ResourceManager.GetString("NoRangeByReferenceP0", resourceCulture); }
+        }
+
+        public static string NoWorkbookOpen
+        {
+            get { return ResourceManager.GetString("NoWorkbookOpen", resourceCulture); }
+        }
+
         public static string NoWorkbookScopedRangeNameP0Found
         {
             get { return ResourceManager.GetString("NoWorkbookScopedRangeNameP0Found", resourceCulture); }
+        }
+
+        public static string NoWorksheetScopedRangeNameP0FoundWorksheetP1
+        {
+            get { return ResourceManager.GetString("NoWorksheetScopedRangeNameP0FoundWorksheetP1", resourceCulture); }
+        }
+
+        public static string NoWorksheetWithIndexP0ExistsInWorkbookP1
+        {
+            get { return ResourceManager.GetString("NoWorksheetWithIndexP0ExistsInWorkbookP1", resourceCulture); }
+        }
+
+        public static string NoWorksheetWithNameP0ExistsInWorkbookP1
+        {
+            get { return ResourceManager.GetString("NoWorksheetWithNameP0ExistsInWorkbookP1", resourceCulture); }
         }
 
         public static string OK
@@ -412,9 +462,19 @@ namespace Talbevia.Reports.Core.Properties
             get { return ResourceManager.GetString("ProductName", resourceCulture); }
         }
 
+        public static string RangeP0NotFoundOnCurrentSheet
+        {
+            get { return ResourceManager.GetString("RangeP0NotFoundOnCurrentSheet", resourceCulture); }
+        }
+
         public static string ReapplyingFilters
         {
             get { return ResourceManager.GetString("ReapplyingFilters", resourceCulture); }
+        }
+
+        public static string ReferenceP0DoesNotHaveWorksheetNameQualification
+        {
+            get { return ResourceManager.GetString("ReferenceP0DoesNotHaveWorksheetNameQualification", resourceCulture); }
         }
 
         public static string RefreshingPivotTablesAndExternalDataRanges
@@ -425,6 +485,11 @@ namespace Talbevia.Reports.Core.Properties
         public static string RefreshingWorkbook
         {
             get { return ResourceManager.GetString("RefreshingWorkbook", resourceCulture); }
+        }
+
+        public static string RibbonInaccessibleAddinWasNotInitializedOrDisabled
+        {
+            get { return ResourceManager.GetString("RibbonInaccessibleAddinWasNotInitializedOrDisabled", resourceCulture); }
         }
 
         public static string RibbonLabelHideZeroColumnsAutoHideUnhide
@@ -452,6 +517,11 @@ namespace Talbevia.Reports.Core.Properties
             get { return ResourceManager.GetString("Rows", resourceCulture); }
         }
 
+        public static string SameNameLikelyOpenCloseAndTryAgain
+        {
+            get { return ResourceManager.GetString("SameNameLikelyOpenCloseAndTryAgain", resourceCulture); }
+        }
+
         public static string SaveCopyWithoutFormulasDialogTitle
         {
             get { return ResourceManager.GetString("SaveCopyWithoutFormulasDialogTitle", resourceCulture); }
@@ -465,6 +535,11 @@ namespace Talbevia.Reports.Core.Properties
         public static string SettingBlueprintWorksheetNames
         {
             get { return ResourceManager.GetString("SettingBlueprintWorksheetNames", resourceCulture); }
+        }
+
+        public static string ShouldSelectAtLeastOneVisibleTab
+        {
+            get { return ResourceManager.GetString("ShouldSelectAtLeastOneVisibleTab", resourceCulture); }
         }
 
         public static string StartingCalculation

@@ -1,0 +1,6 @@
+namespace Talbevia.Reports.Core.Analytics
+{
+    public class ManagePersistentUserInfo : IManagePersistentUserInfo
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace Talbevia.Reports.Core.Distribution
+{
+    public class DistributionProgressNotification : ScheduledDistributionRunStatusNotification
+    {
+        public DistributionProgressNotification(string message)
+            : base(ScheduledDistributionRunStatus.Progress, message)
+        {
+        }
+    }
+}
