@@ -1,0 +1,236 @@
+// Stand-in for the loading Excel-DNA does for its host (the .xll loader); ExcelDnaHost is the stand-in's own addition, not an Excel-DNA type.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Threading;
+using ExcelDna.Registration;
+
+namespace ExcelDna.Integration
+{
+    /// <summary>
+    /// What a host program calls in place of Excel loading the .xll: set the Excel application
+    /// object, load an add-in assembly (its <see cref="IExcelAddIn"/> classes are created and
+    /// opened), call registered worksheet functions by name, and unload.
+    /// </summary>
+    public static class ExcelDnaHost
+    {
+        private static readonly object Gate = new object();
+        private static readonly List<Assembly> LoadedAssemblies = new List<Assembly>();
+        private static readonly Dictionary<Assembly, List<IExcelAddIn>> OpenAddIns = new Dictionary<Assembly, List<IExcelAddIn>>();
+        // Keyed by the lambda object itself (expressions compare by reference).
+        private static readonly ConcurrentDictionary<LambdaExpression, Delegate> CompiledFunctions = new ConcurrentDictionary<LambdaExpression, Delegate>();
+
+        /// <summary>Sets what <see cref="ExcelDnaUtil.Application"/> returns.</summary>
+        public static void SetApplication(object application) => ExcelDnaUtil.Application = application;
+
+        /// <summary>Sets what <see cref="ExcelDnaUtil.XllPath"/> returns.</summary>
+        public static void SetXllPath(string xllPath) => ExcelDnaUtil.XllPath = xllPath;
+
+        /// <summary>The assemblies loaded through <see cref="LoadAddIn"/> and not unloaded, in load order.</summary>
+        public static IReadOnlyList<Assembly> AddInAssemblies
+        {
+            get
+            {
+                lock (Gate)
+                {
+                    return LoadedAssemblies.ToList();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Loads an add-in assembly as Excel-DNA does: records the calling thread as the main
+        /// thread (<see cref="ExcelDnaUtil.MainManagedThreadId"/>, first load only), then creates
+        /// each public, concrete <see cref="IExcelAddIn"/> class of the assembly (public
+        /// parameterless constructor) and calls its AutoOpen. An exception from AutoOpen reaches
+        /// the caller. Returns the add-in objects created.
+        /// </summary>
+        /// <exception cref="InvalidOperationException">The assembly is already loaded.</exception>
+        public static IReadOnlyList<IExcelAddIn> LoadAddIn(Assembly assembly)
+        {
+            if (assembly == null) throw new ArgumentNullException(nameof(assembly));
+
+            var addIns = new List<IExcelAddIn>();
+            lock (Gate)
+            {
+                if (OpenAddIns.ContainsKey(assembly))
+                {
+                    throw new InvalidOperationException($"The add-in assembly {assembly.GetName().Name} is already loaded.");
+                }
+
+                ExcelDnaUtil.RecordMainManagedThread(Thread.CurrentThread.ManagedThreadId);
+                // Recorded before AutoOpen, which registers the assembly's functions.
+                LoadedAssemblies.Add(assembly);
+                OpenAddIns.Add(assembly, addIns);
+            }
+
+            foreach (var type in FindAddInTypes(assembly))
+            {
+                var addIn = (IExcelAddIn)Activator.CreateInstance(type);
+                lock (Gate)
+                {
+                    addIns.Add(addIn);
+                }
+
+                addIn.AutoOpen();
+            }
+
+            return addIns.ToList();
+        }
+
+        /// <summary>
+        /// Calls AutoClose on the add-in objects <see cref="LoadAddIn"/> created for the assembly,
+        /// in reverse order, and forgets the assembly. An exception from AutoClose reaches the
+        /// caller after the assembly is forgotten.
+        /// </summary>
+        /// <exception cref="InvalidOperationException">The assembly is not loaded.</exception>
+        public static void UnloadAddIn(Assembly assembly)
+        {
+            if (assembly == null) throw new ArgumentNullException(nameof(assembly));
+
+            List<IExcelAddIn> addIns;
+            lock (Gate)
+            {
+                if (!OpenAddIns.TryGetValue(assembly, out addIns))
+                {
+                    throw new InvalidOperationException($"The add-in assembly {assembly.GetName().Name} is not loaded.");
+                }
+
+                OpenAddIns.Remove(assembly);
+                LoadedAssemblies.Remove(assembly);
+                addIns = addIns.ToList();
+            }
+
+            for (var i = addIns.Count - 1; i >= 0; i--)
+            {
+                addIns[i].AutoClose();
+            }
+        }
+
+        /// <summary>
+        /// Calls the registered worksheet function with this name (case-insensitive) and returns
+        /// its result. Omitted trailing arguments are <see cref="ExcelMissing.Value"/> for object
+        /// parameters and an empty array for a params parameter; extra arguments go into a params
+        /// parameter. An exception thrown by the function reaches the caller unwrapped.
+        /// </summary>
+        /// <exception cref="KeyNotFoundException">No function of that name is registered.</exception>
+        public static object CallFunction(string name, params object[] arguments)
+        {
+            var registration = ExcelRegistration.Find(name)
+                               ?? throw new KeyNotFoundException($"No worksheet function named '{name}' is registered.");
+            var lambda = registration.FunctionLambda;
+            var function = CompiledFunctions.GetOrAdd(lambda, l => l.Compile());
+
+            try
+            {
+                return function.DynamicInvoke(BindArguments(name, lambda.Parameters.Select(p => p.Type).ToArray(),
+                    IsParamsLast(registration, lambda), arguments ?? new object[] { null }));
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException != null)
+            {
+                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                throw;
+            }
+        }
+
+        internal static string FirstAddInLocation
+        {
+            get
+            {
+                lock (Gate)
+                {
+                    var first = LoadedAssemblies.FirstOrDefault();
+                    return string.IsNullOrEmpty(first?.Location) ? null : first.Location;
+                }
+            }
+        }
+
+        internal static IEnumerable<Type> FindAddInTypes(Assembly assembly) =>
+            GetLoadableTypes(assembly).Where(t =>
+                t.IsClass && !t.IsAbstract && t.IsVisible && !t.ContainsGenericParameters
+                && typeof(IExcelAddIn).IsAssignableFrom(t)
+                && t.GetConstructor(Type.EmptyTypes) != null);
+
+        internal static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(t => t != null);
+            }
+        }
+
+        private static bool IsParamsLast(ExcelFunctionRegistration registration, LambdaExpression lambda)
+        {
+            // A params parameter is only known from the method itself, when the lambda still calls
+            // it directly with its own parameters.
+            if (lambda.Body is MethodCallExpression call
+                && call.Arguments.SequenceEqual(lambda.Parameters))
+            {
+                var parameters = call.Method.GetParameters();
+                return parameters.Length > 0 && parameters[parameters.Length - 1].IsDefined(typeof(ParamArrayAttribute), false);
+            }
+
+            return false;
+        }
+
+        private static object[] BindArguments(string name, Type[] types, bool paramsLast, object[] arguments)
+        {
+            var bound = new object[types.Length];
+            var fixedCount = paramsLast ? types.Length - 1 : types.Length;
+
+            if (!paramsLast && arguments.Length > types.Length)
+            {
+                throw new TargetParameterCountException(
+                    $"'{name}' takes {types.Length} argument(s), {arguments.Length} were given.");
+            }
+
+            for (var i = 0; i < fixedCount; i++)
+            {
+                if (i < arguments.Length)
+                {
+                    bound[i] = arguments[i];
+                }
+                else if (types[i] == typeof(object))
+                {
+                    bound[i] = ExcelMissing.Value;
+                }
+                else
+                {
+                    throw new TargetParameterCountException(
+                        $"'{name}' needs argument {i + 1} ({types[i].Name}); {arguments.Length} were given.");
+                }
+            }
+
+            if (paramsLast)
+            {
+                var arrayType = types[types.Length - 1];
+                var rest = arguments.Skip(fixedCount).ToArray();
+                if (rest.Length == 1 && (rest[0] == null || arrayType.IsInstanceOfType(rest[0])))
+                {
+                    // Already the array itself.
+                    bound[fixedCount] = rest[0];
+                }
+                else
+                {
+                    var array = Array.CreateInstance(arrayType.GetElementType(), rest.Length);
+                    for (var i = 0; i < rest.Length; i++)
+                    {
+                        array.SetValue(rest[i], i);
+                    }
+
+                    bound[fixedCount] = array;
+                }
+            }
+
+            return bound;
+        }
+    }
+}
