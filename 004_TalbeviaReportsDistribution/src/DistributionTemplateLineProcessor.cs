@@ -373,7 +373,7 @@ namespace Talbevia.Reports.Distribution
             token.ThrowIfCancellationRequested();
             await ReportProgressAsync(Resources.ProcessingAutoHideZeroRanges, token);
             await _autoHideZeroRanges.ProcessAutoHideRangesAsync(workbook,
-                HideZeroRangesSameRangeRepeatedProcessingMode.ClearZeroVisibilityPropertyFromRange, token);
+                HideZeroRangesSameRangeRepeatedProcessingMode.Allow, token);
         }
 
         private async Task ProcessEmailItemAsync(Microsoft.Office.Interop.Excel.Workbook workbook, DistributionTemplateHeader header,
@@ -403,21 +403,21 @@ namespace Talbevia.Reports.Distribution
             CopyWorkbookFormulasMode? copyMode = null;
             if (item.Format == Resources.DistributionFormatExcelRemoveTalbevia)
             {
-                copyMode = CopyWorkbookFormulasMode.WorkbookTalbeviaFunctionsValid;
+                copyMode = CopyWorkbookFormulasMode.RemoveTalbeviaFormulas;
             }
             else if (item.Format == Resources.DistributionFormatExcelRemoveAllFormulas)
             {
-                copyMode = CopyWorkbookFormulasMode.OnlyValues;
+                copyMode = CopyWorkbookFormulasMode.RemoveAllFormulas;
             }
             else if (item.Format == Resources.DistributionFormatExcel)
             {
-                copyMode = CopyWorkbookFormulasMode.Normal;
+                copyMode = CopyWorkbookFormulasMode.KeepFormulas;
             }
 
             if (copyMode is not null)
             {
                 await _copyWorkbook.CopyWorkbookAsync(workbook, target,
-                            shouldUpdateReferencesAfterReportCopy: true, copyMode.Value,
+                            overwriteIfExist: true, copyMode.Value,
                             sheetNames, item.Password);
                 // The interceptor is told about the copy using the original target path, not the
                 // intermediate path.

@@ -60,31 +60,33 @@ namespace Talbevia.Reports.Distribution
 
         public async Task RunAsync()
         {
+            // Nothing is scheduled when no list name is given, so an ordinary start does nothing.
+            if (!_distributionSettings.IsDistributionScheduledForRun)
+                return;
+
+            _trackScheduledDistributionParameters.Track(_distributionSettings);
             // Excel objects are only read after switching to the macro context.
             await _switchToMacroContext.YieldAsync();
-            var application = _getExcelApplication.Get();
+            var application = _getExcelApplication.Application;
             var workbook = application.ActiveWorkbook;
-            // The active sheet name is captured before any copies are made, so it names the sheet
-            // to reactivate at the end.
-            var sourceWorksheetName = workbook.ActiveSheet.Name;
             // Saved so the finally block restores the user's interactive setting whatever happens.
             var initialInterface = application.Interactive;
             try
             {
                 // Distribution waits for a running calculation to finish first, showing a progress
                 // message while waiting.
-                if (_isCalculationInProgress.Value)
+                if (_isCalculationInProgress.CurrentIsCalculationInProgress)
                 {
-                    await _startLongRunningProcess.RunAsync(async reportProgress =>
+                    await _startLongRunningProcess.ExecuteAsync(async reportProgress =>
                     {
                         reportProgress.Report(Core.Properties.Resources.AwaitingCalculationToFinish);
-                        await _ensureCalculationFinished.EnsureAsync(RtdRefreshBehavior.Loose, CancellationToken.None);
+                        await _ensureCalculationFinished.EnsureAsync(RtdRefreshBehavior.DoNotRefresh, CancellationToken.None);
                     });
                 }
 
                 // The workbook stays unprotected and progress is forwarded only for the span of
                 // the run; both scopes close before the catch blocks.
-                using (_unprotectWorkbookAndWorksheetsScopeFactory.Create(workbook))
+                await using (await _unprotectWorkbookAndWorksheetsScopeFactory.CreateAsync(workbook, _distributionSettings.WorkbookPassword))
                 using (_distributionProgressForwarderFactory())
                 {
                     // The start notice is sent before any template work, so the scheduler always
@@ -93,32 +95,9 @@ namespace Talbevia.Reports.Distribution
 
                     try
                     {
-                        await _distributionTemplateManager.PreprocessTemplateAsync();
-
-                        var distributionList = _distributionSettings.DistributionList;
-
-                        Excel.Worksheet instanciatedSourceWorksheet = null;
-                        // If the original sheet still exists, its single instance is reactivated.
-                        if (_findWorksheet.Get(workbook, sourceWorksheetName) != null)
-                        {
-                            // Single throws when there is not exactly one instance.
-                            instanciatedSourceWorksheet = workbook.FindInstanciatedWorksheets(sourceWorksheetName).Single().Worksheet;
-                            workbook.ActivateWorksheet(sourceWorksheetName);
-                        }
-                        else
-                        {
-                            // Otherwise the first distribution item with an instance of the source
-                            // sheet is activated.
-                            foreach (var item in distributionList)
-                            {
-                                instanciatedSourceWorksheet = workbook.FindInstanciatedWorksheets(sourceWorksheetName, item.Parameters).Single().Worksheet;
-                                if (instanciatedSourceWorksheet != null)
-                                {
-                                    workbook.ActivateWorksheet(sourceWorksheetName, item.Parameters);
-                                    break;
-                                }
-                            }
-                        }
+                        // The list is the worksheet named by the settings; a missing one throws.
+                        var worksheet = _findWorksheet.Find(workbook, _distributionSettings.DistributionListName) ?? throw new DistributionListNotFoundException(_distributionSettings.DistributionListName);
+                        await _distributionTemplateManager.ProcessAllOnWorksheetAsync(worksheet);
 
                         // switch to macro context before exiting
                         await _switchToMacroContext.YieldAsync();
@@ -131,19 +110,10 @@ namespace Talbevia.Reports.Distribution
                     }
                 }
             }
-            catch (ScheduledDistributionException e)
+            catch (Exception e)
             {
                 // Without a user at the keyboard the error is rethrown to the caller instead of
                 // shown in a message box.
-                if (!application.UserControl)
-                    throw;
-
-                // Scheduled distribution errors also send their analytics data before being shown.
-                _trackScheduledDistributionParameters.TrackError(e.AnalyticsData);
-                _messageBoxErrorHandler.Handle(e, Core.Properties.Resources.ScheduledDistributionRunError);
-            }
-            catch (Exception e)
-            {
                 if (!application.UserControl)
                     throw;
 

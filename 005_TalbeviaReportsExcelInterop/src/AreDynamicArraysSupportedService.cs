@@ -1,10 +1,6 @@
 using ExcelDna.Integration;
 
 namespace Talbevia.Reports.ExcelInterop {
-  public interface IAreDynamicArraysSupported {
-    bool AreDynamicArraysSupported { get; }
-  }
-
   public class AreDynamicArraysSupportedService : IAreDynamicArraysSupported {
     readonly bool _dynamicArraySupported;
 

@@ -2,10 +2,6 @@ using Microsoft.Office.Interop.Excel;
 using Environment = System.Environment;
 
 namespace Talbevia.Reports.ExcelInterop {
-  public interface ICreateWorkbook {
-    Worksheet Create(string initialWorksheetName);
-  }
-
   public class CreateWorkbookService : ICreateWorkbook {
     private readonly IGetExcelApplication _getExcelApplication;
     private readonly ISanitizeWorksheetName _sanitizeWorksheetName;

@@ -53,6 +53,6 @@ public class DuplicateWorksheetServiceTests : AutoMockingTestsBase
             
         // The result is whatever the lookup returns, so this proves the service returns it
         // unchanged.
-        result.Should().BeSameAs(expectedResult);
+        result.Should().BeSameAs(expectedResult.Object);
     }
 }

@@ -1,4 +1,5 @@
 using ExcelDna.Integration;
+using Talbevia.Reports.ExcelInterop.Ranges;
 
 namespace Talbevia.Reports.ExcelInterop
 {

@@ -1,6 +1,7 @@
 using Autofac.Extras.Moq;
 using FluentAssertions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Talbevia.Reports.Core.Tests;
 
 namespace Talbevia.Reports.ExcelInterop
 {

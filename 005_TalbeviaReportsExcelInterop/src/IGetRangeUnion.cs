@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Microsoft.Office.Interop.Excel;
 
 namespace Talbevia.Reports.ExcelInterop;
@@ -6,12 +5,7 @@ namespace Talbevia.Reports.ExcelInterop;
 public interface IGetRangeUnion
 {
     /// <summary>
-    /// Union of two ranges.
-    /// </summary>
-    Range GetUnion(Range first, Range second);
-
-    /// <summary>
     /// Union of any number of ranges.
     /// </summary>
-    Range GetUnion(IReadOnlyCollection<Range> ranges);
+    Range GetUnion(params Range[] ranges);
 }

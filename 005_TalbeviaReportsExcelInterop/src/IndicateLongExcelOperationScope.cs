@@ -87,44 +87,34 @@ namespace Talbevia.Reports.ExcelInterop
 
         protected override async Task OnDisposeAsync()
         {
-            // All restoration runs inside the macro context and after the queued show request
-            // completes.
-            using (_switchToMacroContext.Enter())
+            // All restoration runs inside the macro context.
+            await _switchToMacroContext.YieldAsync();
+
+            // Sheets are reselected when this block ends, which is after the activation and the
+            // UI restore below.
+            using (_temporarilyUnselectSelectedSheetsScope)
             {
-                await _activate
-                    .EnqueueShow(EnMessageStreamEntry.FromUserAction())
-                    .ConfigureAwait(false);
-                
-                // Sheets are reselected when this block ends, which is after the activation and
-                // the UI restore below.
-                using (_temporarilyUnselectSelectedSheetsScope)
+                try
                 {
-                    using (await _activate
-                        .EnqueueActivateMethod(EnMessageStreamEntry.FromUserAction())
-                        .ConfigureAwait(false))
+                    // The workbook is activated only if it is still open, checked by the captured
+                    // name, because the user may have closed it during the operation.
+                    if (_workbookToActivate != null && _workbookToActivateName != null &&
+                        _isWorkbookOpen.IsOpen(_workbookToActivateName))
                     {
-                        try
-                        {
-                            // The workbook is activated only if it is still open, checked by both
-                            // object and captured name, because the user may have closed it during
-                            // the operation.
-                            if (_workbookToActivate != null && _workbookToActivateName != null && 
-                                await _isWorkbookOpen
-                                    .Invoke(_workbookToActivate, _workbookToActivateName)
-                                    .ConfigureAwait(false))
-                            {
-                                _workbookToActivate.Activate();
-                            }
-                        }
-                        finally
-                        {
-                            Application excelApplication = _getExcelApplication.Application;
-                            excelApplication.ScreenUpdating = _oldScreenUpdating;
-                            excelApplication.Interactive = _oldInteractive;
-                            excelApplication.Cursor = _oldCursorType;
-                            excelApplication.EnableEvents = _oldEnableEvents;
-                        }
+                        _activate.TryActivate(_workbookToActivate);
                     }
+                }
+                finally
+                {
+                    // Only what the constructor changed is written back.
+                    Application excelApplication = _getExcelApplication.Application;
+                    if (_oldScreenUpdating)
+                        excelApplication.ScreenUpdating = _oldScreenUpdating;
+                    if (_oldInteractive)
+                        excelApplication.Interactive = _oldInteractive;
+                    if (_oldCursorType != XlMousePointer.xlWait)
+                        excelApplication.Cursor = _oldCursorType;
+                    excelApplication.EnableEvents = _oldEnableEvents;
                 }
             }
         }

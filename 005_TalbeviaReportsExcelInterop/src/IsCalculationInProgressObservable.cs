@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using Microsoft.Office.Interop.Excel;
 using Talbevia.Reports.Core.ResourceManagement;
 using Talbevia.Reports.ExcelInterop.Functions;
-using Talbevia.Reports.ExcelInterop.Presentation.Toolbars;
 
 namespace Talbevia.Reports.ExcelInterop
 {

@@ -4,7 +4,6 @@ using Microsoft.Office.Interop.Excel;
 using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.Core.Properties;
 using Talbevia.Reports.Core.Util;
-using Talbevia.Reports.ExcelInterop.Extensions;
 
 namespace Talbevia.Reports.ExcelInterop {
     [Serializable]

@@ -1,5 +1,6 @@
 using Microsoft.Office.Interop.Excel;
 using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Cref;
 using Talbevia.Reports.Core.ErrorHandling;
 using System.Runtime.InteropServices;
 using Talbevia.Reports.Core.Util;
@@ -57,7 +58,7 @@ namespace Talbevia.Reports.ExcelInterop
                 throw new TalbeviaExceptionWithoutErrorDetails(
                     Resources.TalbeviaCouldNotReapplyAutoFilterOnWorksheetP0RangeP1.Format(
                         sheet.Name,
-                        autoFilter.Range.Address<string>()
+                        autoFilter.Range.AddressA1()
                     ),
                     e
                 );

@@ -2,10 +2,6 @@ using System;
 using System.Web;
 
 namespace Talbevia.Reports.ExcelInterop {
-  public interface IUnquoteWorksheetName {
-    string UnquoteIfNeeded(string text);
-  }
-
   public class UnquoteWorksheetNameService : IUnquoteWorksheetName {
     /// <summary>
     /// The outer quotes are stripped first and only then are doubled quotes collapsed. For example,

@@ -41,7 +41,7 @@ namespace Autofac.Extras.Moq
         /// </summary>
         public Mock<T> Mock<T>() where T : class => (Mock<T>)GetMock(typeof(T));
 
-        public T Create<T>() => Container.Resolve<T>();
+        public T Create<T>(params Parameter[] parameters) => Container.Resolve<T>(parameters);
 
         public void Dispose() => Container.Dispose();
 

@@ -23,12 +23,33 @@ namespace ExcelDna.Integration
         private static readonly Dictionary<Assembly, List<IExcelAddIn>> OpenAddIns = new Dictionary<Assembly, List<IExcelAddIn>>();
         // Keyed by the lambda object itself (expressions compare by reference).
         private static readonly ConcurrentDictionary<LambdaExpression, Delegate> CompiledFunctions = new ConcurrentDictionary<LambdaExpression, Delegate>();
+        // Keyed by sheet and cell rectangle, so a new reference to the same cells finds the value.
+        private static readonly ConcurrentDictionary<(IntPtr, int, int, int, int), object> WrittenValues = new ConcurrentDictionary<(IntPtr, int, int, int, int), object>();
 
         /// <summary>Sets what <see cref="ExcelDnaUtil.Application"/> returns.</summary>
         public static void SetApplication(object application) => ExcelDnaUtil.Application = application;
 
         /// <summary>Sets what <see cref="ExcelDnaUtil.XllPath"/> returns.</summary>
         public static void SetXllPath(string xllPath) => ExcelDnaUtil.XllPath = xllPath;
+
+        /// <summary>Sets what <see cref="ExcelDnaUtil.SupportsDynamicArrays"/> returns.</summary>
+        public static void SetSupportsDynamicArrays(bool supportsDynamicArrays) => ExcelDnaUtil.SupportsDynamicArrays = supportsDynamicArrays;
+
+        /// <summary>
+        /// The value last written with <see cref="ExcelReference.SetValue"/> to a reference with the
+        /// same sheet and cells, or false when none was written.
+        /// </summary>
+        public static bool TryGetValue(ExcelReference reference, out object value)
+        {
+            if (reference == null) throw new ArgumentNullException(nameof(reference));
+
+            return WrittenValues.TryGetValue(KeyOf(reference), out value);
+        }
+
+        internal static void RecordValue(ExcelReference reference, object value) => WrittenValues[KeyOf(reference)] = value;
+
+        private static (IntPtr, int, int, int, int) KeyOf(ExcelReference reference) =>
+            (reference.SheetId, reference.RowFirst, reference.RowLast, reference.ColumnFirst, reference.ColumnLast);
 
         /// <summary>The assemblies loaded through <see cref="LoadAddIn"/> and not unloaded, in load order.</summary>
         public static IReadOnlyList<Assembly> AddInAssemblies

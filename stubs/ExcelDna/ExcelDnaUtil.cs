@@ -13,6 +13,7 @@ namespace ExcelDna.Integration
         private static object _application;
         private static string _xllPath;
         private static int _mainManagedThreadId;
+        private static int _doesNotSupportDynamicArrays;
 
         /// <summary>
         /// The Excel application object the host set (<see cref="ExcelDnaHost.SetApplication"/>),
@@ -32,6 +33,16 @@ namespace ExcelDna.Integration
         {
             get => Volatile.Read(ref _xllPath) ?? ExcelDnaHost.FirstAddInLocation;
             internal set => Volatile.Write(ref _xllPath, value);
+        }
+
+        /// <summary>
+        /// Whether the host supports dynamic (spilling) arrays: true unless the host set otherwise
+        /// (<see cref="ExcelDnaHost.SetSupportsDynamicArrays"/>).
+        /// </summary>
+        public static bool SupportsDynamicArrays
+        {
+            get => Volatile.Read(ref _doesNotSupportDynamicArrays) == 0;
+            internal set => Volatile.Write(ref _doesNotSupportDynamicArrays, value ? 0 : 1);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ namespace ExcelDna.Integration
 {
     /// <summary>
     /// A rectangle of cells on one sheet (zero-based rows and columns), as plain data. The add-in
-    /// only passes it along (a function's caller); the host builds it with the constructor.
+    /// passes it along (a function's caller) and writes values to it; the host builds it with the constructor.
     /// </summary>
     public sealed class ExcelReference
     {
@@ -27,6 +27,16 @@ namespace ExcelDna.Integration
         public int ColumnLast { get; }
 
         public IntPtr SheetId { get; }
+
+        /// <summary>
+        /// Writes the value to these cells: the host reads it back with
+        /// <see cref="ExcelDnaHost.TryGetValue"/>. Returns true.
+        /// </summary>
+        public bool SetValue(object value)
+        {
+            ExcelDnaHost.RecordValue(this, value);
+            return true;
+        }
 
         public override string ToString() =>
             $"ExcelReference(R{RowFirst + 1}C{ColumnFirst + 1}:R{RowLast + 1}C{ColumnLast + 1}, sheet {SheetId})";

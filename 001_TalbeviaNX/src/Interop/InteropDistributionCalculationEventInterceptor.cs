@@ -54,8 +54,8 @@ namespace Talbevia.NX.Interop
             // Recalculating attachment formulas marks the final calculation pass. Otherwise this
             // is the initial pass.
             var responseStatus = shouldRecalculateAttachmentFormulas
-                ? InteropResponseStatus.FinalCalculationSuccess
-                : InteropResponseStatus.InitialCalculationSuccess;
+                ? InteropResponseStatus.PendingWithAttachments
+                : InteropResponseStatus.Pending;
 
             // Only this path passes e-mail options, so only here can a Graph token requirement be
             // detected and sent to the add-in.

@@ -139,7 +139,7 @@ namespace Talbevia.NX.Interop
                 request = await _webSocketServer.ReceiveFromAddinAsync<InteropRequest>(_workbookName, token, true);
                 // Returning here still runs the finally block, so a scheduled run quits Excel even
                 // when no action ran.
-                if (request.Status != InteropRequestStatus.Success)
+                if (request.Status != InteropRequestStatus.Initial)
                     return;
 
                 // Set before any action runs, so other services in this workbook scope can read

@@ -21,6 +21,8 @@ namespace Talbevia.NX.Interop
         /// lifetime scope per name.
         /// </summary>
         private readonly ConcurrentDictionary<string, Lazy<ILifetimeScope>> _scopes = new ConcurrentDictionary<string, Lazy<ILifetimeScope>>();
+        // Names whose handlers were started; ResolveWorkbookScoped can create a scope before that.
+        private readonly ConcurrentDictionary<string, bool> _startedWorkbookNames = new ConcurrentDictionary<string, bool>();
 
         public PerWorkbookInteropBackend(IFindWorkbook findWorkbook, IGetNxCompatibleWorkbookNameHash getNXWorkbookNameHash)
         {
@@ -32,14 +34,14 @@ namespace Talbevia.NX.Interop
         {
             var workbook = _findWorkbook.FindByName(workbookName) ?? throw new ImpossibleExecutionFlowException($"Workbook {workbookName} is null");
 
-            var scope = GetOrAddWorkbookScope(workbookName, out var hasAlreadyExisted);
+            var scope = GetOrAddWorkbookScope(workbookName, out _);
 
             scope.Resolve<ITelemetry>();
 
             Trace("Trying to start", workbookName);
 
             // No need to call Start Interop Request Handler if it is already started for the same workbook
-            if (hasAlreadyExisted)
+            if (!_startedWorkbookNames.TryAdd(workbookName, true))
             {
                 Trace("Returning - the interop backend is already started", workbookName);
                 return;
@@ -70,6 +72,7 @@ namespace Talbevia.NX.Interop
         {
             Trace("Shutting down", workbookName);
 
+            _startedWorkbookNames.TryRemove(workbookName, out _);
             // Removing the entry first means a later StartIfNeeded for the same name builds a new
             // scope.
             if (_scopes.TryRemove(workbookName, out var lazyScope))

@@ -126,7 +126,7 @@ namespace Talbevia.NX.Tools
         }
 
         public void CopyWorkbookWithoutFormulas(string targetPath) =>
-            ExecuteCommand(VbaCommandName.CopyWorkbookWithoutFormulas, InteropRequestMode.WaitForNxResponse);
+            ExecuteCommand(VbaCommandName.CopyWorkbookWithoutFormulas, InteropRequestMode.WaitForNxResponse, targetPath);
 
         public void WritebackCurrentWorksheet() =>
             ExecuteCommand(VbaCommandName.WritebackCurrentWorksheet, InteropRequestMode.WaitForNxResponse);
@@ -171,7 +171,7 @@ namespace Talbevia.NX.Tools
             ExecuteCommand(VbaCommandName.UnhideAll, InteropRequestMode.FireAndForget);
 
         public void CopyWorkbookWithoutFormulasAsync(string targetPath) =>
-            ExecuteCommand(VbaCommandName.CopyWorkbookWithoutFormulas, InteropRequestMode.FireAndForget);
+            ExecuteCommand(VbaCommandName.CopyWorkbookWithoutFormulas, InteropRequestMode.FireAndForget, targetPath);
 
         public void WritebackCurrentWorksheetAsync() =>
             ExecuteCommand(VbaCommandName.WritebackCurrentWorksheet, InteropRequestMode.FireAndForget);

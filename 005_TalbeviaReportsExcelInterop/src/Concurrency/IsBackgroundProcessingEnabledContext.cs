@@ -14,7 +14,7 @@ namespace Talbevia.Reports.ExcelInterop.Concurrency
 		readonly List<WeakReference> _stakeholdersInterestedInDisabling = new List<WeakReference>();
 
 		/// <inheritdoc />
-		public bool Value => _stakeholdersInterestedInDisabling.IsEmpty();
+		public bool Value => _stakeholdersInterestedInDisabling.Count == 0;
 
 		/// <inheritdoc />
 		public void Register(object stakeholder)

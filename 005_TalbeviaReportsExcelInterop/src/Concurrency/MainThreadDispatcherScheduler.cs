@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Reactive.Concurrency;
-using Talbevia.Reports.Core.ChainExecutor;
 
 namespace Talbevia.Reports.ExcelInterop.Concurrency
 {

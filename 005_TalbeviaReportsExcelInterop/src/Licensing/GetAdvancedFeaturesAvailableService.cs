@@ -1,7 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
 using Talbevia.Reports.Core.Licensing;
-using Talbevia.Reports.Core.Network;
 using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.ExcelInterop.Licensing

@@ -1,6 +1,5 @@
 using System;
 using System.Reactive.Subjects;
-using Talbevia.Reports.ExcelInterop.Ui;
 
 namespace Talbevia.Reports.ExcelInterop.ProgressReporting
 {

@@ -14,6 +14,13 @@ namespace Talbevia.Reports.ExcelInterop.Ranges
         private readonly DoesRangeOnlyContainBlankValues _service;
         private System.Func<object, bool> _predicate;
 
+        public DoesRangeOnlyContainBlankValuesTests()
+        {
+            _rangeMock = new Mock<Range>();
+            _genericServiceMock = Mocker.Mock<IDoesRangeOnlyContainValuesSatisfyingPredicate>();
+            _service = Mocker.Create<DoesRangeOnlyContainBlankValues>(Autofac.TypedParameter.From<System.Func<System.Func<object, bool>, IDoesRangeOnlyContainValuesSatisfyingPredicate>>(predicate => { SetPredicate(predicate); return _genericServiceMock.Object; }));
+        }
+
         [TestMethod]
         public void Delegates_To_Generic_Service()
         {

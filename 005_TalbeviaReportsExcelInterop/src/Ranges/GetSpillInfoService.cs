@@ -40,10 +40,10 @@ namespace Talbevia.Reports.ExcelInterop.Ranges
             {
                 return null;
             }
-            var spillParent = (Microsoft.Office.Interop.Excel.Range)dynamicRange.SpillParent;
-            // Keeps only the top-left cell of the spill parent as the anchor of the array.
-            var spillParentRange = spillParent.Cells[1, 1];
-            return new SpillInfo(spillParentRange, dynamicRange.SpillingToRange);
+            // The spill parent is that of the range's top-left cell, and the spill range is the
+            // parent's own, since only the parent cell knows the whole array.
+            var spillParentRange = (Microsoft.Office.Interop.Excel.Range)((dynamic)range.Cells[1, 1]).SpillParent;
+            return new SpillInfo(spillParentRange, ((dynamic)spillParentRange).SpillingToRange);
         }
     }
 }

@@ -5,7 +5,6 @@ using Microsoft.Office.Interop.Excel;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Moq;
 using Talbevia.Reports.Core.Tests;
-using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace Talbevia.Reports.ExcelInterop.Ranges
 {

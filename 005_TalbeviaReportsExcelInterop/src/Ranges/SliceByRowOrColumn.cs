@@ -30,7 +30,7 @@ namespace Talbevia.Reports.ExcelInterop.Ranges
 			{
 				individualRowsOrColumns = individualRowsOrColumns
 					.Concat(
-						orientation == RowsOrColumnsOrientation.Row
+						orientation == RowsOrColumnsOrientation.Rows
 							? area.Rows.Cast<Range>()
 							: area.Columns.Cast<Range>());
 			}
@@ -39,7 +39,7 @@ namespace Talbevia.Reports.ExcelInterop.Ranges
 			// Union. For example, areas A1:B2 and D1:D2 give two ranges, A1:B1 with D1, and A2:B2
 			// with D2.
 			return individualRowsOrColumns
-				.GroupBy(x => orientation == RowsOrColumnsOrientation.Row ? x.Row : x.Column)
+				.GroupBy(x => orientation == RowsOrColumnsOrientation.Rows ? x.Row : x.Column)
 				.Select(group => group.Aggregate((acc, rowOrColumn) =>
 					_getExcelApplication.Application.Union(rowOrColumn, acc)));
 		}

@@ -6,7 +6,6 @@ using Autofac.Extras.Moq;
 using FluentAssertions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Moq;
-using Talbevia.Reports.Core.ServiceProxies;
 using Talbevia.Reports.Core.Shutdown;
 using Talbevia.Reports.Core.Tests;
 

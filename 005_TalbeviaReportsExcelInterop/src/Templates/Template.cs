@@ -23,7 +23,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
     /// TDetail properties become columns of the "Detail" table. Both row types are read back
     /// through their string indexer, keyed by property name.
     /// </summary>
-    public abstract class Template<THeader, TDetail> where THeader : TemplateRow, new() where TDetail : TemplateRow, new() {
+    public abstract class Template<THeader, TDetail> : ITemplate<THeader, TDetail> where THeader : TemplateRow, new() where TDetail : TemplateRow, new() {
         protected virtual bool ShouldWriteTemplateNameToWorksheet { get; } = true;
 
         protected const string TableName = "Detail";
@@ -279,7 +279,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                 ValidateHeaderTemplate(errorList);
                 ValidateDetailTemplate(errorList);
             } else {
-                errorList.Add(new TemplateValidationError(Resources.InvalidTemplate, canContinueWithoutField: false));
+                errorList.Add(new TemplateValidationError(Resources.InvalidTemplate, isTemplateSchemaRelated: false));
             }
 
             // Subclass validation in GetValidationErrorsAsync runs only when the structural checks
@@ -310,7 +310,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                 } catch (COMException comException) when (_specializeComException.Value.Specialize(comException) is NameNotFoundComException) {
                     errorList.Add(new TemplateValidationError(
                         Resources.FieldNotFoundInTemplate.Format(templateField.Name),
-                        canContinueWithoutField: true
+                        isTemplateSchemaRelated: true
                         ));
                 }
             }
@@ -321,7 +321,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
             if (listObject == null) {
                 errorList.Add(new TemplateValidationError(
                     Resources.ListNotFoundInTemplate.Format(_worksheet.Name, TableName),
-                    canContinueWithoutField: true
+                    isTemplateSchemaRelated: true
                     ));
                 return;
             }
@@ -350,8 +350,8 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
 
                 if (!columnWithNameFound) {
                     errorList.Add(new TemplateValidationError(
-                    error: Resources.ColumnNotFoundInTemplate.Format(ResourceManagerHelper.GetResource(Resources.ResourceManager, templateField.Name)),
-                    canContinueWithoutField: true
+                    message: Resources.ColumnNotFoundInTemplate.Format(ResourceManagerHelper.GetResource(Resources.ResourceManager, templateField.Name)),
+                    isTemplateSchemaRelated: true
                     ));
                 }
             }

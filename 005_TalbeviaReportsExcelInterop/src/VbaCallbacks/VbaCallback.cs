@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Immutable;
+using System.Linq;
 
 namespace Talbevia.Reports.ExcelInterop.VbaCallbacks
 {
@@ -27,6 +28,38 @@ namespace Talbevia.Reports.ExcelInterop.VbaCallbacks
             }
 
             return Equals((VbaCallback)obj);
+        }
+
+        /// <summary>
+        /// Same workbook name, macro name and arguments, compared position by position.
+        /// </summary>
+        public bool Equals(VbaCallback other)
+        {
+            return other != null
+                && WorkbookName == other.WorkbookName
+                && MacroName == other.MacroName
+                && Arguments.SequenceEqual(other.Arguments);
+        }
+
+        public override int GetHashCode()
+        {
+            var hashCode = new HashCode();
+            hashCode.Add(WorkbookName);
+            hashCode.Add(MacroName);
+            foreach (var argument in Arguments)
+            {
+                hashCode.Add(argument);
+            }
+
+            return hashCode.ToHashCode();
+        }
+
+        /// <summary>
+        /// The argument at the 1-based position, or Type.Missing past the last argument.
+        /// </summary>
+        public object GetArgumentAtPositionOrMissing(int position)
+        {
+            return position <= Arguments.Length ? Arguments[position - 1] : Type.Missing;
         }
     }
 }

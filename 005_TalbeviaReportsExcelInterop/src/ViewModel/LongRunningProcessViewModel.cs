@@ -17,7 +17,7 @@ namespace Talbevia.Reports.ExcelInterop.ViewModel
     /// Dialog view model that runs Worker once, reports progress to the primary event source and
     /// lets closing the dialog cancel the run.
     /// </summary>
-    public class LongRunningProcessViewModel : BasicDialogViewModel, ILongRunningProcessViewModel
+    public class LongRunningProcessViewModel : BasicDialogViewModel, ILongRunningProcessViewModel, IReportProgress
     {
         private CancellationTokenSource _cancellationSource;
         private string _primaryProgressStatus;

@@ -1,5 +1,4 @@
 using Autofac;
-using Autofac.Extras.Moq;
 using Talbevia.Reports.ExcelInterop.Mvvm;
 
 namespace Talbevia.Reports.ExcelInterop.ViewModel

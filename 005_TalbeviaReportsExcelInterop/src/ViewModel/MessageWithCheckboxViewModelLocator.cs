@@ -1,5 +1,4 @@
 using Autofac;
-using Autofac.Extras.Moq;
 using GalaSoft.MvvmLight.Command;
 using Talbevia.Reports.ExcelInterop.Mvvm;
 

@@ -4,7 +4,6 @@ using FluentAssertions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Moq;
 using Microsoft.Office.Interop.Excel;
-using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
 {

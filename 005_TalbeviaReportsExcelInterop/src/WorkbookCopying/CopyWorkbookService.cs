@@ -13,7 +13,6 @@ using Talbevia.Reports.Core.Filesystem;
 using Talbevia.Reports.Core.Properties;
 using Talbevia.Reports.Core.RuntimeEnvironment;
 using Talbevia.Reports.Core.Util;
-using Talbevia.Reports.ExcelInterop.CalculationChain;
 using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Cref;
 using Talbevia.Reports.ExcelInterop.Functions;
@@ -265,7 +264,7 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
                     _closeWorkbook.Close(
                         destinationWorkbook,
                         target.TargetFilePath,
-                        discardUnsavedChanges: false);
+                        shouldSaveChanges: false);
                 }
 
                 // Collecting forces release of COM wrappers left over from the copy, so Excel can
@@ -580,7 +579,7 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
             namedItemsWithFormulasHolder.Value.RemoveNamedItemsWithFormulasFromWorkbook();
 
             // We need to reload the connections and options after removing formulas because we destroyed the worksheet they were stored in.
-            var connectionsWorksheet = _workbookConnectionsManager.GetConnectionsWorksheet(workbook, createIfMissing: false);
+            var connectionsWorksheet = _workbookConnectionsManager.GetConnectionsWorksheet(workbook, createIfNotFound: false);
             if (connectionsWorksheet == null)
             {
                 return;

@@ -144,9 +144,9 @@ public class AutoHideZeroRangesProcessor : IAutoHideZeroRangesProcessor
 				// always counts as changed.
 				var isChanged = rangeDigest != _lastRangeDigest.GetValueOrDefault((worksheetName, orientation));
 				// The digest is stored before processing, so if hiding then fails, the next
-				// Ignore-mode run treats the area as unchanged and skips it.
+				// Forbid-mode run treats the area as unchanged and skips it.
 				_lastRangeDigest[(worksheetName, orientation)] = rangeDigest;
-				if (!isChanged && unchangedRangesRepeatedProcessing == HideZeroRangesSameRangeRepeatedProcessingMode.Ignore)
+				if (!isChanged && unchangedRangesRepeatedProcessing == HideZeroRangesSameRangeRepeatedProcessingMode.Forbid)
 				{
 					continue;
 				}

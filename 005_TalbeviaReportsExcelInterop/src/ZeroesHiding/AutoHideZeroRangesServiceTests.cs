@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
@@ -256,7 +257,10 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
             // resolves. The processor must delete such a name instead of letting the exception
             // escape the workbook pass.
             nameMock.Setup(x => x.RefersToRange)
-                    .Throws(new Exception("Name not found"));
+                    .Throws(new COMException("Name not found", unchecked((int)0x800A03EC)));
+            Mocker.Mock<ISpecializeComException>()
+                  .Setup(x => x.Specialize(It.IsAny<COMException>()))
+                  .Returns(new NameNotFoundComException());
             // Delete is set up explicitly so the call is recorded and does nothing.
             nameMock.Setup(x => x.Delete());
 

@@ -80,7 +80,7 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 							!_doesRangeOnlyContainBlankValues.DoesSatisfy(rowOrColumn)
 							&& _doesRangeOnlyContainZeroValues.DoesSatisfy(rowOrColumn);
 
-						var resultToReturn = orientation == RowsOrColumnsOrientation.Row
+						var resultToReturn = orientation == RowsOrColumnsOrientation.Rows
 							? rowOrColumn.EntireRow
 							: rowOrColumn.EntireColumn;
 
@@ -125,6 +125,9 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 					// before recalculation resumes when the scope is disposed.
 					await _calculationInterceptor.SignalToWaitForCalculationFinishedAsync(
 						workbookName,
+						shouldRecalculateAttachmentFormulas: false,
+						emailSendingOptions: null,
+						emailTo: null,
 						cancellationToken: token ?? CancellationToken.None);
 				}
 

@@ -251,12 +251,12 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding {
         public async Task When_No_Rectangular_Areas_Of_Formulas_Type_Does_Nothing()
         {
             // A single non-zero visible row means no action is needed, so blank processing must
-            // not run. Only the HideBlanks mode is checked here.
+            // not run. Only the HideConsecutiveBlanks mode is checked here.
             SetupSingleRowDoesNotNeedUnhiding();
 
             await _service.ProcessAsync(_rangeMock.Object, RowsOrColumnsOrientation.Rows);
 
-            _processBlanks.VerifyNever(x => x.Process(_rangeMock.Object, BlankRangesProcessingMode.HideBlanks,
+            _processBlanks.VerifyNever(x => x.Process(_rangeMock.Object, BlankRangesProcessingMode.HideConsecutiveBlanks,
                 RowsOrColumnsOrientation.Rows));
         }
 

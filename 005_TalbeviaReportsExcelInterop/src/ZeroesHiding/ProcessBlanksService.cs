@@ -28,7 +28,7 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 
         public void Process(Range range, BlankRangesProcessingMode blankRangesProcessingMode, RowsOrColumnsOrientation orientation)
         {
-            if (blankRangesProcessingMode == BlankRangesProcessingMode.DoNotProcess)
+            if (blankRangesProcessingMode == BlankRangesProcessingMode.KeepAllBlanks)
                 return;
 
             // A null result means there is nothing to examine, so nothing is hidden.

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
-using Talbevia.Reports.ExcelInterop.Scopes;
 
 namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 {

@@ -135,7 +135,7 @@ namespace Talbevia.NX.Tools.Communication
                         continue;
                     }
 
-                    _socketByWorkbookName.AddOrUpdate(socket.WorkbookName, socket, (_, existingSocket) =>
+                    _socketByWorkbookName.AddOrUpdate(Utils.NormalizeWorkbookName(socket.WorkbookName), socket, (_, existingSocket) =>
                     {
                         CheckSocketIsReady(existingSocket);
                         return socket;

@@ -1,7 +1,7 @@
 using System;
 using System.Reactive.Concurrency;
 
-namespace Talbevia.Reports.Util.Concurrency
+namespace Talbevia.Reports.ExcelInterop.Concurrency
 {
     /// <summary>
     /// Injectable wrapper over the Rx default scheduler, so tests can swap in the immediate

@@ -1,13 +1,13 @@
 using System;
 using System.Reactive.Concurrency;
 
-namespace Talbevia.Reports.Util.Concurrency
+namespace Talbevia.Reports.ExcelInterop.Concurrency
 {
     /// <summary>
     /// Runs work synchronously on the calling thread; with a due time it blocks that thread until
     /// then.
     /// </summary>
-    public class ImmediateSchedulerWrapper : IDefaultScheduler
+    public class ImmediateSchedulerWrapper : IImmediateScheduler
     {
         public DateTimeOffset Now => ImmediateScheduler.Instance.Now;
 

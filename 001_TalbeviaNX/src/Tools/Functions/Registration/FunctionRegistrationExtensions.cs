@@ -2,6 +2,7 @@ namespace Talbevia.NX.Tools.Functions.Registration
 {
     using System.Collections.Generic;
     using ExcelDna.Registration;
+    using Reports.Core;
     using Reports.Core.Properties;
 
     internal static class FunctionRegistrationExtensions

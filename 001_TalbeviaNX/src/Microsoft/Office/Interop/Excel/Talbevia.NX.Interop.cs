@@ -6,16 +6,14 @@ namespace Microsoft.Office.Interop.Excel{
     using System.Reflection;
 
     /// <summary>
-    /// Embedded COM type: the GUID and TypeIdentifier let the runtime treat it as Excel's Borders
-    /// interface, so the GUID must stay exactly as written. Calls go through IDispatch by DispId,
-    /// so only the members declared here can be called.
+    /// COM type: the GUID names Excel's Borders interface, so it must stay exactly as written.
+    /// Calls go through IDispatch by DispId, so only the members declared here can be called.
     /// </summary>
     [
         ComImport(),
         Guid("00020855-0000-0000-C000-000000000046"),
         InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        DefaultMember("_Default"),
-        TypeIdentifier()
+        DefaultMember("_Default")
     ]
     public interface Borders : IEnumerable
     {
@@ -63,10 +61,9 @@ namespace Microsoft.Office.Interop.Excel{
     [
         ComImport(),
         Guid("0002084D-0000-0000-C000-000000000046"),
-        InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        TypeIdentifier()
+        InterfaceType(ComInterfaceType.InterfaceIsIDispatch)
     ]
-    public interface Font
+    public partial interface Font
     {
         [DispId(96)]
         object Bold
@@ -121,10 +118,9 @@ namespace Microsoft.Office.Interop.Excel{
     [
         ComImport(),
         Guid("00020870-0000-0000-C000-000000000046"),
-        InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        TypeIdentifier()
+        InterfaceType(ComInterfaceType.InterfaceIsIDispatch)
     ]
-    public interface Interior
+    public partial interface Interior
     {
         [DispId(99)]
         object Color
@@ -152,10 +148,9 @@ namespace Microsoft.Office.Interop.Excel{
         ComImport(),
         Guid("00024471-0000-0000-C000-000000000046"),
         InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        DefaultMember("_Default"),
-        TypeIdentifier()
+        DefaultMember("_Default")
     ]
-    public interface ListObject
+    public partial interface ListObject
     {
         [DispId(0)]
         string _Default
@@ -198,10 +193,9 @@ namespace Microsoft.Office.Interop.Excel{
         ComImport(),
         Guid("000208B9-0000-0000-C000-000000000046"),
         InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        DefaultMember("_Default"),
-        TypeIdentifier()
+        DefaultMember("_Default")
     ]
-    public interface Name
+    public partial interface Name
     {
         [DispId(0)]
         string _Default
@@ -237,8 +231,7 @@ namespace Microsoft.Office.Interop.Excel{
         ComImport(),
         Guid("000208B8-0000-0000-C000-000000000046"),
         InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        DefaultMember("_Default"),
-        TypeIdentifier()
+        DefaultMember("_Default")
     ]
     public interface Names : IEnumerable
     {
@@ -268,10 +261,9 @@ namespace Microsoft.Office.Interop.Excel{
     [
         ComImport(),
         Guid("00020846-0000-0000-C000-000000000046"),
-        InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        TypeIdentifier()
+        InterfaceType(ComInterfaceType.InterfaceIsIDispatch)
     ]
-    public interface Range : IEnumerable
+    public partial interface Range : IEnumerable
     {
         /// <summary>
         /// C# cannot declare a parameterized property, so Address is an indexer renamed with
@@ -323,10 +315,8 @@ namespace Microsoft.Office.Interop.Excel{
     using System.Runtime.InteropServices;
 
     /// <summary>
-    /// TypeIdentifier's scope GUID and full name identify the enum for type equivalence. Members
-    /// reach Excel as plain integers, so none may be renumbered.
+    /// Members reach Excel as plain integers, so none may be renumbered.
     /// </summary>
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlCellType")]
     public enum XlCellType
     {
         xlCellTypeBlanks = 4,
@@ -348,7 +338,6 @@ namespace Microsoft.Office.Interop.Excel{
     /// <summary>
     /// As with XlCellType, these values are Excel's own constants and must stay as declared.
     /// </summary>
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlLineStyle")]
     public enum XlLineStyle
     {
         xlContinuous = 1,
@@ -361,25 +350,11 @@ namespace Microsoft.Office.Interop.Excel{
         xlLineStyleNone = -4142
     }
 }
+// XlReferenceStyle (xlA1, the default ReferenceStyle of Range.Address above) is declared once, in
+// 002's Excel.cs, which the Office stand-in compiles beside this file.
 namespace Microsoft.Office.Interop.Excel{
     using System;
     using System.Runtime.InteropServices;
-
-    /// <summary>
-    /// xlA1 is the default ReferenceStyle of Range.Address above.
-    /// </summary>
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlReferenceStyle")]
-    public enum XlReferenceStyle
-    {
-        xlA1 = 1,
-        xlR1C1 = -4150
-    }
-}
-namespace Microsoft.Office.Interop.Excel{
-    using System;
-    using System.Runtime.InteropServices;
-
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlWindowState")]
     public enum XlWindowState
     {
         xlMaximized = -4137,
@@ -399,10 +374,9 @@ namespace Microsoft.Office.Interop.Excel{
     /// </summary>
     [
         ComImport(),
-        Guid("000208DA-0000-0000-C000-000000000046"),
-        TypeIdentifier()
+        Guid("000208DA-0000-0000-C000-000000000046")
     ]
-    public interface _Workbook
+    public partial interface _Workbook
     {
         [DispId(148)]
         Application Application { [MethodImpl(MethodImplOptions.InternalCall), DispId(148)] [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -447,10 +421,9 @@ namespace Microsoft.Office.Interop.Excel{
     /// </summary>
     [
         ComImport(),
-        Guid("000208D8-0000-0000-C000-000000000046"),
-        TypeIdentifier()
+        Guid("000208D8-0000-0000-C000-000000000046")
     ]
-    public interface _Worksheet
+    public partial interface _Worksheet
     {
         [DispId(110)]
         string Name

@@ -13,7 +13,6 @@ namespace Microsoft.Office.Interop.Excel
     //
     // Summary:
     //     Specifies the version of PivotTables to create.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlPivotTableVersionList")]
     public enum XlPivotTableVersionList
     {
         //
@@ -44,7 +43,6 @@ namespace Microsoft.Office.Interop.Excel
     //
     // Summary:
     //     Specifies the reference style.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlReferenceStyle")]
     public enum XlReferenceStyle
     {
         //
@@ -60,11 +58,8 @@ namespace Microsoft.Office.Interop.Excel
 
 
     /// <summary>
-    /// Only the TypeIdentifier GUID and full type name make this local copy interchangeable with
-    /// the host's XlSheetVisibility under type equivalence, so neither may change. The numeric
-    /// values are what the host receives, so they must match its own values exactly.
+    /// The numeric values are what the host receives, so they must match its own values exactly.
     /// </summary>
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSheetVisibility")]
     public enum XlSheetVisibility
     {
         //
@@ -85,7 +80,6 @@ namespace Microsoft.Office.Interop.Excel
     //
     // Summary:
     //     Specifies how text data should be handled during a sort operation.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSortDataOption")]
     public enum XlSortDataOption
     {
         //
@@ -103,7 +97,6 @@ namespace Microsoft.Office.Interop.Excel
     //
     // Summary:
     //     Specifies the sort method.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSortMethod")]
     public enum XlSortMethod
     {
         /// <summary>
@@ -119,7 +112,6 @@ namespace Microsoft.Office.Interop.Excel
     // Summary:
     //     Specifies what sorting options, such as sorting by cell color, font color or conditional
     //     formatting icon, is applied to what values in the PivotTable.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSortOn")]
     public enum XlSortOn
     {
         //
@@ -143,7 +135,6 @@ namespace Microsoft.Office.Interop.Excel
     //
     // Summary:
     //     Specifies the order to sort by.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSortOrder")]
     public enum XlSortOrder
     {
         //
@@ -159,7 +150,6 @@ namespace Microsoft.Office.Interop.Excel
     //
     // Summary:
     //     Specifies whether to sort rows or columns.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSortOrientation")]
     public enum XlSortOrientation
     {
         //
@@ -176,7 +166,6 @@ namespace Microsoft.Office.Interop.Excel
     //
     // Summary:
     //     Specifies the source object.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlSourceType")]
     public enum XlSourceType
     {
         //
@@ -217,7 +206,6 @@ namespace Microsoft.Office.Interop.Excel
     // Summary:
     //     Indicates whether Microsoft Excel should try to figure out whether the first row
     //     of a range should be used as the headers.
-    [TypeIdentifier("00020813-0000-0000-c000-000000000046", "Microsoft.Office.Interop.Excel.XlYesNoGuess")]
     public enum XlYesNoGuess
     {
         //

@@ -2,7 +2,7 @@ using System;
 using Autofac;
 using Autofac.Builder;
 
-namespace Talbevia.Reports.Core
+namespace Talbevia.Reports.Core.Util
 {
     /// <summary>
     /// The lifetimes the composition roots use, each binding an implementation to one or two

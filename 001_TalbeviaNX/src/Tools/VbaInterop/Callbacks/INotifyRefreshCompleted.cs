@@ -1,0 +1,6 @@
+namespace Talbevia.NX.Tools.VbaInterop.Callbacks;
+
+public interface INotifyRefreshCompleted
+{
+    void NotifyRefreshCompleted();
+}

@@ -1,0 +1,8 @@
+namespace Talbevia.NX.Tools.VbaInterop.Callbacks;
+
+public interface IVbaCallbackRequestListener
+{
+    void Start(string workbookName);
+
+    void Stop();
+}

@@ -1,0 +1,7 @@
+namespace Talbevia.NX.Tools.VbaInterop.Callbacks;
+
+public enum VbaCallbackType
+{
+    OnRefreshComplete,
+    OnOperationComplete
+}

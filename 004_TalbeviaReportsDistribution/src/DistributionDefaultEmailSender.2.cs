@@ -1,0 +1,9 @@
+using Talbevia.Reports.ExcelInterop.OutlookInterop;
+
+namespace Talbevia.Reports.Distribution
+{
+	public partial class DistributionDefaultEmailSender
+	{
+		private readonly IGetOutlookApplication _getOutlookApplication;
+	}
+}

@@ -1,0 +1,5 @@
+namespace Talbevia.Reports.ExcelInterop.Concurrency;
+
+public interface IQueueToMainThreadAwaiter : IAwaiter
+{
+}

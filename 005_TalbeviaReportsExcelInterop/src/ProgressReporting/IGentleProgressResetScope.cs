@@ -1,0 +1,7 @@
+using Talbevia.Reports.Core.ResourceManagement;
+
+namespace Talbevia.Reports.ExcelInterop.ProgressReporting;
+
+public interface IGentleProgressResetScope : IManagedDisposable
+{
+}

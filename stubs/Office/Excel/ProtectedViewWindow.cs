@@ -1,0 +1,8 @@
+// Stand-in for the Office interop declarations (not served): members the add-in calls.
+namespace Microsoft.Office.Interop.Excel
+{
+    public interface ProtectedViewWindow
+    {
+        Workbook Workbook { get; }
+    }
+}

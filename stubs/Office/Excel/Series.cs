@@ -1,0 +1,9 @@
+// Stand-in for the Office interop declarations (not served): members the add-in calls.
+namespace Microsoft.Office.Interop.Excel
+{
+    public interface Series
+    {
+        dynamic Values { get; set; }
+        dynamic XValues { get; set; }
+    }
+}
