@@ -5,7 +5,7 @@ namespace Microsoft.Office.Interop.Excel
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
 
-    public interface _Application
+    public partial interface _Application
     {
         /// <summary>
         /// Excel's Range property takes parameters; C# declares it as an indexer renamed Range, as

@@ -12,5 +12,7 @@ namespace Microsoft.Office.Interop.Excel
         int Count { get; }
 
         dynamic Add([Optional] object Before, [Optional] object After, [Optional] object Count, [Optional] object Type);
+
+        void Select([Optional] object Replace);
     }
 }

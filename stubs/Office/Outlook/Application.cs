@@ -1,7 +1,7 @@
 // Stand-in for the Office interop declarations (not served): members the add-in calls.
 namespace Microsoft.Office.Interop.Outlook
 {
-    public interface _Application
+    public partial interface _Application
     {
         NameSpace GetNamespace(string Type);
     }

@@ -567,6 +567,11 @@ namespace Talbevia.Reports.Core.Properties
             get { return ResourceManager.GetString("TalbeviaCouldNotReapplyAutoFilterOnWorksheetP0RangeP1", resourceCulture); }
         }
 
+        public static string TalbeviaIsRunningWithoutVbaSupportUserAccessRights
+        {
+            get { return ResourceManager.GetString("TalbeviaIsRunningWithoutVbaSupportUserAccessRights", resourceCulture); }
+        }
+
         public static string TemplateBoolNo
         {
             get { return ResourceManager.GetString("TemplateBoolNo", resourceCulture); }
