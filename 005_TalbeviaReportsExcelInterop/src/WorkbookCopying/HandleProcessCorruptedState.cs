@@ -56,7 +56,7 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
             var returnValue = default(TResult);
             // The result stays default(TResult) only if func throws, and in that case the
             // exception propagates anyway.
-            Try( () => returnValue = func());
+            Try(() => { returnValue = func(); });
             return returnValue;
         }
 

@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Autofac;
+using Autofac.Builder;
+using Microsoft.Office.Interop.Excel;
+using Moq;
+using Talbevia.NX.Tools;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.View;
+
+namespace Talbevia.Reports.ExcelInterop.Tests.TestUtils
+{
+    /// <summary>
+    /// The add-in's container with the host seams replaced: the Excel application, Excel's main
+    /// thread (the calling thread; queued macros run at once in the Excel-DNA stand-in) and the
+    /// WPF dialogs.
+    /// </summary>
+    public static class ContainerForTests
+    {
+        public static IContainer Build(Application application, Action<ContainerBuilder> onBeforeBuild = null)
+        {
+            var mainThreadId = Thread.CurrentThread.ManagedThreadId;
+            return CompositionRoot.BuildContainer(builder =>
+            {
+                DropShowDialogService(builder);
+                builder.RegisterInstance(Mock.Of<IGetExcelApplication>(x => x.Application == application));
+                builder.RegisterInstance(Mock.Of<IGetMainThreadId>(x => x.MainThreadId == mainThreadId));
+                // The message dialog's service stands in for the WPF dialog (ShowDialogService).
+                builder.RegisterInstance(Mock.Of<IMessageDialogService>());
+                onBeforeBuild?.Invoke(builder);
+            });
+        }
+
+        /// <summary>
+        /// Mono can't load ShowDialogService (its methods are constrained to WPF's Window), so Build
+        /// would throw at its registration; it is taken out of the builder.
+        /// </summary>
+        private static void DropShowDialogService(ContainerBuilder builder)
+        {
+            var callbacks = (IList<DeferredCallback>)typeof(ContainerBuilder)
+                .GetField("_configurationCallbacks", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(builder);
+            callbacks.Remove(callbacks.Single(callback => callback.Callback.Target?.GetType().GetFields()
+                .Select(field => field.GetValue(callback.Callback.Target))
+                .Any(registration => registration?.GetType().GetProperty("ActivatorData")?.GetValue(registration) is ConcreteReflectionActivatorData data
+                    && data.ImplementationType.Name == "ShowDialogService") == true));
+        }
+    }
+}
