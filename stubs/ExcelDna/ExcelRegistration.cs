@@ -36,10 +36,26 @@ namespace ExcelDna.Registration
             return assemblies
                 .SelectMany(ExcelDnaHost.GetLoadableTypes)
                 .Where(t => t.IsClass)
-                .SelectMany(t => t.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly))
+                .SelectMany(PublicStaticMethods)
                 .Where(m => !m.ContainsGenericParameters && m.IsDefined(typeof(ExcelFunctionAttribute), inherit: false))
                 .Select(m => new ExcelFunctionRegistration(m))
                 .ToList();
+        }
+
+        /// <summary>
+        /// None for a type whose methods the runtime can't load (under Mono, one that names WPF
+        /// types in its signatures): it holds no worksheet function Excel could call either.
+        /// </summary>
+        private static MethodInfo[] PublicStaticMethods(Type type)
+        {
+            try
+            {
+                return type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
+            }
+            catch (TypeLoadException)
+            {
+                return Array.Empty<MethodInfo>();
+            }
         }
 
         /// <summary>

@@ -55,7 +55,8 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
         {
             var returnValue = default(TResult);
             // The result stays default(TResult) only if func throws, and in that case the
-            // exception propagates anyway.
+            // exception propagates anyway. The statement body makes this call the Action
+            // overload; an expression body would bind to this method again and recurse forever.
             Try(() => { returnValue = func(); });
             return returnValue;
         }

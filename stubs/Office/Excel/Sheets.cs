@@ -14,5 +14,7 @@ namespace Microsoft.Office.Interop.Excel
         dynamic Add([Optional] object Before, [Optional] object After, [Optional] object Count, [Optional] object Type);
 
         void Select([Optional] object Replace);
+
+        void Copy([Optional] object Before, [Optional] object After);
     }
 }

@@ -17,6 +17,7 @@ namespace Microsoft.Office.Interop.Excel
         SlicerCaches SlicerCaches { get; }
         string Password { get; set; }
         bool ProtectStructure { get; }
+        bool AutoSaveOn { get; set; }
 
         void Activate();
         void ApplyTheme(string Filename);

@@ -38,7 +38,7 @@ namespace Talbevia.Reports.ExcelInterop.Tests.TestUtils
         /// Mono can't load ShowDialogService (its methods are constrained to WPF's Window), so Build
         /// would throw at its registration; it is taken out of the builder.
         /// </summary>
-        private static void DropShowDialogService(ContainerBuilder builder)
+        public static void DropShowDialogService(ContainerBuilder builder)
         {
             var callbacks = (IList<DeferredCallback>)typeof(ContainerBuilder)
                 .GetField("_configurationCallbacks", BindingFlags.NonPublic | BindingFlags.Instance)
