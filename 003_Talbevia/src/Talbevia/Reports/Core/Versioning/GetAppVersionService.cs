@@ -15,14 +15,9 @@ namespace Talbevia.Reports.Core.Versioning
         /// revision out (e.g. "7.1.847").
         /// </summary>
         public GetAppVersionService(IIsInsiderChannel isInsiderChannel, bool includeRevision)
-            : this(isInsiderChannel, typeof(GetAppVersionService).Assembly.GetName().Version, includeRevision)
-        {
-        }
-
-        public GetAppVersionService(IIsInsiderChannel isInsiderChannel, Version version, bool includeRevision)
         {
             _isInsiderChannel = isInsiderChannel;
-            _version = version.ToString(includeRevision ? 4 : 3);
+            _version = typeof(GetAppVersionService).Assembly.GetName().Version.ToString(includeRevision ? 4 : 3);
         }
 
         public string VersionWithBitness => $"{_version} ({Bitness})";
