@@ -57,10 +57,8 @@ namespace Talbevia.Reports.Distribution
             Directory.CreateDirectory(_folder);
             ExcelDnaHost.SetSupportsDynamicArrays(false);
             _previousContainer = ServiceLocator.Container;
-            _container = CompositionRoot.BuildContainer(b =>
+            _container = ContainerForTests.Build(_application.Object, b =>
             {
-                ContainerForTests.DropShowDialogService(b);
-                b.RegisterInstance(Mock.Of<IGetExcelApplication>(x => x.Application == _application.Object));
                 b.RegisterInstance(Mock.Of<IGetIsCurrentThreadMain>(x => x.IsCurrentThreadMain));
                 var mainThread = new Mock<IDangerousRunOnMainThread>();
                 mainThread.Setup(x => x.BeginInvoke(It.IsAny<Action>())).Callback((Action action) => Task.Run(action));
@@ -68,10 +66,6 @@ namespace Talbevia.Reports.Distribution
                 b.RegisterInstance(Mock.Of<IWorkbookConnectionsManager>(x => x.GetLoadedConnections(It.IsAny<string>()) == Array.Empty<AcumaticaConnection>()));
                 b.RegisterInstance(_messageBox.Object);
                 b.RegisterInstance(_interceptor.Object);
-                var starter = new Mock<IStartLongRunningProcess>();
-                starter.Setup(x => x.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
-                    .Returns(async (Func<IReportProgress, Task> worker, bool _) => { await worker(Mock.Of<IReportProgress>()); return true; });
-                b.RegisterInstance(starter.Object);
             });
             ServiceLocator.Container = _container;
 

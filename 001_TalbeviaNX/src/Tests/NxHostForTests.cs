@@ -52,10 +52,7 @@ namespace Talbevia.NX.Tests
                 builder.RegisterInstance(this).As<IGetMainThreadId, IDangerousRunInMacroContext, IDangerousRunOnMainThread>().ExternallyOwned();
                 // The dialogs: message boxes are recorded; the progress dialog runs its worker directly.
                 builder.RegisterInstance(MessageBoxes.Object).As<IMessageBoxService>();
-                var starter = new Mock<IStartLongRunningProcess>();
-                starter.Setup(x => x.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
-                    .Returns(async (Func<IReportProgress, Task> worker, bool _) => { await worker(Mock.Of<IReportProgress>()); return true; });
-                builder.RegisterInstance(starter.Object).As<IStartLongRunningProcess>();
+                builder.RegisterInstance(ContainerForTests.DirectLongRunningProcessStarter());
                 onBeforeBuild?.Invoke(builder);
             });
         }

@@ -3,12 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using Autofac.Builder;
 using Microsoft.Office.Interop.Excel;
 using Moq;
 using Talbevia.NX.Tools;
+using Talbevia.Reports.Core.Util;
 using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.View;
 
 namespace Talbevia.Reports.ExcelInterop.Tests.TestUtils
@@ -16,7 +19,7 @@ namespace Talbevia.Reports.ExcelInterop.Tests.TestUtils
     /// <summary>
     /// The add-in's container with the host seams replaced: the Excel application, Excel's main
     /// thread (the calling thread; queued macros run at once in the Excel-DNA stand-in) and the
-    /// WPF dialogs.
+    /// WPF dialogs (the long-running process dialog runs its worker directly).
     /// </summary>
     public static class ContainerForTests
     {
@@ -30,8 +33,20 @@ namespace Talbevia.Reports.ExcelInterop.Tests.TestUtils
                 builder.RegisterInstance(Mock.Of<IGetMainThreadId>(x => x.MainThreadId == mainThreadId));
                 // The message dialog's service stands in for the WPF dialog (ShowDialogService).
                 builder.RegisterInstance(Mock.Of<IMessageDialogService>());
+                builder.RegisterInstance(DirectLongRunningProcessStarter());
                 onBeforeBuild?.Invoke(builder);
             });
+        }
+
+        /// <summary>
+        /// Stands in for the long-running WPF progress dialog: the worker runs directly.
+        /// </summary>
+        public static IStartLongRunningProcess DirectLongRunningProcessStarter()
+        {
+            var starter = new Mock<IStartLongRunningProcess>();
+            starter.Setup(x => x.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
+                .Returns(async (Func<IReportProgress, Task> worker, bool _) => { await worker(Mock.Of<IReportProgress>()); return true; });
+            return starter.Object;
         }
 
         /// <summary>
