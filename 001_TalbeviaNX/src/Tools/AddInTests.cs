@@ -47,7 +47,7 @@ namespace Talbevia.NX.Tools
             ExcelRegistration.RegisteredFunctions.Single(f => f.FunctionAttribute.Name == "VELIXOTOOLSVERSION")
                 .FunctionAttribute.Description.Should().Be("Returns the version of Talbevia Tools in use.");
             ExcelDnaHost.CallFunction("VELIXOTOOLSVERSION").Should().Be(
-                $"{typeof(AddIn).Assembly.GetName().Version} ({(System.Environment.Is64BitProcess ? 64 : 32)}-bit, Stable)");
+                $"{typeof(Talbevia.Reports.Core.Versioning.GetAppVersionService).Assembly.GetName().Version} ({(System.Environment.Is64BitProcess ? 64 : 32)}-bit, Stable)");
         }
     }
 }
