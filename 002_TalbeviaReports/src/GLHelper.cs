@@ -13,6 +13,7 @@ using Talbevia.Reports.Ranges;
 using Talbevia.Reports.Drilldown;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports
 {

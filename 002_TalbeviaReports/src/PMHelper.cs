@@ -10,6 +10,7 @@ using Talbevia.Reports.Functions.Common;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Ranges;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports
 {

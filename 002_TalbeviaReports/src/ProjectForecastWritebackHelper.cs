@@ -8,6 +8,8 @@ using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Writeback;
 using Talbevia.Reports.Writeback.ProjectForecastWriteback;
 using Task = System.Threading.Tasks.Task;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 
 namespace Talbevia.Reports;
 

@@ -1,3 +1,5 @@
+using Microsoft.Office.Interop.Excel;
+
 namespace Talbevia.Reports.AcumaticaSoap {
     using System;
     using System.ServiceModel;

@@ -1,6 +1,7 @@
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Database;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Cache
 {

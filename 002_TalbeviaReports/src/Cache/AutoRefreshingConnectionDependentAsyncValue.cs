@@ -2,6 +2,9 @@ using System;
 using System.Threading.Tasks;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Cache
 {

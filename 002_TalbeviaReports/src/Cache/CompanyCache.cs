@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.Core.Concurrency;
 
 namespace Talbevia.Reports.Cache
 {

@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Core.Concurrency;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Cache
 {

@@ -2,6 +2,7 @@ using System.Collections.Immutable;
 using Talbevia.Reports.Cache;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Cache
 {

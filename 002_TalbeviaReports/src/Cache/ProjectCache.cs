@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using Talbevia.Reports.Cache;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.Core.Concurrency;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Cache
 {

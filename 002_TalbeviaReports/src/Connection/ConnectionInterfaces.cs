@@ -5,6 +5,7 @@ using System.Threading;
 using Autofac;
 using Autofac.Core;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Connection
 {

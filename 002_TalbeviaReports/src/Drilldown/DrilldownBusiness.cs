@@ -11,6 +11,7 @@ using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 
 namespace Talbevia.Reports.Drilldown;
 

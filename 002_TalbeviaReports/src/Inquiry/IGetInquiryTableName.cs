@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Inquiry
 {

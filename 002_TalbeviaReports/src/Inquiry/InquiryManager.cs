@@ -11,6 +11,7 @@ using Talbevia.Reports.RestApi;
 using Talbevia.Reports.SoapApi;
 using Talbevia.Reports.Properties;
 using Action = Talbevia.Reports.AcumaticaSoap.Action;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Inquiry
 {

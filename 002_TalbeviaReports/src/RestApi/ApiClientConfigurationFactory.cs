@@ -3,6 +3,7 @@ using System.Net;
 using Flurl;
 using Newtonsoft.Json;
 using Talbevia.Reports.Api.Client;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.RestApi
 {

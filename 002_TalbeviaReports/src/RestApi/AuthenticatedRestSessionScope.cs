@@ -2,6 +2,7 @@ using RestSharp;
 using System;
 using System.Net;
 using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.RestApi
 {

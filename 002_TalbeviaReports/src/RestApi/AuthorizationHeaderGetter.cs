@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.RestApi
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Core.Concurrency;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.RestApi
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Service
 {

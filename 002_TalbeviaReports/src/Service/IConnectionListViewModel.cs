@@ -1,3 +1,5 @@
+using Talbevia.Reports.ExcelInterop.Connection;
+
 namespace Talbevia.Reports.Service
 {
     public interface IConnectionListViewModel

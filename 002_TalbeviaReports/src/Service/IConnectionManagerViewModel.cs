@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows.Input;
 using Microsoft.Office.Interop.Excel;
 using Talbevia.Reports.Mvvm;
+using Talbevia.Reports.ExcelInterop.Mvvm;
 
 namespace Talbevia.Reports.Service
 {

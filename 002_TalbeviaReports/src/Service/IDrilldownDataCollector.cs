@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Drilldown;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Service
 {

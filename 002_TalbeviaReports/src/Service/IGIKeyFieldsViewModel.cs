@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Talbevia.Reports.ViewModel;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.Service
 {

@@ -1,6 +1,7 @@
 using System;
 using Autofac.Core;
 using Talbevia.Reports.Cache;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Service
 {

@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.Service
 {

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Talbevia.Reports.Core.Licensing;
 
 namespace Talbevia.Reports.Service
 {

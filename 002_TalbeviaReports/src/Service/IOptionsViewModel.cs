@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Talbevia.Reports.Mvvm;
+using Talbevia.Reports.ExcelInterop.Mvvm;
 
 namespace Talbevia.Reports.Service
 {

@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Interop;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.View;
 
 namespace Talbevia.Reports.View
 {

@@ -2,6 +2,7 @@ using System.Windows.Media;
 using GalaSoft.MvvmLight;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Properties;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.ViewModel
 {

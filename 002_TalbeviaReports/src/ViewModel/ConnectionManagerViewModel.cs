@@ -20,6 +20,10 @@ using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Mvvm;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.ViewModel
 {

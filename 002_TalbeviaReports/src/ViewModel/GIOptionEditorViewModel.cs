@@ -13,6 +13,8 @@ using Talbevia.Reports.Connection;
 using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.ViewModel
 {    

@@ -1,6 +1,8 @@
 using System;
 using Talbevia.Reports.Cache;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.ViewModel
 {

@@ -1,4 +1,5 @@
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.ViewModel
 {

@@ -1,4 +1,6 @@
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.ViewModel
 {

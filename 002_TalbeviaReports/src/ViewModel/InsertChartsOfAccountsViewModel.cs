@@ -15,6 +15,8 @@ using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Mvvm;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.ViewModel
 {

@@ -10,6 +10,8 @@ using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Writeback.GLBudgetWriteback;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.ViewModel
 {

@@ -11,6 +11,8 @@ using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Service;
 using Talbevia.Xlo;
 using Talbevia.Xlo.Communication;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.ViewModel
 {

@@ -19,6 +19,12 @@ using Talbevia.Reports.Database;
 using Talbevia.Reports.Options;
 using Talbevia.Reports.ExcelInterop;
 using System.Windows.Forms;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Mvvm;
+using Talbevia.Reports.ExcelInterop.ViewModel;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings.Options;
 
 namespace Talbevia.Reports.ViewModel
 {

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
 
 namespace Talbevia.Reports.WinApi
 {

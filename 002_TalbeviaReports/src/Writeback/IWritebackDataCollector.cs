@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Writeback
 {

@@ -1,5 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Connection.Sso
 {

@@ -1,3 +1,5 @@
+using Talbevia.Reports.Core.ResourceManagement;
+
 namespace Talbevia.Reports.ExcelInterop.IntelliSense
 {
     using System;

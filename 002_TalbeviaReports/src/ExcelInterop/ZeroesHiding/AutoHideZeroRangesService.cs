@@ -9,6 +9,9 @@ using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.EnumerableExtensions;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Ranges;
 
 namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 {

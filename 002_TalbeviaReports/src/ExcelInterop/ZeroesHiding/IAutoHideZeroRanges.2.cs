@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using Microsoft.Office.Interop.Excel;
+using Talbevia.Reports.ExcelInterop.Ranges;
 
 namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 {

@@ -1,6 +1,7 @@
 using Microsoft.Office.Interop.Excel;
 using System.Threading;
 using System.Threading.Tasks;
+using Talbevia.Reports.ExcelInterop.Ranges;
 
 namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 {

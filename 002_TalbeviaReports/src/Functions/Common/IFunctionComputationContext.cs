@@ -1,4 +1,6 @@
 using ExcelDna.Integration;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Functions.Common
 {

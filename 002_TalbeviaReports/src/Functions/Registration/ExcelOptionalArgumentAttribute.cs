@@ -8,6 +8,9 @@ namespace Talbevia.Reports.Functions.Registration
     /// </summary>
     public class ExcelOptionalArgumentAttribute : ExcelArgumentAttribute
     {
+        public ExcelOptionalArgumentAttribute()
+        { }
+
         /// <param name="description">The user friendly description of this parameter, displayed by
         ///  Excel when the function is being written.</param>
         public ExcelOptionalArgumentAttribute(string description) : base(description)

@@ -4,6 +4,9 @@ using System.Reactive.Subjects;
 using System.Threading;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Functions;
 
 namespace Talbevia.Reports.Functions.Tracking
 {

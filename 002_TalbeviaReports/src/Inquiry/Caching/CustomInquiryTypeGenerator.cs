@@ -11,6 +11,7 @@ using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading.Tasks;
 using Talbevia.Reports.Core.Concurrency;
+using Talbevia.Reports.Core.ResourceManagement;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

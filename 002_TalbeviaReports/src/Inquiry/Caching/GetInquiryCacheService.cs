@@ -6,6 +6,8 @@ using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Core.Concurrency;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

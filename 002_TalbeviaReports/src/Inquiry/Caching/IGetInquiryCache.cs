@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

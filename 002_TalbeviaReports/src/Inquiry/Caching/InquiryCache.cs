@@ -18,6 +18,9 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Talbevia.Reports.Core.Util;
 using Talbevia.Reports.Core.Concurrency;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

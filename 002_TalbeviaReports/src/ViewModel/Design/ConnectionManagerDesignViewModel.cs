@@ -6,6 +6,7 @@ using Microsoft.Office.Interop.Excel;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Mvvm;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Mvvm;
 
 namespace Talbevia.Reports.ViewModel.Design
 {

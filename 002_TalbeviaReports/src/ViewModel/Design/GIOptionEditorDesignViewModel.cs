@@ -4,6 +4,8 @@ using System.Windows.Input;
 
 using Talbevia.Reports.Cache;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.ViewModel.Design
 {

@@ -8,6 +8,7 @@ using Talbevia.Reports.AcumaticaSoap;
 using Talbevia.Reports.Connection.AcumaticaVersion;
 using Talbevia.Reports.SoapApi;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 {

@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using Talbevia.Reports.ExcelInterop.Templates;
 
 namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 {

@@ -1,3 +1,5 @@
+using Talbevia.Reports.ExcelInterop.Templates;
+
 namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 {
     /// <summary>

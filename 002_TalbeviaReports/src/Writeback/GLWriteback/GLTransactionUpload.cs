@@ -9,6 +9,7 @@ using Talbevia.Reports.Api.Api;
 using Talbevia.Reports.Api.Model;
 using Talbevia.Reports.RestApi;
 using Talbevia.Reports.SoapApi;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Writeback.GLWriteback
 {

@@ -15,6 +15,8 @@ using Talbevia.Reports.Properties;
 using Settings = Talbevia.Reports.Properties.Settings;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 
 namespace Talbevia.Reports.Writeback.GLWriteback
 {

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.ExcelInterop;
+using Talbevia.Reports.ExcelInterop.Templates;
 
 namespace Talbevia.Reports.Writeback.GLWriteback
 {

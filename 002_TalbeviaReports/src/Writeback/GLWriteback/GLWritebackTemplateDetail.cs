@@ -1,4 +1,5 @@
 using System;
+using Talbevia.Reports.ExcelInterop.Templates;
 
 namespace Talbevia.Reports.Writeback.GLWriteback
 {

@@ -10,6 +10,7 @@ using Talbevia.Reports.RestApi.RestCalls;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Service.Adapters;
 using Talbevia.Reports.Util;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.Core.ResourceManagement;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
 {

@@ -1,6 +1,7 @@
 using ExcelDna.IntelliSense;
 using System;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
 {

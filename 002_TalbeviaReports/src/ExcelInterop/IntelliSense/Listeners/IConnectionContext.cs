@@ -1,3 +1,5 @@
+using Talbevia.Reports.ExcelInterop.Connection;
+
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
 {
 public interface IConnectionContext

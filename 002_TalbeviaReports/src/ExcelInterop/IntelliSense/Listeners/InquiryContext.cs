@@ -1,6 +1,7 @@
 using System;
 using System.Reactive.Linq;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
 {

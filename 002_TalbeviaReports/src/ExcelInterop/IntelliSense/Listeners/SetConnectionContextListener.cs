@@ -6,6 +6,8 @@ using Talbevia.Reports.FinancialPeriods;
 using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
 {

@@ -1,3 +1,5 @@
+using Talbevia.Reports.ExcelInterop.Concurrency;
+
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
 {
     using ExcelDna.IntelliSense;

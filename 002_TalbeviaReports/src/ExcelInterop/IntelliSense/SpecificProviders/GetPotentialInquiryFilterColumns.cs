@@ -7,6 +7,7 @@ using Talbevia.Reports.ExcelInterop.IntelliSense.Listeners;
 using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.ResourceManagement;
+using Talbevia.Reports.Core.ResourceManagement;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
 {
