@@ -5,16 +5,6 @@ using Talbevia.Reports.Util.Concurrency;
 
 namespace Talbevia.Reports.Cache
 {
-    /// <summary>
-    /// SmartRefresh updates rows incrementally through the inquiry's SmartRefreshField, while
-    /// FullRefresh reloads every row.
-    /// </summary>
-    public enum InquiryRefreshMode
-    {
-        FullRefresh,
-        SmartRefresh,
-    }
-
     public interface IAutoRefreshingConnectionDependentAsyncValue<TEntity> : IDisposable where TEntity : class
     {
         Task<TEntity> GetAsync();

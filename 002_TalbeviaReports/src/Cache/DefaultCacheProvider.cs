@@ -107,7 +107,7 @@ namespace Talbevia.Reports.Cache
 			   {
 				   // The local database is refreshed at most once per instance, on the first
 				   // project warmed while online; later projects reuse that refresh.
-				   if (_connection.Status == AcumaticaConnection.ConnectionStatus.Online)
+				   if (_connection.Status == ConnectionStatus.Connected)
 				   {
 					   if (!_dbRefreshed)
 					   {
@@ -278,7 +278,7 @@ namespace Talbevia.Reports.Cache
 
 			   using (var db = _connectionDatabaseProvider.Create())
 			   {
-				   if (_connection.Status == AcumaticaConnection.ConnectionStatus.Online)
+				   if (_connection.Status == ConnectionStatus.Connected)
 				   {
 					   if (!_dbRefreshed)
 					   {

@@ -112,7 +112,7 @@ namespace Talbevia.Reports.Cache
 
 				using (var db = _connectionDatabaseProvider.Create())
 				{
-					if (_connection.Status == AcumaticaConnection.ConnectionStatus.Online)
+					if (_connection.Status == ConnectionStatus.Connected)
 					{
 						if (!_dbRefreshed)
 						{

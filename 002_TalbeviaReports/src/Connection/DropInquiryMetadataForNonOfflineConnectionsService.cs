@@ -5,6 +5,7 @@ namespace Talbevia.Reports.Connection
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 #endregion
 

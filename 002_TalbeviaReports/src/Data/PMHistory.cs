@@ -72,7 +72,7 @@ internal class PMHistory : IEntityWithTimestamp, ICloneable
 
     public override int GetHashCode()
     {
-        return HashCode.Combine( ProjectID, TaskID, CostCodeID, AccountGroupID, InventoryID, FinPeriodID );
+        return HashCode.Combine( BranchID, ProjectID, TaskID, CostCodeID, AccountGroupID, InventoryID, FinPeriodID );
     }
 }
 }

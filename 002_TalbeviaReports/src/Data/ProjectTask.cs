@@ -32,7 +32,6 @@ public class ProjectTask : IEntityWithLastModifiedDateTime
     [PrimaryKey]
     public int TaskID { get; set; }
 
-    [Collation( "NOCASE" )]
     [Indexed( Name = "ProjectTask_UK", Unique = true, Order = 1 )]
     public int ProjectID { get; set; }
 

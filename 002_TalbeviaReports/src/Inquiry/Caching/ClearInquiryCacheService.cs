@@ -1,7 +1,7 @@
 using System.Linq;
 using SQLite;
 using Talbevia.Reports.Data;
-using Talbevia.Reports.SQLite.Extensions;
+using Talbevia.Reports.Database;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {

@@ -7,7 +7,6 @@ using Talbevia.Reports.Database;
 using Talbevia.Reports.OData;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
-using Talbevia.Reports.SQLite.Extensions;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Util.ResourceManagement;
@@ -17,6 +16,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.Core.ResourceManagement;
 using Talbevia.Reports.ExcelInterop.Connection;
@@ -121,7 +121,7 @@ namespace Talbevia.Reports.Inquiry.Caching
         /// </summary>
         private async Task UpdateCacheDatabaseIfNeeded()
         {
-            if (_connection.Status == ConnectionStatus.Online)
+            if (_connection.Status == ConnectionStatus.Connected)
             {
                 var convertedFilter = await _ensureOdata2CompliantDateLiterals.ConvertAsync(_options.Name, CacheFilter);
 
@@ -130,7 +130,7 @@ namespace Talbevia.Reports.Inquiry.Caching
                     switch (_options.RefreshMode)
                     {
                         case InquiryRefreshMode.FullRefresh:
-                            await _cacheDatabaseUpdater.UpdateCacheFull(Type, convertedFilter);
+                            await _cacheDatabaseUpdater.UpdateCacheFull(Type, convertedFilter, true);
                             break;
                         case InquiryRefreshMode.SmartRefresh:
                             await UpdateCacheWithSmartRefresh(convertedFilter);
@@ -180,8 +180,8 @@ namespace Talbevia.Reports.Inquiry.Caching
 
             using (var db = _connectionDatabaseProvider.Create())
             {
-                // A missing table tells the updater to do a first full load rather than fetch only
-                // changes.
+                // Rows loaded into a missing (so new, empty) table may not repeat a key, so
+                // misconfigured key fields are reported; later loads replace the rows that changed.
                 var cacheIsEmpty = !db.TableExists(Type);
 
                 if (smartRefreshProperty.PropertyType == typeof(DateTime) || smartRefreshProperty.PropertyType == typeof(DateTime?))

@@ -1,0 +1,21 @@
+using Talbevia.Reports.Data;
+using Talbevia.Reports.Service;
+using Talbevia.Reports.Database;
+using Talbevia.Reports.ExcelInterop.Connection;
+
+namespace Talbevia.Reports.Cache
+{
+	internal class AccountClassCache : CacheBase<AccountClass>
+	{
+		public AccountClassCache(IAcumaticaConnection connection, ICancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) :
+			base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)
+		{
+		}
+
+		public override string GetKey(AccountClass entry)
+		{
+			// Trailing spaces are trimmed so padded codes from the database match the typed ones.
+			return entry.AccountClassCD.TrimEnd();
+		}
+	}
+}

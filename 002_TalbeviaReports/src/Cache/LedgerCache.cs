@@ -1,0 +1,28 @@
+using Talbevia.Reports.Data;
+using Talbevia.Reports.Service;
+using Talbevia.Reports.Database;
+using Talbevia.Reports.ExcelInterop.Connection;
+
+namespace Talbevia.Reports.Cache
+{
+	internal class LedgerCache : CacheBase<Ledger>
+	{
+		public LedgerCache(IAcumaticaConnection connection, ICancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) :
+			base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)
+		{
+		}
+
+		public override bool HasSurrogate => true;
+
+		public override string GetKey(Ledger entry)
+		{
+			// Trailing spaces are trimmed so padded codes from the database match the typed ones.
+			return entry.LedgerCD.TrimEnd();
+		}
+
+		public override int GetID(Ledger entry)
+		{
+			return entry.LedgerID;
+		}
+	}
+}

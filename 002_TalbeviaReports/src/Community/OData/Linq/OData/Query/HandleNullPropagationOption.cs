@@ -1,0 +1,14 @@
+namespace Community.OData.Linq.OData.Query
+{
+    /// <summary>
+    /// Whether a filter guards against null values: with True a null operand makes a function's
+    /// result null (and so the row not match) instead of throwing. Default picks True for in-memory
+    /// sequences and False for other query providers.
+    /// </summary>
+    public enum HandleNullPropagationOption
+    {
+        Default,
+        True,
+        False,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Community.OData.Linq.OData.Query
+{
+    public class ODataQuerySettings
+    {
+        public HandleNullPropagationOption HandleNullPropagation { get; set; } = HandleNullPropagationOption.Default;
+    }
+}

@@ -1,0 +1,10 @@
+namespace Community.OData.Linq.OData.Query
+{
+    public class ODataValidationSettings
+    {
+        /// <summary>
+        /// The most nodes a parsed filter may have; a larger filter is refused.
+        /// </summary>
+        public int MaxNodeCount { get; set; } = 100;
+    }
+}
