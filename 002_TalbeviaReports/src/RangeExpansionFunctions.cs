@@ -106,7 +106,7 @@ namespace Talbevia.Reports
           [ExcelArgument(Description = "FlagWhetherShouldIncludeInactiveDefaultTrue", Name = "IncludeInactive")] object shouldIncludeInactiveAccounts
           )
         {
-            return ComputeForEntityWithActiveFlag<Data.Account>(connectionName, range, FunctionArgument.Create(shouldIncludeInactiveAccounts, Resources.IncludeInactive), subaccount => subaccount.AccountCD);
+            return ComputeForEntityWithActiveFlag<Data.Account>(connectionName, range, FunctionArgument.Create(shouldIncludeInactiveAccounts, Resources.IncludeInactive), account => account.AccountCD);
         }
 
 
@@ -269,13 +269,13 @@ namespace Talbevia.Reports
                     // interpreted the same way as in other functions.
                     var shouldIncludeInactive =
                         connectionScope.Context.Resolve<ICoerceExcelParameterValueToBoolean>()
-                        .CoerceToBooleanWithDefault(shouldIncludeInactiveEntities, defaultValue: true).Value;
+                        .CoerceToBooleanWithDefault(shouldIncludeInactiveEntities, defaultIfMissing: true).Value;
 
-                    // True maps to ProcessLikeActive and false maps to Filter, which drops
+                    // True maps to Include and false maps to Exclude, which drops
                     // inactive entities before the empty check. A range that matches only inactive
                     // entities therefore raises the no-match error when IncludeInactive is false.
                     return (await connectionScope.Context.Resolve<IExpandEntityRangeWithActiveFlagToDescriptionSequence<TEntity>>()
-                    .ExpandAsync(range, (shouldIncludeInactive) ? InactiveEntityHandling.ProcessLikeActive : InactiveEntityHandling.Filter, valueSelector))
+                    .ExpandAsync(range, (shouldIncludeInactive) ? InactiveEntityHandling.Include : InactiveEntityHandling.Exclude, valueSelector))
                     .SideEffectIfEmpty(() => throw new System.ArgumentException(string.Format(Resources.NoEntityMatchesRange, range))).AsObjectMatrixColumn();
                 },
                 new object[] { connectionName, range, shouldIncludeInactiveEntities.Value },

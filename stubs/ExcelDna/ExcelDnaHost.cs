@@ -25,6 +25,8 @@ namespace ExcelDna.Integration
         private static readonly ConcurrentDictionary<LambdaExpression, Delegate> CompiledFunctions = new ConcurrentDictionary<LambdaExpression, Delegate>();
         // Keyed by sheet and cell rectangle, so a new reference to the same cells finds the value.
         private static readonly ConcurrentDictionary<(IntPtr, int, int, int, int), object> WrittenValues = new ConcurrentDictionary<(IntPtr, int, int, int, int), object>();
+        private static readonly ConcurrentDictionary<IntPtr, string> SheetNames = new ConcurrentDictionary<IntPtr, string>();
+        [ThreadStatic] private static ExcelReference _currentCaller;
 
         /// <summary>Sets what <see cref="ExcelDnaUtil.Application"/> returns.</summary>
         public static void SetApplication(object application) => ExcelDnaUtil.Application = application;
@@ -50,6 +52,39 @@ namespace ExcelDna.Integration
 
         private static (IntPtr, int, int, int, int) KeyOf(ExcelReference reference) =>
             (reference.SheetId, reference.RowFirst, reference.RowLast, reference.ColumnFirst, reference.ColumnLast);
+
+        /// <summary>
+        /// Names the sheet with this id, for <see cref="XlCall.xlSheetNm"/> and
+        /// <see cref="XlCall.xlfReftext"/>: they answer "[workbookName]sheetName".
+        /// </summary>
+        public static void SetSheetName(IntPtr sheetId, string workbookName, string sheetName) =>
+            SheetNames[sheetId] = $"[{workbookName}]{sheetName}";
+
+        internal static bool TryGetSheetName(IntPtr sheetId, out string name) => SheetNames.TryGetValue(sheetId, out name);
+
+        /// <summary>The calling cell of the function being called on this thread, or null.</summary>
+        internal static ExcelReference CurrentCaller => _currentCaller;
+
+        /// <summary>
+        /// Calls the function as <see cref="CallFunction"/> does, as the formula of the caller
+        /// cell: <see cref="XlCall.xlfCaller"/> gives that cell while the function runs on this
+        /// thread.
+        /// </summary>
+        public static object CallFunctionFromCell(ExcelReference caller, string name, params object[] arguments)
+        {
+            if (caller == null) throw new ArgumentNullException(nameof(caller));
+
+            var outer = _currentCaller;
+            _currentCaller = caller;
+            try
+            {
+                return CallFunction(name, arguments);
+            }
+            finally
+            {
+                _currentCaller = outer;
+            }
+        }
 
         /// <summary>The assemblies loaded through <see cref="LoadAddIn"/> and not unloaded, in load order.</summary>
         public static IReadOnlyList<Assembly> AddInAssemblies

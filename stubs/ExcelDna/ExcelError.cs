@@ -6,5 +6,8 @@ namespace ExcelDna.Integration
     {
         /// <summary>#N/A</summary>
         ExcelErrorNA = 42,
+
+        /// <summary>#REF!</summary>
+        ExcelErrorRef = 23,
     }
 }

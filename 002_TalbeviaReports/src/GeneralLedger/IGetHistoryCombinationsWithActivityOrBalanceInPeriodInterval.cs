@@ -6,9 +6,9 @@ namespace Talbevia.Reports.GeneralLedger
     public interface IGetHistoryCombinationsWithActivityOrBalanceInPeriodInterval
     {
         /// <summary>
-        /// The tuple set holds each branch, account, subaccount and ledger combination at most
+        /// The tuple set holds each ledger, branch, account and subaccount combination at most
         /// once. Both period bounds are inclusive.
         /// </summary>
-        Task<ISet<(string branch, string account, string subaccount, string ledger)>> GetAsync(string ledgerRange, string branchRange, string accountRange, string subaccountRange, string startPeriodInclusive, string endPeriodInclusive, bool shouldIncludeInactive);
+        Task<ISet<(string ledger, string branch, string account, string subaccount)>> GetAsync(string ledgerRange, string branchRange, string accountRange, string subaccountRange, string startPeriodInclusive, string endPeriodInclusive, bool shouldIncludeInactive);
     }
 }

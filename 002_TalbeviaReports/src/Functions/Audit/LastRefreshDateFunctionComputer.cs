@@ -2,6 +2,7 @@ using Talbevia.Reports.Database;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Functions.Audit

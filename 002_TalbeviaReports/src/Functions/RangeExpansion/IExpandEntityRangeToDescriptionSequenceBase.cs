@@ -11,6 +11,6 @@ public interface IExpandEntityRangeToDescriptionSequenceBase< TEntity >
 /// <summary>
 /// Pairs each expanded range item with the text chosen by the selector.
 /// </summary>
-Task< IEnumerable< ( RangeItem< TEntity > , string ) > > ComputeAsync( string range , Func< TEntity , string > valueSelector );
+Task< IEnumerable< ( RangeItem< TEntity > Item , string Result ) > > ComputeAsync( string range , Func< TEntity , string > valueSelector );
 }
 }

@@ -30,6 +30,10 @@ namespace Talbevia.Reports.Functions.RangeExpansion
             _ensureArgumentInteger = ensureArgumentInteger;
         }
 
+        private readonly IIsArgumentMissing _isArgumentMissing;
+        private readonly IEnsureArgumentSpecified _ensureRequiredArgumentSpecified;
+        private readonly IEnsureArgumentInteger _ensureArgumentInteger;
+
         public object[,] Compute(IFunctionArgument<object[,]> range, IFunctionArgument<string> patternArgument, IFunctionArgument<object> columnIndexArgument)
         {
             // Validation ensures every value fits the pattern, so the loop below can index the
