@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -96,10 +97,10 @@ namespace Talbevia.Reports
                         }
                     };
 
-                    // Excel-DNA keys a running call by function name and parameters, so two cells
-                    // with the same call share one computation.
+                    // Excel-DNA keys a running call by function name and parameters, compared one
+                    // by one, so two cells with the same call share one computation.
                     result = AsyncCalculations
-                        ? ExcelAsyncUtil.Run(callerFunctionName, new object[] { connection.Identifier, arguments }, compute)
+                        ? ExcelAsyncUtil.Run(callerFunctionName, new object[] { connection.Identifier }.Concat(arguments ?? new object[0]).ToArray(), compute)
                         : compute();
                 }
 
