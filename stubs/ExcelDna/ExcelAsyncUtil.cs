@@ -4,15 +4,26 @@ using System;
 namespace ExcelDna.Integration
 {
     /// <summary>
-    /// Work the add-in hands to Excel to run as a macro. The stand-in has no Excel message loop,
-    /// so the work runs straight away on the calling thread.
+    /// Work the add-in hands to Excel to run as a macro: on the host's main thread when the host
+    /// set a queue (<see cref="ExcelDnaHost.SetMacroQueue"/>), otherwise straight away on the
+    /// calling thread.
     /// </summary>
     public static class ExcelAsyncUtil
     {
-        /// <summary>Runs the action; an exception from it reaches the caller.</summary>
+        /// <summary>
+        /// Queues the action to the host's main thread, or, with no queue set, runs it; an
+        /// exception from it then reaches the caller.
+        /// </summary>
         public static void QueueAsMacro(Action action)
         {
             if (action == null) throw new ArgumentNullException(nameof(action));
+
+            var queue = ExcelDnaHost.MacroQueue;
+            if (queue != null)
+            {
+                queue(action);
+                return;
+            }
 
             action();
         }

@@ -25,6 +25,12 @@ namespace ExcelDna.Integration
         private static readonly ConcurrentDictionary<LambdaExpression, Delegate> CompiledFunctions = new ConcurrentDictionary<LambdaExpression, Delegate>();
         // Keyed by sheet and cell rectangle, so a new reference to the same cells finds the value.
         private static readonly ConcurrentDictionary<(IntPtr, int, int, int, int), object> WrittenValues = new ConcurrentDictionary<(IntPtr, int, int, int, int), object>();
+        // The stand-in host's seams: the calling cell, the main-thread queue and the asynchronous work counts.
+        [ThreadStatic]
+        private static ExcelReference _caller;
+        private static Action<Action> _macroQueue;
+        private static int _pendingAsyncCount;
+        private static long _asyncWorkStartedCount;
 
         /// <summary>Sets what <see cref="ExcelDnaUtil.Application"/> returns.</summary>
         public static void SetApplication(object application) => ExcelDnaUtil.Application = application;
@@ -34,6 +40,51 @@ namespace ExcelDna.Integration
 
         /// <summary>Sets what <see cref="ExcelDnaUtil.SupportsDynamicArrays"/> returns.</summary>
         public static void SetSupportsDynamicArrays(bool supportsDynamicArrays) => ExcelDnaUtil.SupportsDynamicArrays = supportsDynamicArrays;
+
+        /// <summary>
+        /// The cell whose formula is being computed on this thread (what xlfCaller returns), set
+        /// by the host around each worksheet function call; null outside a call.
+        /// </summary>
+        public static ExcelReference Caller
+        {
+            get => _caller;
+            set => _caller = value;
+        }
+
+        /// <summary>
+        /// Set by the host: the host's worksheet object (an Excel Worksheet) for a reference's
+        /// SheetId, or null when the host knows no such sheet.
+        /// </summary>
+        public static Func<ExcelReference, object> ResolveReference { get; set; }
+
+        /// <summary>
+        /// Where <see cref="ExcelAsyncUtil.QueueAsMacro"/> puts its work: the host's main-thread
+        /// queue (run between commands and while waiting for asynchronous results). Null (the
+        /// default) runs the work at once on the calling thread.
+        /// </summary>
+        public static void SetMacroQueue(Action<Action> enqueue) => Volatile.Write(ref _macroQueue, enqueue);
+
+        internal static Action<Action> MacroQueue => Volatile.Read(ref _macroQueue);
+
+        /// <summary>Asynchronous function work started (<see cref="AsyncWorkStarted"/>) and not yet finished.</summary>
+        public static int PendingAsyncCount => Volatile.Read(ref _pendingAsyncCount);
+
+        /// <summary>How many pieces of asynchronous function work were ever started: a host compares it around a call.</summary>
+        public static long AsyncWorkStartedCount => Interlocked.Read(ref _asyncWorkStartedCount);
+
+        /// <summary>
+        /// Called when a worksheet function starts asynchronous work whose result a later call of
+        /// the same function returns (ExcelAsyncUtil.Run returning #N/A first); the host then
+        /// computes the caller again once <see cref="PendingAsyncCount"/> is back to zero.
+        /// </summary>
+        public static void AsyncWorkStarted()
+        {
+            Interlocked.Increment(ref _asyncWorkStartedCount);
+            Interlocked.Increment(ref _pendingAsyncCount);
+        }
+
+        /// <summary>Called when asynchronous work started with <see cref="AsyncWorkStarted"/> has its result (or failed).</summary>
+        public static void AsyncWorkFinished() => Interlocked.Decrement(ref _pendingAsyncCount);
 
         /// <summary>
         /// The value last written with <see cref="ExcelReference.SetValue"/> to a reference with the

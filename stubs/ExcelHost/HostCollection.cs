@@ -1,0 +1,39 @@
+// Stand-in for Excel's plain collections the add-ins walk (Areas, ListObjects, PivotTables, SlicerCaches...): a fixed list of items.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ExcelHost
+{
+    /// <summary>Items by 1-based index, a count, and enumeration; a workbook here holds no tables, pivots or slicers, so those are empty.</summary>
+    public class HostCollection : HostObject
+    {
+        private readonly List<object> _items;
+
+        protected HostCollection(List<object> items)
+        {
+            _items = items;
+        }
+
+        public static HostCollection New(System.Type collectionInterface, IEnumerable<object> items) =>
+            Create<HostCollection>(new[] { collectionInterface }, items.ToList());
+
+        public int Count => _items.Count;
+
+        public object get_Item(object Index)
+        {
+            var position = Index is string ? -1 : System.Convert.ToInt32(Index, System.Globalization.CultureInfo.InvariantCulture);
+            if (position < 1 || position > _items.Count)
+            {
+                throw HostErrors.NoItem(Index);
+            }
+
+            return _items[position - 1];
+        }
+
+        /// <summary>Late-bound Item(index).</summary>
+        public object Item(object Index) => get_Item(Index);
+
+        public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();
+    }
+}
