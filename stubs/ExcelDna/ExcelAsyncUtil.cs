@@ -1,38 +1,82 @@
 // Stand-in for Excel-DNA's ExcelAsyncUtil, written from the add-in's calls.
 using System;
+using System.Collections.Concurrent;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 
 namespace ExcelDna.Integration
 {
     /// <summary>
-    /// Work the add-in hands to Excel to run as a macro. The stand-in has no Excel message loop,
-    /// so the work runs straight away on the calling thread.
+    /// Work the add-in hands to Excel to run as a macro: on the host's main thread when the host
+    /// set a queue (<see cref="ExcelDnaHost.SetMacroQueue"/>), otherwise straight away on the
+    /// calling thread.
     /// </summary>
     public static class ExcelAsyncUtil
     {
-        /// <summary>Runs the action; an exception from it reaches the caller.</summary>
+        /// <summary>
+        /// Queues the action to the host's main thread, or, with no queue set, runs it; an
+        /// exception from it then reaches the caller.
+        /// </summary>
         public static void QueueAsMacro(Action action)
         {
             if (action == null) throw new ArgumentNullException(nameof(action));
 
+            var queue = ExcelDnaHost.MacroQueue;
+            if (queue != null)
+            {
+                queue(action);
+                return;
+            }
+
             action();
         }
 
+        private static readonly ConcurrentDictionary<string, Task<object>> RunningWork = new ConcurrentDictionary<string, Task<object>>();
+
         /// <summary>
         /// Runs an asynchronous worksheet function's work off the calling thread, as Excel-DNA
-        /// does. Excel shows #N/A until the work is done and then calculates the cell again, so the
-        /// next call with the same function name and parameters gets the value; the stand-in has
-        /// no such second calculation and waits for the value instead. An exception from the work
-        /// reaches the caller.
+        /// does. With a host main thread (<see cref="ExcelDnaHost.SetMacroQueue"/>) the call gives
+        /// #N/A while the work runs (<see cref="ExcelDnaHost.PendingAsyncCount"/> counts it) and the
+        /// host calculates the cell again: the next call with the same function name and
+        /// parameters gets the value. With none, the call waits for the value. An exception from
+        /// the work reaches the caller.
         /// </summary>
         public static object Run(string callerFunctionName, object callerParameters, ExcelFunc function)
         {
             if (function == null) throw new ArgumentNullException(nameof(function));
 
+            if (ExcelDnaHost.MacroQueue == null)
+            {
+                return Result(Task.Run(() => function()));
+            }
+
+            var key = callerFunctionName + "\u0001" + string.Join("\u0001",
+                callerParameters is object[] parameters ? parameters : new[] { callerParameters });
+            if (RunningWork.TryGetValue(key, out var running))
+            {
+                if (!running.IsCompleted)
+                {
+                    return ExcelError.ExcelErrorNA;
+                }
+
+                RunningWork.TryRemove(key, out _);
+                return Result(running);
+            }
+
+            ExcelDnaHost.AsyncWorkStarted();
+            RunningWork[key] = Task.Run(() => function()).ContinueWith(work =>
+            {
+                ExcelDnaHost.AsyncWorkFinished();
+                return work;
+            }, TaskScheduler.Default).Unwrap();
+            return ExcelError.ExcelErrorNA;
+        }
+
+        private static object Result(Task<object> work)
+        {
             try
             {
-                return Task.Run(() => function()).GetAwaiter().GetResult();
+                return work.GetAwaiter().GetResult();
             }
             catch (AggregateException ex) when (ex.InnerExceptions.Count == 1)
             {

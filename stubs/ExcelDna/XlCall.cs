@@ -31,7 +31,7 @@ namespace ExcelDna.Integration
             {
                 case xlfCaller:
                     // As Excel, #REF! when the function was not called from a cell.
-                    return (object)ExcelDnaHost.CurrentCaller ?? ExcelError.ExcelErrorRef;
+                    return (object)ExcelDnaHost.Caller ?? ExcelError.ExcelErrorRef;
                 case xlSheetNm:
                     return SheetName(ReferenceArgument(parameters));
                 case xlfReftext:
