@@ -29,7 +29,7 @@ namespace Talbevia.Reports
 			}
 		}
 
-		public static string ParseScreenApiErrorMessage(FaultException ex)
+		public static string ParseScreenApiErrorMessage(this FaultException ex)
 		{
 			try
 			{
@@ -63,7 +63,7 @@ namespace Talbevia.Reports
 			}
 		}
 
-		public static string ParseRestApiErrorMessage(ApiException ex) =>
+		public static string ParseRestApiErrorMessage(this ApiException ex) =>
 			TryReturn(() => ((dynamic)JToken.Parse(ex.ErrorContent)).exceptionMessage.ToString())
 			?? TryReturn(() => ((dynamic)JToken.Parse(ex.ErrorContent)).message.ToString())
 			?? TryReturn(() => ((dynamic)ex.ErrorContent).ExceptionMessage) // AC-80056

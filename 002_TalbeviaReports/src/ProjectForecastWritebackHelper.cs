@@ -10,6 +10,7 @@ using Talbevia.Reports.Writeback.ProjectForecastWriteback;
 using Task = System.Threading.Tasks.Task;
 using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace Talbevia.Reports;
 

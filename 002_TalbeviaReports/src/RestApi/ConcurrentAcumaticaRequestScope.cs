@@ -5,6 +5,8 @@ using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.Core;
+using Nito.Disposables;
 
 namespace Talbevia.Reports.RestApi
 {

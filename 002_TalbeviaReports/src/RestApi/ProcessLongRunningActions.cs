@@ -10,9 +10,9 @@ namespace Talbevia.Reports.RestApi
         private readonly TApi _api;
         private readonly IContractBaseAPIClient<TApi> _apiClient;
         private readonly IParseLocation _parseLocation;
-        private readonly Util.ICurrentMomentService _currentMoment;
+        private readonly Core.Util.ICurrentMomentService _currentMoment;
 
-        public ProcessLongRunningActions(TApi api, Func<TApi, IContractBaseAPIClient<TApi>> apiClientFactory, IParseLocation parseLocation, Util.ICurrentMomentService currentMoment)
+        public ProcessLongRunningActions(TApi api, Func<TApi, IContractBaseAPIClient<TApi>> apiClientFactory, IParseLocation parseLocation, Core.Util.ICurrentMomentService currentMoment)
         {
             _api = api;
             _apiClient = apiClientFactory(api);

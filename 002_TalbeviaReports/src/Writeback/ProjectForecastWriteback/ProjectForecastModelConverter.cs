@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Talbevia.Reports.Api.Model;
-using Talbevia.Reports.Services;
 using Talbevia.Reports.Util;
 
 namespace Talbevia.Reports.Writeback.ProjectForecastWriteback

@@ -9,9 +9,6 @@ using Talbevia.Reports.Api.Model;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.RestApi;
-using Talbevia.Reports.RestApi.RestCalls;
-using Talbevia.Reports.Service.Adapters.BaseModels;
-using Talbevia.Reports.Services;
 using Talbevia.Reports.Util;
 
 namespace Talbevia.Reports.Writeback.ProjectForecastWriteback

@@ -6,9 +6,7 @@ using Talbevia.Reports.Api.Api;
 using Talbevia.Reports.Api.Model;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.RestApi;
-using Talbevia.Reports.RestApi.RestCalls;
 using Talbevia.Reports.Service;
-using Talbevia.Reports.Service.Adapters;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.ExcelInterop.Connection;
 

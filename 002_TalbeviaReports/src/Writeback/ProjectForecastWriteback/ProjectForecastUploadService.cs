@@ -4,13 +4,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Autofac.Features.Indexed;
 using Talbevia.Reports.Connection;
-using Talbevia.Reports.Connection.DataContext;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Functions;
 using Talbevia.Reports.Properties;
-using Talbevia.Reports.Service.Adapters;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
 {

@@ -4,7 +4,6 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Functions.Common;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
-using Talbevia.Reports.Service.Adapters;
 using Talbevia.Reports.Util;
 
 namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
