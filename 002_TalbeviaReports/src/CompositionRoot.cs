@@ -26,10 +26,8 @@ using Talbevia.Reports.ExcelInterop.ProgressReporting;
 using Talbevia.Reports.ExcelInterop.Ranges;
 using Talbevia.Reports.ExcelInterop.WorkbookCopying;
 using Talbevia.Reports.ExcelInterop.ZeroesHiding;
-using Talbevia.Reports.Filesystem;
 using Talbevia.Reports.FinancialPeriods;
 using Talbevia.Reports.Functions.Common;
-using Talbevia.Reports.Functions.ExcelInterop;
 using Talbevia.Reports.Functions.GeneralLedger;
 using Talbevia.Reports.Functions.RangeExpansion;
 using Talbevia.Reports.Functions.Tracking;
@@ -39,20 +37,19 @@ using Talbevia.Reports.Inquiry.Caching;
 using Talbevia.Reports.Mvvm.Managers;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.OData;
-using Talbevia.Reports.Options;
-using Talbevia.Reports.OutlookInterop;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings.Options;
+using Talbevia.Reports.ExcelInterop.OutlookInterop;
 using Talbevia.Reports.Ranges;
 using Talbevia.Reports.RestApi;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.SoapApi;
 using Talbevia.Reports.Startup;
-using Talbevia.Reports.Templates;
+using Talbevia.Reports.ExcelInterop.Templates;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Core.Util.Hashing;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Util.StringSimilarity;
-using Talbevia.Reports.View;
 using Talbevia.Reports.ViewModel;
 using Talbevia.Reports.WinApi;
 using Talbevia.Reports.Writeback;
@@ -66,9 +63,19 @@ using ITryCoerceToBoolean = Talbevia.Reports.Functions.Common.ITryCoerceToBoolea
 using ITryCoerceToDateTime = Talbevia.Reports.Functions.Common.ITryCoerceToDateTime;
 using TryCoerceToBooleanService = Talbevia.Reports.Functions.Common.TryCoerceToBooleanService;
 using TryCoerceToDateTimeService = Talbevia.Reports.Functions.Common.TryCoerceToDateTimeService;
+using IIsUriAccessibleByHeadRequest = Talbevia.Reports.RestApi.IIsUriAccessibleByHeadRequest;
 using Talbevia.Reports.Core.Util;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.Core.Filesystem;
+using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Functions;
+using Talbevia.Reports.ExcelInterop.Licensing;
+using Talbevia.Reports.ExcelInterop.Refresh;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using Talbevia.Reports.ExcelInterop.View;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports
 {
@@ -267,7 +274,7 @@ namespace Talbevia.Reports
         private void RegisterHideZeroRangesServices(ContainerBuilder builder)
         {
             builder.RegisterSingleton<AutoHideZeroRangesService, IAutoHideZeroRanges>();
-            builder.RegisterSingleton<HideZeroRanges, IHideZeroRanges>();
+            builder.RegisterSingleton<HideZeroRangesService, IHideZeroRanges>();
             builder.RegisterSingleton<HideZeroRangesForCurrentSelection, IHideZeroRangesForCurrentSelection>();
         }
 
@@ -292,7 +299,7 @@ namespace Talbevia.Reports
             builder.RegisterSingleton<RefreshAllPivotTablesService, IRefreshAllPivotTables>();
             builder.RegisterSingleton<CopyWorkbookService, ICopyWorkbook>();
             builder.RegisterSingleton<ReapplyAllFiltersService, IReapplyAllFilters>();
-            builder.RegisterPerDependency<UnprotectWorkshetScope, IUnprotectWorksheetScope>();
+            builder.RegisterPerDependency<UnprotectWorksheetScope, IUnprotectWorksheetScope>();
             builder.RegisterPerDependency<DisableAndRestoreAutoFilterScope, IDisableAndRestoreAutoFilterScope>();
             builder.RegisterSingleton<OpenWorkbookService, IOpenWorkbook>();
             builder.RegisterSingleton<GetApplicationRangeRawService, IGetApplicationRangeRaw>();
@@ -329,7 +336,7 @@ namespace Talbevia.Reports
             builder.RegisterSingleton<AddWorksheetToActiveWorkbookService, IAddWorksheetToActiveWorkbook>();
             builder.RegisterSingleton<AreDynamicArraysSupportedService, IAreDynamicArraysSupported>();
             builder.RegisterSingleton<CancelRefreshService, ICancelRefresh>();
-            builder.RegisterSingleton<DoesRangeOnlyContainZeroAndBlankValues, IDoesRangeOnlyContainZeroAndBlankValues>();
+            builder.RegisterSingleton<DoesRangeOnlyContainZeroOrBlankValuesButNotCompletelyBlank, IDoesRangeOnlyContainZeroOrBlankValuesButNotCompletelyBlank>();
             builder.RegisterSingleton<ExcelCalculatedObservable, IExcelCalculatedObservable>();
             builder.RegisterSingleton<ExcelRecalculateAllService, IExcelRecalculateAll>();
             builder.RegisterSingleton<FindNameService, IFindName>();
@@ -508,7 +515,7 @@ namespace Talbevia.Reports
         {
             builder.RegisterSingleton<DummyDisposable, IDummyDisposable>();
             builder.RegisterSingleton<GetAllCrossProductTuplesService, IGetAllCrossProductTuples>();
-            builder.RegisterType<LicensingService>().As<ILicensingService>().SingleInstance();
+            builder.RegisterType<LicenseProvider>().As<ILicenseProvider>().SingleInstance();
             // No lifetime is given, so Autofac uses per dependency here and on the next two lines.
             // The same default applies to the editors further down.
             builder.RegisterType<AcumaticaODataProvider>().As<IDataProvider>();
@@ -550,7 +557,7 @@ namespace Talbevia.Reports
             builder.RegisterType<ApiClientConfigurationFactory>().As<IApiClientConfigurationFactory>().InstancePerLifetimeScope();
             builder.RegisterType<RestClientFactory>().As<IRestClientFactory>().SingleInstance();
             builder.RegisterType<RestRequestFactory>().As<IRestRequestFactory>().SingleInstance();
-            builder.RegisterType<CancellationManager>().As<ICancellationManager>().InstancePerLifetimeScope();
+            builder.RegisterType<RefreshCancellationManager>().As<IRefreshCancellationManager>().InstancePerLifetimeScope();
             builder.RegisterPerConnectionScope<AuthorizationHeaderGetter, IGetAuthorizationHeader>();
             builder.RegisterType<AuthenticatedRestSessionScope>().As<IAuthenticatedRestSessionScope>().InstancePerDependency();
             builder.RegisterGeneric(typeof(Range<>)).As(typeof(IGetItemsInRange<>)).InstancePerLifetimeScope();
@@ -731,10 +738,7 @@ namespace Talbevia.Reports
             builder.RegisterType<LongRunningProcessViewModel>().As<ILongRunningProcessViewModel>();
             builder.RegisterType<OptionsViewModel>().As<IOptionsViewModel>();
             builder.RegisterType<WasGIOptionItemViewModelModifiedService>().As<IWasGIOptionItemViewModelModifiedService>().SingleInstance();
-            // NonThreadSafeMessageBoxService is registered twice, each time under a different
-            // interface.
             builder.RegisterSingleton<NonThreadSafeMessageBoxService, INonThreadSafeShowMessageBox>();
-            builder.RegisterSingleton<NonThreadSafeMessageBoxService, IShowConfirmationDialog>();
             builder.RegisterSingleton<MessageBoxService, IMessageBoxService>();
             builder.RegisterType<GIOptionItemViewModelFactory>().As<IGIOptionItemViewModelFactory>().SingleInstance();
             builder.RegisterType<ConnectionListViewModelFactory>().As<IConnectionListViewModelFactory>().SingleInstance();

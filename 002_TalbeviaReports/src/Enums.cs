@@ -2,12 +2,6 @@ using System;
 
 namespace Talbevia.Reports
 {
-    public enum BalanceSign
-    {
-        Normal,
-        Reversed,
-    }
-
     internal enum BalanceTable
     {
         History,

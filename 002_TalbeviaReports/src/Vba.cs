@@ -13,12 +13,14 @@ using Talbevia.Reports.Drilldown;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.WorkbookCopying;
 using Talbevia.Reports.ExcelInterop.ZeroesHiding;
-using Talbevia.Reports.Extensions;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Functions;
+using Talbevia.Reports.ExcelInterop.Ranges;
 using Talbevia.Reports.Functions.Common;
 using Talbevia.Reports.Functions.Tracking;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.Concurrency;
-using Talbevia.Reports.Util.Diagnostics;
 using Talbevia.Reports.Writeback.GLBudgetWriteback;
 using Talbevia.Reports.Writeback.GLWriteback;
 using Application = Microsoft.Office.Interop.Excel.Application;
@@ -58,7 +60,7 @@ namespace Talbevia.Reports
             // that is disposed when the call returns.
             using (var scope = Common.Container.Resolve<IVbaExecutionScope>())
             {
-                scope.Run(() => HideZeroRanges.ProcessAsync(range, RowsOrColumnsOrientation.Rows, HideZeroRangesHidingMode.HideOnly));
+                scope.Run(() => HideZeroRanges.ProcessAsync(range, RowsOrColumnsOrientation.Rows));
             }
         }
 
@@ -70,7 +72,7 @@ namespace Talbevia.Reports
         {
             using (var scope = Common.Container.Resolve<IVbaExecutionScope>())
             {
-                scope.Run(() => HideZeroRanges.ProcessAsync(range, RowsOrColumnsOrientation.Columns, HideZeroRangesHidingMode.HideOnly));
+                scope.Run(() => HideZeroRanges.ProcessAsync(range, RowsOrColumnsOrientation.Columns));
             }
         }
         public void AddToAutoHideUnhideRows(Range range)
@@ -138,8 +140,8 @@ namespace Talbevia.Reports
                 {
                     scope.Run(() => Common.Container.Resolve<IRefreshActiveWorkbookService>()
                         .RefreshActiveWorkbookAsync(clearCache
-                            ? CacheClearingBehavior.ClearAllCaches
-                            : CacheClearingBehavior.DontClearCaches));
+                            ? CacheClearingBehavior.ClearCache
+                            : CacheClearingBehavior.KeepCache));
                 }
                 finally
                 {

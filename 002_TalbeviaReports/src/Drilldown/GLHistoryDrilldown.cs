@@ -11,6 +11,7 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.FinancialPeriods;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Drilldown
 {

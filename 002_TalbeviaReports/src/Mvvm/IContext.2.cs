@@ -2,7 +2,7 @@ using System;
 
 namespace Talbevia.Reports.Mvvm
 {
-    public interface IContext
+    public partial interface IContext
     {
         /// <summary>
         /// When true, Invoke can run the action directly on the current thread.

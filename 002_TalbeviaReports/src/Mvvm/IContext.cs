@@ -6,12 +6,7 @@ namespace Talbevia.Reports.Mvvm
     /// Dispatches work to the UI thread. IsSynchronized is true when the caller is already on that
     /// thread.
     /// </summary>
-    public interface IContext
+    public partial interface IContext
     {
-        void Invoke(Action action);
-
-        void BeginInvoke(Action action);
-
-        bool IsSynchronized { get; }
     }
 }

@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Talbevia.Reports.Cache;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.ViewModel;
 

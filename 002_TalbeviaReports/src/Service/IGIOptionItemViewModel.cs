@@ -1,6 +1,6 @@
 using System;
 using Autofac.Core;
-using Talbevia.Reports.Cache;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Service

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Windows.Input;
 using Talbevia.Reports.Mvvm;
 using Talbevia.Reports.ExcelInterop.Mvvm;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
 
 namespace Talbevia.Reports.Service
 {

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using Autofac;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Mvvm.Services;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.Core.ResourceManagement;
 
 namespace Talbevia.Reports.Util

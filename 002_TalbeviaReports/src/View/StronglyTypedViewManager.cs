@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Interop;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.ExcelInterop.View;
+using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.View
 {

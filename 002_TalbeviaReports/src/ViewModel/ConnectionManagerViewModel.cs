@@ -13,7 +13,7 @@ using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Mvvm;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.ErrorHandling;
 using Talbevia.Reports.Core.ErrorHandling;
@@ -21,8 +21,10 @@ using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Core.Util;
 using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Licensing;
 using Talbevia.Reports.ExcelInterop.Mvvm;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using IShowConfirmationDialog = Talbevia.Reports.ExcelInterop.Mvvm.Services.INonThreadSafeShowMessageBox;
 using Talbevia.Reports.ExcelInterop.ViewModel;
 
 namespace Talbevia.Reports.ViewModel

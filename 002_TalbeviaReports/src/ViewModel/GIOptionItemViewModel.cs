@@ -1,5 +1,4 @@
 using System;
-using Talbevia.Reports.Cache;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.WorkbookSettings;

@@ -7,12 +7,13 @@ using System.Windows.Input;
 
 using Autofac;
 
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.ErrorHandling;
 using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Mvvm;
+using Talbevia.Reports.ExcelInterop.Mvvm;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;

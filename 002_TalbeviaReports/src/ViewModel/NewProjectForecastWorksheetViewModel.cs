@@ -7,10 +7,10 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Mvvm;
+using Talbevia.Reports.ExcelInterop.Mvvm;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Service;
-using Talbevia.Xlo;
-using Talbevia.Xlo.Communication;
+using Talbevia.Reports.Writeback.ProjectForecastWriteback;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.ViewModel;
 

@@ -184,5 +184,26 @@ namespace Talbevia.Reports.ExcelInterop.Concurrency
                 .Where(isSuccessful => isSuccessful)
                 .Select(_ => Unit.Default);
         }
+
+        /// <summary>
+        /// Every exception of the process is swallowed before ProcessLatest sees it, so nothing is
+        /// reported.
+        /// </summary>
+        public static IObservable<Unit> ProcessLatestIgnoringExceptions<TElement>(
+            this IObservable<TElement> observable,
+            Func<TElement, CancellationToken, Task> longRunningProcess)
+        {
+            return observable.ProcessLatest(async (element, token) =>
+            {
+                try
+                {
+                    await longRunningProcess(element, token);
+                }
+                catch
+                {
+                    // ignored
+                }
+            });
+        }
     }
 }

@@ -1,7 +1,9 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using Autofac;
 using GalaSoft.MvvmLight.Command;
+using Talbevia.Reports.Core;
 using Talbevia.Reports.Core.ErrorHandling;
 
 namespace Talbevia.Reports.ExcelInterop.Mvvm
@@ -25,6 +27,24 @@ namespace Talbevia.Reports.ExcelInterop.Mvvm
 		///  <exception cref="ArgumentNullException">If the execute argument is null.</exception>
 		public AwaitableRelayCommand(IMessageBoxErrorHandler messageBoxErrorHandler, Func<T, Task> executeMethod)
 			: this(messageBoxErrorHandler, executeMethod, _ => true)
+		{
+		}
+
+		/// <summary>
+		///     Initializes a new instance that can always execute; the error handler comes from
+		///     <see cref="ServiceLocator.Container"/>.
+		/// </summary>
+		public AwaitableRelayCommand(Func<T, Task> executeMethod)
+			: this(executeMethod, _ => true)
+		{
+		}
+
+		/// <summary>
+		///     Initializes a new instance whose error handler comes from
+		///     <see cref="ServiceLocator.Container"/>.
+		/// </summary>
+		public AwaitableRelayCommand(Func<T, Task> executeMethod, Func<T, bool> canExecuteMethod)
+			: this(ServiceLocator.Container.Resolve<IMessageBoxErrorHandler>(), executeMethod, canExecuteMethod)
 		{
 		}
 

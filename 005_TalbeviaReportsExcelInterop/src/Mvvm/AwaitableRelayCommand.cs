@@ -22,6 +22,23 @@ namespace Talbevia.Reports.ExcelInterop.Mvvm
 		}
 
 		/// <summary>
+		///     Initializes a new instance that can always execute; the error handler comes from
+		///     the container.
+		/// </summary>
+		public AwaitableRelayCommand(Func<Task> executeMethod)
+			: base(_ => executeMethod())
+		{
+		}
+
+		/// <summary>
+		///     Initializes a new instance whose error handler comes from the container.
+		/// </summary>
+		public AwaitableRelayCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod)
+			: base(_ => executeMethod(), _ => canExecuteMethod())
+		{
+		}
+
+		/// <summary>
 		///     Initializes a new instance of the <see cref="AwaitableRelayCommand" /> class.
 		/// </summary>
 		/// <param name="messageBoxErrorHandler">The error handler.</param>

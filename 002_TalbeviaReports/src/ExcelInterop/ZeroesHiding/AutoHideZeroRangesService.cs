@@ -7,9 +7,10 @@ using System.Threading;
 using System.Threading.Tasks;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
-using Talbevia.Reports.Util.EnumerableExtensions;
+using Talbevia.Reports.Core.Util.EnumerableExtensions;
 using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Core.ResourceManagement;
+using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Ranges;
 
@@ -169,7 +170,7 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
                     if (rangeNotChanged && repeatedProcessingMode == HideZeroRangesSameRangeRepeatedProcessingMode.Forbid)
                         continue;
 
-                    await _hideZeroRanges.ProcessAsync(range, orientation, HideZeroRangesHidingMode.HideAndUnhide, cancellationToken);
+                    await _hideZeroRanges.ProcessAsync(range, orientation, cancellationToken);
                 }
                 catch (Exception ex)
                 {

@@ -10,7 +10,7 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 /// <summary>
 /// Tracks ranges to hide automatically; dispose releases the tracking.
 /// </summary>
-public interface IAutoHideZeroRanges : IDisposable
+public partial interface IAutoHideZeroRanges : IDisposable
 {
 /// <summary>
 /// Forbid skips ranges that have not changed since they were last processed.

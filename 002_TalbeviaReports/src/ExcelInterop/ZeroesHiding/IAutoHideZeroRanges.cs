@@ -9,10 +9,7 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
     /// Remembers selected ranges as worksheet-scoped names so they can be re-checked and hidden or
     /// unhidden after later recalculations.
     /// </summary>
-    public interface IAutoHideZeroRanges
+    public partial interface IAutoHideZeroRanges
     {
-        void AddToAutoHideUnhide(Range range, RowsOrColumnsOrientation orientation);
-        void ForgetAutoHideRangesOnWorksheet(Worksheet worksheet);
-        Task ProcessAutoHideRangesInActiveWorkbookAsync(HideZeroRangesSameRangeRepeatedProcessingMode repeatedProcessingMode, CancellationToken? cancellationToken = default);
     }
 }

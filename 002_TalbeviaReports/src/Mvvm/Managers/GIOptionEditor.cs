@@ -4,7 +4,7 @@ using System.Windows;
 using GalaSoft.MvvmLight.Threading;
 using Talbevia.Reports.ErrorHandling;
 using Talbevia.Reports.Core.ErrorHandling;
-using Talbevia.Reports.Exceptions.MetadataEntityNotFoundException;
+using Talbevia.Reports.Exceptions;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.View;

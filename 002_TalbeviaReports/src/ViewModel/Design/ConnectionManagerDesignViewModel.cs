@@ -7,6 +7,7 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Mvvm;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.ExcelInterop.Mvvm;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.ViewModel.Design
 {

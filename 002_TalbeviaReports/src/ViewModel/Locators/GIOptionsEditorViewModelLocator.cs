@@ -1,4 +1,5 @@
 using Talbevia.Reports.Mvvm;
+using Talbevia.Reports.ExcelInterop.Mvvm;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.ViewModel.Design;
 

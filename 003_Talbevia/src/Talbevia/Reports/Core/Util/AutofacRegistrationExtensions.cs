@@ -5,8 +5,8 @@ using Autofac.Builder;
 namespace Talbevia.Reports.Core.Util
 {
     /// <summary>
-    /// The lifetimes the composition roots use, each binding an implementation to one or two
-    /// services.
+    /// The lifetimes the composition roots use, each binding an implementation to one, two or
+    /// three services.
     /// </summary>
     public static class AutofacRegistrationExtensions
     {
@@ -44,6 +44,15 @@ namespace Talbevia.Reports.Core.Util
             where TService2 : notnull
         {
             return builder.RegisterType<TImplementation>().As<TService1, TService2>().SingleInstance();
+        }
+
+        public static IRegistrationBuilder<TImplementation, ConcreteReflectionActivatorData, SingleRegistrationStyle> RegisterSingleton<TImplementation, TService1, TService2, TService3>(this ContainerBuilder builder)
+            where TImplementation : class, TService1, TService2, TService3
+            where TService1 : notnull
+            where TService2 : notnull
+            where TService3 : notnull
+        {
+            return builder.RegisterType<TImplementation>().As<TService1, TService2, TService3>().SingleInstance();
         }
 
         /// <summary>
