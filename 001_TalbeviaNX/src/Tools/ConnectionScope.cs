@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System.Threading.Tasks;
 using Autofac;
 using Talbevia.Reports.Core.ResourceManagement;
@@ -28,6 +29,8 @@ namespace Talbevia.NX.Tools
         }
 
         public IComponentContext Context => _context;
+
+        public ConcurrentDictionary<FunctionCallInfo, object> FunctionResultCache { get; } = new ConcurrentDictionary<FunctionCallInfo, object>();
 
         public void ClearCacheIfNeeded()
         {

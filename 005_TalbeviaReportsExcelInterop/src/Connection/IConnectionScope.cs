@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using System;
 using Autofac;
 
@@ -13,4 +14,9 @@ public interface IConnectionScope : IAsyncDisposable
     /// Clears cached state only when the scope asks for it.
     /// </summary>
     void ClearCacheIfNeeded();
+    /// <summary>
+    /// Function results are keyed by call info, so an identical call repeated on the same
+    /// connection reuses the stored result.
+    /// </summary>
+    ConcurrentDictionary<FunctionCallInfo, object> FunctionResultCache { get; }
 }
