@@ -4,8 +4,9 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop;
+using Talbevia.Reports.ExcelInterop.Functions;
 using Talbevia.Reports.Mvvm.Services;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
@@ -59,7 +60,7 @@ public class DrilldownBusiness : IDrilldownBusiness
     }
 
     var unavailableConnections =
-      _getLoadedConnections.GetLoadedConnections().Where(c => c.Status != ConnectionStatus.Available).Select(c => c.Name).ToArray();
+      _getLoadedConnections.GetLoadedConnections().Where(c => c.Status != ConnectionStatus.Connected).Select(c => c.Name).ToArray();
     if (collectedData is not null && collectedData.Any())
     {
       await ShowDrilldownResultsAsync(collectedData);
@@ -115,12 +116,13 @@ public class DrilldownBusiness : IDrilldownBusiness
       }
     }
 
-    // With no formula precedents, nothing is recalculated and collection is not stopped; whatever
-    // the collector already holds is returned.
+    // With no formula precedents, nothing is recalculated; collection is stopped and whatever the
+    // collector already holds is returned.
     if (precedents.Count == 0)
     {
       //to handle the case of direct references to an Acumatica cell e.g. =A1. 
       //since drilldown only follows formula precedents, it would skip direct references 
+        _dataCollector.StopCollecting();
         return (_dataCollector.CollectedData, protectedCellEncountered);
     }
         

@@ -3,10 +3,7 @@ using System.Net.Http;
 using Talbevia.Reports.Cache;
 using Talbevia.Reports.Core;
 using Talbevia.Reports.Core.Licensing;
-using Talbevia.Reports.Core.Services;
 using Talbevia.Reports.Data;
-using Talbevia.Reports.Security;
-using Talbevia.Reports.Services;
 
 namespace Talbevia.Reports.Drilldown
 {

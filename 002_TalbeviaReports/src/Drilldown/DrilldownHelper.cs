@@ -6,6 +6,12 @@ namespace Talbevia.Reports.Drilldown
 {
     public class DrilldownHelper : IDrilldownHelper
     {
+        /// <summary>
+        /// The row of the last header written; a block's footer sums the rows between its header
+        /// and itself.
+        /// </summary>
+        private int _headerRow;
+
         public string GetDisplayAddress(string address)
         {
             // Drops any "[Book]" prefix and the quote closing a quoted sheet name, so
@@ -16,9 +22,10 @@ namespace Talbevia.Reports.Drilldown
 
         public void SetFooterAutoSum(Range range, string numberFormat)
         {
-            // Sums every row from row 1 down to the one above the footer; a footer at row 12 gets
-            // =SUM(R[-11]C:R[-1]C), i.e. rows 1 to 11, so the header row falls inside the range.
-            range.FormulaR1C1 = string.Format("=SUM(R[-{0}]C:R[-1]C)", range.Row - 1);
+            // Sums the block's data rows, from the one below its header down to the one above the
+            // footer; a header at row 5 and a footer at row 12 give =SUM(R[-6]C:R[-1]C), rows 6 to
+            // 11, so blocks written above stay out of the total.
+            range.FormulaR1C1 = string.Format("=SUM(R[-{0}]C:R[-1]C)", range.Row - _headerRow - 1);
             range.Font.Bold = true;
             range.NumberFormat = numberFormat;
             range.Borders[XlBordersIndex.xlEdgeTop].LineStyle = XlLineStyle.xlContinuous;
@@ -26,6 +33,7 @@ namespace Talbevia.Reports.Drilldown
 
         public void SetHeader(Range range, string text, bool alignRight)
         {
+            _headerRow = range.Row;
             range.set_Value(Missing.Value, text);
             range.Font.Bold = true;
             range.Font.Underline = XlUnderlineStyle.xlUnderlineStyleSingle;

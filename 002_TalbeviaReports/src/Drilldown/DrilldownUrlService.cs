@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Talbevia.Reports.Core.Services;
 using Talbevia.Reports.Data;
-using Talbevia.Reports.Services;
 
 namespace Talbevia.Reports.Drilldown
 {

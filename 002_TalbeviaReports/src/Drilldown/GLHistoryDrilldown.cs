@@ -6,7 +6,7 @@ using Autofac;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using Range = Microsoft.Office.Interop.Excel.Range;
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.FinancialPeriods;
 using Talbevia.Reports.Properties;
@@ -45,18 +45,22 @@ namespace Talbevia.Reports.Drilldown
 
 		public IEnumerable<DrilldownData> Reduce(IEnumerable<DrilldownData> data)
 		{
-			var dictionary = new Dictionary<GLHistoryKey, DrilldownData>();
+			var dictionary = new Dictionary<(string, GLHistoryKey), DrilldownData>();
 
-			// Rows are merged in ascending FinPeriodID order, so the first row stored for a key is
+			// FinPeriodID is ordinal first ("032024"); its year-first form ("202403") orders by year,
+			// then period.
+			string yearFirst(string finPeriodID) => _financialPeriodFormatter.Reformat(finPeriodID, FinancialPeriodFormat.OrdinalYear, FinancialPeriodFormat.YearOrdinal);
+
+			// Rows are merged in ascending period order, so the first row stored for a key is
 			// its earliest period and later rows only extend it. Rows whose Entity is not a
 			// GLHistoryDrilldownRow are dropped from the result entirely.
-			foreach (var dataRow in data.Where(d => d.Entity is GLHistoryDrilldownRow).OrderBy(d => ((GLHistoryDrilldownRow)d.Entity).History.FinPeriodID))
+			foreach (var dataRow in data.Where(d => d.Entity is GLHistoryDrilldownRow).OrderBy(d => yearFirst(((GLHistoryDrilldownRow)d.Entity).History.FinPeriodID)))
 			{
 				if (dataRow.Entity is GLHistoryDrilldownRow row)
 				{
 					// One merged row per connection, ledger, branch, account and subaccount; the
 					// same account in two branches or two connections stays as separate rows.
-					var key = new GLHistoryKey(dataRow.Connection.Identifier, row.History.LedgerID, row.History.BranchID, row.History.AccountID, row.History.SubaccountID);
+					var key = (dataRow.Connection.Identifier, new GLHistoryKey(row.History.LedgerID, row.History.BranchID, row.History.AccountID, row.History.SubaccountID));
 
 					if (dictionary.TryGetValue(key, out DrilldownData storedData))
 					{
@@ -80,7 +84,7 @@ namespace Talbevia.Reports.Drilldown
 						// Year-to-date balances are not additive, so they are replaced only when
 						// the incoming period is later. With ordered input this keeps the balance,
 						// period and ToDate of the latest period.
-						if (string.Compare(row.History.FinPeriodID, storedRow.History.FinPeriodID) > 0)
+						if (string.CompareOrdinal(yearFirst(row.History.FinPeriodID), yearFirst(storedRow.History.FinPeriodID)) > 0)
 						{
 							newRow.History.FinYtdBalance = row.History.FinYtdBalance;
 							newRow.History.FinYtdBalanceUnposted = row.History.FinYtdBalanceUnposted;
@@ -231,11 +235,11 @@ namespace Talbevia.Reports.Drilldown
 			// keep their natural sign.
 			SetValue(DrilldownColumns.BegBalance, AmountFormat,
 				flamp * entity.History.GetFinBegBalanceForPostStatus(entity.PostStatus) *
-				(data.Options.AccountBalanceSign == BalanceSign.Reversed ? -1 : 1));
+				(data.Options.AccountBalanceSign == ExcelInterop.WorkbookSettings.BalanceSign.Reversed ? -1 : 1));
 
 			SetValue(DrilldownColumns.EndingBalance, AmountFormat,
 				flamp * entity.History.GetFinYtdBalanceForPostStatus(entity.PostStatus) *
-				(data.Options.AccountBalanceSign == BalanceSign.Reversed ? -1 : 1));
+				(data.Options.AccountBalanceSign == ExcelInterop.WorkbookSettings.BalanceSign.Reversed ? -1 : 1));
 
 			if (_hasUnpostedDataInDrilldown)
 			{

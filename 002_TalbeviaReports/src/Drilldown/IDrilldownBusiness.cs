@@ -9,8 +9,8 @@ public interface IDrilldownBusiness
 {
 Task OnDrilldownClick( );
 /// <summary>
-/// The flag tells callers whether the returned values are quantities or currency amounts.
+/// The flag tells callers whether a protected sheet kept some precedents from being followed.
 /// </summary>
-Task< ( IEnumerable< DrilldownData > Result , bool IsQuantity ) > GetDrilldownDataForCell( Range cell );
+Task< ( IEnumerable< DrilldownData > Data , bool IsProtected ) > GetDrilldownDataForCell( Range cell );
 }
 }

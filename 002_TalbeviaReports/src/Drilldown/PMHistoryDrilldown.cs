@@ -5,10 +5,8 @@ using System.Threading.Tasks;
 using Autofac;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
-using Talbevia.Reports.Connection;
-using Talbevia.Reports.Connection.Activity;
+using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.Data;
-using Talbevia.Reports.Security;
 using Talbevia.Reports.Service;
 
 namespace Talbevia.Reports.Drilldown

@@ -9,7 +9,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 using Core = Microsoft.Office.Core;
 using Talbevia.Reports.Properties;
 
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Drilldown
 {
@@ -135,12 +135,11 @@ namespace Talbevia.Reports.Drilldown
             ((Excel.Range)row.Columns[Description]).NumberFormat = "@";
             ((Excel.Range)row.Columns[Description]).FormulaR1C1 = entity.Forecast.Description;
 
-            ((Excel.Range)row.Columns[OriginalBudgetedQuantity]).NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"\"-\"\"??_);_(@_)";
-            ((Excel.Range)row.Columns[OriginalBudgetedQuantity]).FormulaR1C1 = entity.Forecast.Qty;
-            // Subtract flips the sign of the original amount and both revised values, but not the
-            // original quantity, so a subtracted line adds its original quantity to the footer
-            // total while reducing the other three totals.
+            // Subtract flips the sign of all four figures, so a subtracted line reduces every
+            // footer total.
             var sign = entity.Subtract ? -1 : +1;
+            ((Excel.Range)row.Columns[OriginalBudgetedQuantity]).NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"\"-\"\"??_);_(@_)";
+            ((Excel.Range)row.Columns[OriginalBudgetedQuantity]).FormulaR1C1 = sign * entity.Forecast.Qty;
             ((Excel.Range)row.Columns[OriginalBudgetedAmount]).NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"\"-\"\"??_);_(@_)";
             ((Excel.Range)row.Columns[OriginalBudgetedAmount]).FormulaR1C1 = sign * entity.Forecast.CuryAmount;
             ((Excel.Range)row.Columns[RevisedBudgetedQuantity]).NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"\"-\"\"??_);_(@_)";
@@ -153,7 +152,7 @@ namespace Talbevia.Reports.Drilldown
         {
             ((Excel.Range)row.Columns[Description]).FormulaR1C1 = "Total:";
             ((Excel.Range)row.Columns[Description]).Font.Bold = true;
-            ((Excel.Range)row.Columns[Description]).HorizontalAlignment = Core.XlConstants.xlRight;
+            ((Excel.Range)row.Columns[Description]).HorizontalAlignment = Excel.XlConstants.xlRight;
             // Only the four numeric columns get totals; the label sits in Description, the last
             // text column before them.
             _helper.SetFooterAutoSum(row.Columns[OriginalBudgetedQuantity], "_(* #,##0.00_);_(* (#,##0.00);_(* \"\"-\"\"??_);_(@_)");

@@ -27,5 +27,15 @@ namespace Talbevia.Reports.ExcelInterop.Functions
         public bool ContainsTalbeviaFunction(string formula) {
             return _core.ContainsTalbeviaFunction(formula);
         }
+
+        /// <summary>
+        /// The range expansion functions: their results spill over many cells and resize, so a
+        /// drilldown neither recalculates them nor follows their precedents.
+        /// </summary>
+        private static readonly FormulaHelperCore UnNavigatableCore = new FormulaHelperCore(RangeExpansionFunctionNames.All);
+
+        public static bool ContainsUnNavigatableFunction(string formula) {
+            return UnNavigatableCore.ContainsTalbeviaFunction(formula);
+        }
     }
 }

@@ -36,6 +36,8 @@ namespace Microsoft.Office.Interop.Excel
 
         void CalculateFull();
 
+        void Goto([Optional] object Reference, [Optional] object Scroll);
+
         dynamic ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, [Optional] object ToReferenceStyle, [Optional] object ToAbsolute, [Optional] object RelativeTo);
 
         dynamic GetSaveAsFilename([Optional] object InitialFilename, [Optional] object FileFilter, [Optional] object FilterIndex, [Optional] object Title, [Optional] object ButtonText);

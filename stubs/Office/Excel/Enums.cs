@@ -173,4 +173,31 @@ namespace Microsoft.Office.Interop.Excel
         xlXmlImportElementsTruncated = 1,
         xlXmlImportValidationFailed = 2
     }
+
+    public enum XlBordersIndex
+    {
+        xlDiagonalDown = 5,
+        xlDiagonalUp = 6,
+        xlEdgeLeft = 7,
+        xlEdgeTop = 8,
+        xlEdgeBottom = 9,
+        xlEdgeRight = 10,
+        xlInsideVertical = 11,
+        xlInsideHorizontal = 12
+    }
+
+    public enum XlUnderlineStyle
+    {
+        xlUnderlineStyleNone = -4142,
+        xlUnderlineStyleSingle = 2,
+        xlUnderlineStyleDouble = -4119,
+        xlUnderlineStyleSingleAccounting = 4,
+        xlUnderlineStyleDoubleAccounting = 5
+    }
+
+    /// <summary>Excel's general constants; the add-in uses the alignment ones.</summary>
+    public enum XlConstants
+    {
+        xlRight = -4152
+    }
 }

@@ -5,5 +5,6 @@ namespace Microsoft.Office.Interop.Excel
     public partial interface Font
     {
         dynamic ThemeColor { get; set; }
+        dynamic Underline { get; set; }
     }
 }

@@ -69,5 +69,19 @@ namespace Microsoft.Office.Interop.Excel
         dynamic NavigateArrow([Optional] object TowardPrecedent, [Optional] object ArrowNumber, [Optional] object LinkNumber);
 
         dynamic ShowDependents([Optional] object Remove);
+
+        dynamic ShowPrecedents([Optional] object Remove);
+
+        dynamic FormulaR1C1 { get; set; }
+        Hyperlinks Hyperlinks { get; }
+
+        dynamic Calculate();
+        dynamic AutoFit();
+
+        /// <summary>
+        /// The accessor-style call range.set_Value(RangeValueDataType, value) of Excel's
+        /// parameterized Value property; the Value property above serves the plain form.
+        /// </summary>
+        void set_Value(object RangeValueDataType, object value);
     }
 }

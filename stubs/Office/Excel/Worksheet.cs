@@ -24,6 +24,7 @@ namespace Microsoft.Office.Interop.Excel
         bool AutoFilterMode { get; set; }
         Protection Protection { get; }
         bool ProtectContents { get; }
+        Sort Sort { get; }
 
         dynamic PivotTables([Optional] object Index);
 

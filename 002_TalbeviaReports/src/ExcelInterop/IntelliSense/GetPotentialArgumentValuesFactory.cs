@@ -7,7 +7,7 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense
     using Talbevia.Reports.Properties;
     using Talbevia.Reports.Service;
     using System.Linq;
-    using Talbevia.Reports.Connection;
+    using Talbevia.Reports.ExcelInterop.Connection;
     using Talbevia.Reports.Util;
     using Talbevia.Reports.Core.Util;
 

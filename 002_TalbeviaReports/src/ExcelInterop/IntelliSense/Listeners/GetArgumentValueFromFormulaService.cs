@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Talbevia.Reports.Util;
-using Talbevia.Reports.Util.EnumerableExtensions;
+using Talbevia.Reports.Core.Util.EnumerableExtensions;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
 {

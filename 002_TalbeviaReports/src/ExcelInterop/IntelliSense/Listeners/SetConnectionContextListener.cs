@@ -1,7 +1,6 @@
 using ExcelDna.IntelliSense;
 using System;
 using System.Reactive.Linq;
-using Talbevia.Reports.Connection;
 using Talbevia.Reports.FinancialPeriods;
 using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Util;

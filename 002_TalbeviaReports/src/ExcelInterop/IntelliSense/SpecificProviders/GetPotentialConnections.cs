@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
 {

@@ -12,10 +12,9 @@ namespace Microsoft.Office.Interop.Excel{
     [
         ComImport(),
         Guid("00020855-0000-0000-C000-000000000046"),
-        InterfaceType(ComInterfaceType.InterfaceIsIDispatch),
-        DefaultMember("_Default")
+        InterfaceType(ComInterfaceType.InterfaceIsIDispatch)
     ]
-    public interface Borders : IEnumerable
+    public partial interface Borders : IEnumerable
     {
         /// <summary>
         /// Each DispId must equal Excel's dispatch ID for the member; a different number reaches a

@@ -1,0 +1,9 @@
+namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
+{
+    /// <summary>
+    /// Suggests the sort order codes.
+    /// </summary>
+    public interface IGetPotentialSortOrders : IGetPotentialArgumentValues
+    {
+    }
+}
