@@ -49,7 +49,6 @@ namespace Microsoft.Office.Interop.Excel
         dynamic ColumnWidth { get; set; }
 
         object Select();
-        dynamic Calculate();
         object Clear();
 
         /// <summary>Returns a value (Excel's own is void) because the add-in discards it with "_ =".</summary>
