@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Talbevia.Reports.Functions.InvokeActions;
 using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.SoapApi

@@ -24,5 +24,6 @@ namespace Microsoft.Office.Interop.Excel
     {
         ListColumn this[object Index] { get; }
         int Count { get; }
+        ListColumn Add([Optional] object Position, [Optional] object AlwaysInsert);
     }
 }

@@ -75,7 +75,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                 {
                     // The session is logged out even when an upload throws; the null check covers
                     // a login that returned null.
-                    await screen?.LogoutAsync();
+                    await (screen?.LogoutAsync() ?? Task.CompletedTask);
                 }
             }
         }
@@ -101,7 +101,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
             {
                 // Only REST API errors are caught and stored; other exceptions abort the rest of
                 // the batch.
-                tran.ErrorMessage = e.ParseRestApiErrorMessage();
+                tran.ErrorMessage = AcumaticaApiUtil.ParseRestApiErrorMessage(e);
             }
         }
 
@@ -216,7 +216,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
             {
                 // Server faults are stored on the transaction rather than thrown, so the other
                 // transactions in the list are still sent.
-                tran.ErrorMessage = e.ParseScreenApiErrorMessage();
+                tran.ErrorMessage = AcumaticaApiUtil.ParseScreenApiErrorMessage(e);
             }
         }
 

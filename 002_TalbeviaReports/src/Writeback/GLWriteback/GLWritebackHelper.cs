@@ -3,16 +3,14 @@ using System.Linq;
 using Autofac;
 using Microsoft.Office.Interop.Excel;
 using System.Threading.Tasks;
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ErrorHandling;
 using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Mvvm.Services;
-using Talbevia.Reports.Shared.Models;
 using Talbevia.Reports.Util;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Properties;
-using Settings = Talbevia.Reports.Properties.Settings;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Core.Util;
 using Talbevia.Reports.ExcelInterop.Concurrency;
@@ -38,7 +36,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
             var template = new GLWritebackTemplate(worksheet);
 
             // Validate contents of the worksheet
-            var validationErrors = await template.ValidateTemplateAsync();
+            var validationErrors = await template.ValidateTemplateAsync(null, default);
             if (validationErrors.Any())
             {
                 // Duplicate messages are removed so that the same problem found in several cells

@@ -1,6 +1,5 @@
 using Autofac;
 using Talbevia.Reports.Data;
-using Talbevia.Reports.EventArguments;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using System;
@@ -10,7 +9,7 @@ using System.Linq.Expressions;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Talbevia.Reports.Connection;
+using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Templates;
 
@@ -28,10 +27,9 @@ namespace Talbevia.Reports.Writeback.GLWriteback
 
         public override string Title => Resources.GLWritebackTitle;
 
-        public override async Task WriteTemplateAsync()
+        protected override void WriteTemplateInternal()
         {
             // The base layout is written first. The named cells below are filled in afterwards.
-            await base.WriteTemplateAsync().ConfigureAwait(true);
             // If several connections are loaded, the first one is used. If none are loaded, the
             // connection cell stays empty.
             IEnumerable<AcumaticaConnection> connections = Common.GetLoadedConnections(Common.ExcelApplication.ActiveWorkbook);
@@ -50,7 +48,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
         /// single error at once. Past those checks, errors from every row are collected rather than
         /// stopping at the first.
         /// </summary>
-        protected override async Task<IEnumerable<TemplateValidationError>> GetValidationErrorsAsync()
+        protected override async Task<IReadOnlyCollection<TemplateValidationError>> GetValidationErrorsAsync(System.Threading.CancellationToken token)
         {
             List<TemplateValidationError> errors = new List<TemplateValidationError>();
             TemplateData<GLWritebackTemplateHeader, GLWritebackTemplateDetail> data = ReadData();
@@ -62,7 +60,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
             }
 
             IFindConnection connectionFinder = Common.Container.Resolve<IFindConnection>();
-            AcumaticaConnection connection = connectionFinder.FindByName(_worksheet.Parent.Name as String, data.Header.ConnectionName);
+            AcumaticaConnection connection = connectionFinder.FindByName(Worksheet.Parent.Name as String, data.Header.ConnectionName);
 
             if (connection == null)
             {
@@ -70,7 +68,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                 return errors;
             }
 
-            if (connection.Status != Models.ConnectionStatus.Open)
+            if (connection.Status != ConnectionStatus.Connected)
             {
                 errors.AddValidationError(Resources.ConnectionNotOpen, data.Header.ConnectionName);
                 return errors;
