@@ -13,6 +13,29 @@ namespace Talbevia.Reports.Core.Util
         }
 
         /// <summary>
+        /// Cuts the sequence into consecutive batches of batchSize elements; the last one may be
+        /// shorter.
+        /// </summary>
+        public static IEnumerable<IEnumerable<TElement>> SplitInBatch<TElement>(this IEnumerable<TElement> sequence, int batchSize)
+        {
+            var batch = new List<TElement>(batchSize);
+            foreach (var element in sequence)
+            {
+                batch.Add(element);
+                if (batch.Count == batchSize)
+                {
+                    yield return batch;
+                    batch = new List<TElement>(batchSize);
+                }
+            }
+
+            if (batch.Count > 0)
+            {
+                yield return batch;
+            }
+        }
+
+        /// <summary>
         /// The sequence is enumerated twice, to count and to fill, so it must yield the same
         /// elements each time.
         /// </summary>

@@ -19,6 +19,7 @@ namespace Microsoft.Office.Interop.Excel
         Workbook ActiveWorkbook { get; }
         dynamic ActiveSheet { get; }
         Range ActiveCell { get; }
+        WorksheetFunction WorksheetFunction { get; }
         Window ActiveWindow { get; }
         ProtectedViewWindow ActiveProtectedViewWindow { get; }
         dynamic Selection { get; }
@@ -78,5 +79,11 @@ namespace Microsoft.Office.Interop.Excel
     {
         int ThrottleInterval { get; set; }
         void RefreshData();
+    }
+
+    /// <summary>Excel's worksheet functions called from code.</summary>
+    public interface WorksheetFunction
+    {
+        dynamic Transpose(object Arg1);
     }
 }

@@ -29,6 +29,9 @@ public static class ExcelIndexedProperties
     {
         /// <summary>range.Address[...], declared in 001's Range.</summary>
         public RangeAddressProperty Address => new RangeAddressProperty(range);
+
+        /// <summary>range.Offset[RowOffset, ColumnOffset], declared as get_Offset.</summary>
+        public RangeOffsetProperty Offset => new RangeOffsetProperty(range);
     }
 }
 
@@ -64,5 +67,14 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>range.Address with no arguments: the absolute A1 address.</summary>
         public static implicit operator string(RangeAddressProperty address)
             => address[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing];
+    }
+
+    public readonly struct RangeOffsetProperty
+    {
+        private readonly Range _range;
+
+        public RangeOffsetProperty(Range range) => _range = range;
+
+        public Range this[[Optional] object RowOffset, [Optional] object ColumnOffset] => _range.get_Offset(RowOffset, ColumnOffset);
     }
 }

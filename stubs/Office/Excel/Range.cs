@@ -61,6 +61,7 @@ namespace Microsoft.Office.Interop.Excel
         string get_Address([Optional] object RowAbsolute, [Optional] object ColumnAbsolute, [Optional] object ReferenceStyle, [Optional] object External, [Optional] object RelativeTo);
 
         Range get_Resize([Optional] object RowSize, [Optional] object ColumnSize);
+        Range get_Offset([Optional] object RowOffset, [Optional] object ColumnOffset);
 
         dynamic AutoFilter([Optional] object Field, [Optional] object Criteria1, [Optional, DefaultParameterValue(XlAutoFilterOperator.xlAnd)] XlAutoFilterOperator Operator, [Optional] object Criteria2, [Optional] object VisibleDropDown);
 

@@ -13,7 +13,7 @@ namespace Talbevia.Reports.Functions.Tracking
     /// <summary>
     /// Counts worksheet functions in progress and publishes each change; the count starts at 0.
     /// </summary>
-    public class ActiveFunctionsCountObservable : ManagedDisposableBase, IActiveFunctionsCountObservable
+    public class ActiveFunctionsCountObservable : ManagedDisposableBase, IActiveFunctionsCountObservable, IFunctionStartedEventSource, IFunctionFinishedEventSource
     {
         private readonly BehaviorSubject<int> _activeFunctionsCountSubject = new BehaviorSubject<int>(0);
         private readonly IDefaultScheduler _defaultScheduler;

@@ -136,7 +136,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
             return ImportGLWritebackAsync(Common.ExcelApplication.ActiveSheet);
         }
 
-        private static Lazy<IShowConfirmationDialog> _showConfirmationDialog = new Lazy<IShowConfirmationDialog>(() => Common.Container.Resolve<IShowConfirmationDialog>());
+        private static Lazy<INonThreadSafeShowMessageBox> _showConfirmationDialog = new Lazy<INonThreadSafeShowMessageBox>(() => Common.Container.Resolve<INonThreadSafeShowMessageBox>());
         private static Lazy<IMessageBoxService> _messageBoxService = new Lazy<IMessageBoxService>(() => Common.Container.Resolve<IMessageBoxService>());
         private static Lazy<ISwitchToMacroContext> _switchToMainThread = new Lazy<ISwitchToMacroContext>(() => Common.Container.Resolve<ISwitchToMacroContext>());
         private static Lazy<IMessageBoxErrorHandler> _messageBoxErrorHandler = new Lazy<IMessageBoxErrorHandler>(() => Common.Container.Resolve<IMessageBoxErrorHandler>());
