@@ -11,14 +11,22 @@ namespace Talbevia.Reports.Config
         public const string FunctionAccountGroupDescriptionHint = nameof(Resources.FunctionAccountGroupDescriptionHint);
         public const string FunctionAccountGroupHint = nameof(Resources.FunctionAccountGroupHint);
         public const string FunctionAccountGroupToIncludeHint = nameof(Resources.FunctionAccountGroupToIncludeHint);
+        public const string FunctionAccountGroupToUpdateHint = nameof(Resources.FunctionAccountGroupToUpdateHint);
+        public const string FunctionAmountHint = nameof(Resources.FunctionAmountHint);
         public const string FunctionArgumentAccountGroup = nameof(Resources.FunctionArgumentAccountGroup);
+        public const string FunctionArgumentAmount = nameof(Resources.FunctionArgumentAmount);
         public const string FunctionArgumentAsOfPeriod = nameof(Resources.FunctionArgumentAsOfPeriod);
         public const string FunctionArgumentBranch = nameof(Resources.FunctionArgumentBranch);
         public const string FunctionArgumentConnection = nameof(Resources.FunctionArgumentConnection);
         public const string FunctionArgumentCostCode = nameof(Resources.FunctionArgumentCostCode);
         public const string FunctionArgumentFromPeriod = nameof(Resources.FunctionArgumentFromPeriod);
         public const string FunctionArgumentInventoryItem = nameof(Resources.FunctionArgumentInventoryItem);
+        public const string FunctionArgumentLineDescription = nameof(Resources.FunctionArgumentLineDescription);
+        public const string FunctionArgumentPeriod = nameof(Resources.FunctionArgumentPeriod);
         public const string FunctionArgumentProject = nameof(Resources.FunctionArgumentProject);
+        public const string FunctionArgumentQuantity = nameof(Resources.FunctionArgumentQuantity);
+        public const string FunctionArgumentRevisedAmount = nameof(Resources.FunctionArgumentRevisedAmount);
+        public const string FunctionArgumentRevisedQuantity = nameof(Resources.FunctionArgumentRevisedQuantity);
         public const string FunctionArgumentRevision = nameof(Resources.FunctionArgumentRevision);
         public const string FunctionArgumentTask = nameof(Resources.FunctionArgumentTask);
         public const string FunctionArgumentToPeriod = nameof(Resources.FunctionArgumentToPeriod);
@@ -32,9 +40,11 @@ namespace Talbevia.Reports.Config
         public const string FunctionFinancialPeriodHint = nameof(Resources.FunctionFinancialPeriodHint);
         public const string FunctionFinancialPeriodToHint = nameof(Resources.FunctionFinancialPeriodToHint);
         public const string FunctionForecastRevisionHint = nameof(Resources.FunctionForecastRevisionHint);
+        public const string FunctionForecastRevisionToUpdateHint = nameof(Resources.FunctionForecastRevisionToUpdateHint);
         public const string FunctionInventoryIDHint = nameof(Resources.FunctionInventoryIDHint);
         public const string FunctionInventoryItemDescriptionHint = nameof(Resources.FunctionInventoryItemDescriptionHint);
         public const string FunctionInventoryItemToIncludeHint = nameof(Resources.FunctionInventoryItemToIncludeHint);
+        public const string FunctionInventoryItemToUpdateHint = nameof(Resources.FunctionInventoryItemToUpdateHint);
         public const string FunctionPMCategoryHint = nameof(Resources.FunctionPMCategoryHint);
         public const string FunctionProjectBeginningAmountHint = nameof(Resources.FunctionProjectBeginningAmountHint);
         public const string FunctionProjectBeginningQuantityHint = nameof(Resources.FunctionProjectBeginningQuantityHint);
@@ -72,10 +82,18 @@ namespace Talbevia.Reports.Config
         public const string FunctionProjectTaskPlannedStartDateHint = nameof(Resources.FunctionProjectTaskPlannedStartDateHint);
         public const string FunctionProjectTaskStartDateHint = nameof(Resources.FunctionProjectTaskStartDateHint);
         public const string FunctionProjectToIncludeHint = nameof(Resources.FunctionProjectToIncludeHint);
+        public const string FunctionProjectToUpdateHint = nameof(Resources.FunctionProjectToUpdateHint);
         public const string FunctionProjectTurnoverAmountHint = nameof(Resources.FunctionProjectTurnoverAmountHint);
         public const string FunctionProjectTurnoverQuantityHint = nameof(Resources.FunctionProjectTurnoverQuantityHint);
+        public const string FunctionProjectWritebackLineDescriptionHint = nameof(Resources.FunctionProjectWritebackLineDescriptionHint);
+        public const string FunctionQuantityHint = nameof(Resources.FunctionQuantityHint);
+        public const string FunctionRevisedAmountHint = nameof(Resources.FunctionRevisedAmountHint);
+        public const string FunctionRevisedQuantityHint = nameof(Resources.FunctionRevisedQuantityHint);
         public const string FunctionTaskIDHint = nameof(Resources.FunctionTaskIDHint);
         public const string FunctionTaskToIncludeHint = nameof(Resources.FunctionTaskToIncludeHint);
+        public const string FunctionTaskToUpdateHint = nameof(Resources.FunctionTaskToUpdateHint);
         public const string FunctionUseProjectCurrencyHint = nameof(Resources.FunctionUseProjectCurrencyHint);
+        public const string FunctionWritebackProjectForecastHint = nameof(Resources.FunctionWritebackProjectForecastHint);
+        public const string UpdateProjectBudget = nameof(Resources.UpdateProjectBudget);
     }
 }
