@@ -11,7 +11,7 @@ namespace Talbevia.Reports.Connection
     /// per-connection services resolved through Context are this connection's own. It also keeps
     /// the results of the worksheet functions computed on the connection.
     /// </summary>
-    public sealed class ConnectionScope : ManagedAsyncDisposableBase, IConnectionScope, Talbevia.Reports.ExcelInterop.Connection.IConnectionScope
+    public sealed class ConnectionScope : ManagedAsyncDisposableBase, IConnectionScope
     {
         private readonly ILifetimeScope _context;
 
