@@ -11,6 +11,15 @@ namespace ExcelDna.Integration.CustomUI
     public abstract class ExcelRibbon
     {
         /// <summary>
+        /// The ribbon's customUI XML. Excel-DNA's own answer comes from the add-in's .dna file, which
+        /// the stand-in has none of: a ribbon that has XML overrides this.
+        /// </summary>
+        public virtual string GetCustomUI(string RibbonID)
+        {
+            return null;
+        }
+
+        /// <summary>
         /// Called by the host as Excel begins to close; subclasses override it and call the base,
         /// which has nothing of its own to release here (no COM add-in connection).
         /// </summary>
