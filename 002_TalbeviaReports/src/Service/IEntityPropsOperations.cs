@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Microsoft.OData.Edm;
-using Talbevia.Reports.DynamicProperties;
 
 namespace Talbevia.Reports.Service
 {

@@ -55,22 +55,19 @@ namespace Talbevia.Reports.Util
                 PropertyInfo indexedAttributeNameProperty = typeof(SQLite.IndexedAttribute).GetProperty(nameof(SQLite.IndexedAttribute.Name));
                 PropertyInfo indexedAttributeOrderProperty = typeof(SQLite.IndexedAttribute).GetProperty(nameof(SQLite.IndexedAttribute.Order));
                 PropertyInfo indexedAttributeUniqueProperty = typeof(SQLite.IndexedAttribute).GetProperty(nameof(SQLite.IndexedAttribute.Unique));
-                PropertyInfo indexedAttributeIsNullableProperty = typeof(SQLite.IndexedAttribute).GetProperty(nameof(SQLite.IndexedAttribute.IsNullable));
 
                 var indexedAttribute = new CustomAttributeBuilder(indexedAttributeCtor, new object[] { },
                     new PropertyInfo[]
                     {
                         indexedAttributeNameProperty, 
                         indexedAttributeOrderProperty, 
-                        indexedAttributeUniqueProperty,
-                        indexedAttributeIsNullableProperty
+                        indexedAttributeUniqueProperty
                     },
                     new object[]
                     {
                         tb.Name + "_UK", 
                         keyIndex,
-                        true,
-                        (propertyType == typeof(string) || Nullable.GetUnderlyingType(propertyType) != null)
+                        true
                     });
 
                 propertyBuilder.SetCustomAttribute(indexedAttribute);
