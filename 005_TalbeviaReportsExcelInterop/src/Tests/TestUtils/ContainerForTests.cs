@@ -26,7 +26,7 @@ namespace Talbevia.Reports.ExcelInterop.Tests.TestUtils
         public static IContainer Build(Application application, Action<ContainerBuilder> onBeforeBuild = null)
         {
             var mainThreadId = Thread.CurrentThread.ManagedThreadId;
-            return CompositionRoot.BuildContainer(builder =>
+            return Talbevia.NX.Tools.CompositionRoot.BuildContainer(builder =>
             {
                 DropShowDialogService(builder);
                 builder.RegisterInstance(Mock.Of<IGetExcelApplication>(x => x.Application == application));
