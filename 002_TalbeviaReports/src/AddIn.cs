@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices.ComTypes;
+using System.Windows.Forms;
 using Autofac;
 using ExcelDna.ComInterop;
 using ExcelDna.Integration;
@@ -8,6 +9,7 @@ using Talbevia.Reports.Core;
 using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.Functions.Registration;
+using Talbevia.Reports.Properties;
 using Application = Microsoft.Office.Interop.Excel.Application;
 
 namespace Talbevia.Reports
@@ -66,9 +68,10 @@ namespace Talbevia.Reports
 
         static void ReportError(Exception ex)
         {
+            // Before the container is built only a plain message box can tell.
             if (ServiceLocator.Container == null)
             {
-                Console.Error.WriteLine(ex);
+                MessageBox.Show(ex.ToString(), Resources.ErrorTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 

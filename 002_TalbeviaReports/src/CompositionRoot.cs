@@ -76,6 +76,17 @@ using Talbevia.Reports.ExcelInterop.Refresh;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.View;
 using Talbevia.Reports.ExcelInterop.ViewModel;
+using Talbevia.Reports.Core.EnvironmentVariables;
+using Talbevia.Reports.Filesystem;
+using Talbevia.Reports.ExcelInterop.WorkbookSettings;
+using Talbevia.Reports.ExcelInterop.VbaCallbacks;
+using Talbevia.Reports.ExcelInterop.Mvvm;
+using Talbevia.Reports.Core.Shutdown;
+using Talbevia.Reports.Core.RuntimeEnvironment;
+using Talbevia.Reports.Core.Logging;
+using Talbevia.Reports.Core.Distribution;
+using Talbevia.Reports.Core.Analytics.Upselling;
+using Talbevia.Reports.Core.Analytics;
 
 namespace Talbevia.Reports
 {
@@ -125,6 +136,7 @@ namespace Talbevia.Reports
                 RegisterWorkbookMultiConnectionServices,
                 RegisterHideZeroRangesServices,
                 RegisterStartupServices,
+                RegisterSharedPartServices,
                 onBeforeBuild,
             };
 
@@ -278,6 +290,82 @@ namespace Talbevia.Reports
             builder.RegisterSingleton<HideZeroRangesForCurrentSelection, IHideZeroRangesForCurrentSelection>();
         }
 
+        /// <summary>
+        /// The services of Core, ExcelInterop and Distribution that the services registered above
+        /// depend on and no other group registers: the workbook's connections and options, the
+        /// licence, scopes, progress, shutdown and the filesystem.
+        /// </summary>
+        private void RegisterSharedPartServices(ContainerBuilder builder)
+        {
+            builder.RegisterSingleton<WorkbookConnectionsManager, IWorkbookConnectionsManager>();
+            builder.RegisterSingleton<WorkbookOptionsManager, IWorkbookOptionsManager>();
+            builder.RegisterSingleton<ShutdownIndicator, IShutdownCancellationManager, IShutdownIndicator>();
+            builder.RegisterSingleton<ErrorTelemetryService, IErrorTelemetry>();
+            builder.RegisterPerConnectionScope<TelemetryService, ITelemetry>();
+            builder.RegisterPerDependency<AnalyticsMultipleItemProcessingScope, IAnalyticsMultipleItemProcessingScope>();
+            builder.RegisterPerDependency<AnalyticsOperationTrackingScope, IAnalyticsOperationTrackingScope>();
+            builder.RegisterSingleton<DebugLogger, IDebugLogger>();
+            builder.RegisterSingleton<SystemInformationService, ISystemInformation>();
+            builder.RegisterSingleton<ScheduledDistributionSettings, IScheduledDistributionSettings>();
+            builder.RegisterSingleton<GetTalbeviaAppDataPath, IGetTalbeviaAppDataPath>();
+            builder.RegisterSingleton<DeleteFileService, IDeleteFile>();
+            builder.RegisterSingleton<DoesFileExistService, IDoesFileExist>();
+            builder.RegisterSingleton<IsOneDrivePathService, IIsOneDrivePath>();
+            builder.RegisterSingleton<ValidateFileExistsService, IValidateFileExists>();
+            builder.RegisterSingleton<ReadBytesFromZippedFileService, IReadBytesFromZippedFile>();
+            builder.RegisterSingleton<OpenUriService, IOpenUri>();
+            builder.RegisterSingleton<DelayService, IDelay>();
+            builder.RegisterSingleton<ResetConnectionScopeService, IResetConnectionScope>();
+            builder.RegisterSingleton<DoesContainFunctionService, IDoesContainFunctionService>();
+            builder.RegisterSingleton<FormulaHelper, IFormulaHelper>();
+            builder.RegisterSingleton<ActivateService, IActivate>();
+            builder.RegisterSingleton<AddWorksheetService, IAddWorksheet>();
+            builder.RegisterSingleton<CloseWorkbookService, ICloseWorkbook>();
+            builder.RegisterSingleton<EnsureCalculationFinishedService, IEnsureCalculationFinished>();
+            builder.RegisterSingleton<FindWorkbookService, IFindWorkbook>();
+            builder.RegisterSingleton<GetReferenceComponentsService, IGetReferenceComponents>();
+            builder.RegisterSingleton<IsWorkbookOpenService, IIsWorkbookOpen>();
+            builder.RegisterPerDependency<TemporarilyUnselectSelectedSheetsScope, ITemporarilyUnselectSelectedSheetsScope>();
+            builder.RegisterGeneric(typeof(ExcelScopeFactory<>)).As(typeof(IExcelScopeFactory<>)).InstancePerDependency();
+            builder.RegisterGeneric(typeof(ExcelScopeFactory<,>)).As(typeof(IExcelScopeFactory<,>)).InstancePerDependency();
+            builder.RegisterGeneric(typeof(ExcelScopeFactory<,,>)).As(typeof(IExcelScopeFactory<,,>)).InstancePerDependency();
+            builder.RegisterSingleton<Talbevia.Reports.ExcelInterop.WorkbookCopying.HandleProcessCorruptedState, IHandleProcessCorruptedState>();
+            builder.RegisterSingleton<CopySpillingRangeService, ICopySpillingRangeService>();
+            builder.RegisterSingleton<DoesRangeOnlyContainBlankValues, IDoesRangeOnlyContainBlankValues>();
+            builder.RegisterSingleton<GetSpillInfoService, IGetSpillInfo>();
+            builder.RegisterSingleton<IterateRangeValuesService, IIterateRangeValues>();
+            builder.RegisterSingleton<AutoHideZeroRangesProcessor, IAutoHideZeroRangesProcessor>();
+            builder.RegisterSingleton<ProcessBlanksService, IProcessBlanks>();
+            builder.RegisterSingleton<UnhideAllRowsOrColumnsService, IUnhideAllRowsOrColumns>();
+            builder.RegisterSingleton<PrimaryProgressService, IPrimaryProgressEventSource, IPrimaryProgressObservable>();
+            builder.RegisterSingleton<AwaitableRelayCommandFactory, IAwaitableRelayCommandFactory>();
+            builder.RegisterPerDependency<AttachmentsCleanupScope, IAttachmentsCleanupScope>();
+            builder.RegisterSingleton<ExportWorkbookAndItsAttachmentsToPdf, IExportWorkbookAndItsAttachmentsToPdf>();
+            builder.RegisterSingleton<LicenseStatusProvider, ILicenseStatusProvider>();
+            builder.RegisterSingleton<LicenseToStatusConverter, ILicenseToStatusConverter>();
+            builder.RegisterSingleton<ReadLicenseFromFileService, IReadLicenseFromFile>();
+            builder.RegisterPerConnectionScope<HasLicensingSwitchService, IHasLicensingSwitch>();
+            builder.RegisterPerConnectionScope<GetAdvancedFeaturesAvailableService, IGetAdvancedFeaturesAvailable>();
+            builder.RegisterSingleton<EnsureAdvancedFeaturesAvailableForWorkbookConnectionsService, IEnsureAdvancedFeaturesAvailableForWorkbookConnections>();
+            builder.RegisterSingleton<PotentialLicenseUpsellingService, IPotentialLicenseUpselling>();
+            builder.RegisterSingleton<TrackUpsellingOpportunityService, ITrackUpsellingOpportunity>();
+            builder.RegisterSingleton<AnalyticsCustomEventTrackingServiceCore, IAnalyticsCustomEventTrackingServiceCore>();
+            builder.RegisterSingleton<AnalyticsTrackErrorWrapper, IAnalyticsTrackErrorWrapper>();
+            builder.RegisterSingleton<AnalyticsTrackEventWrapper, IAnalyticsTrackEventWrapper>();
+            builder.RegisterSingleton<TalbeviaEnvironmentVariableManager, ITalbeviaEnvironmentVariableManager>();
+            builder.RegisterSingleton<GetEnvironmentVariables, IGetEnvironmentVariables>();
+            builder.RegisterSingleton<GetLastFileWriteTimeService, IGetLastFileWriteTime>();
+            builder.RegisterPerDependency<ReleaseComObjectScope, IReleaseComObjectScope>();
+            builder.RegisterSingleton<DistributionAttachmentsManager, IDistributionAttachmentsManager>();
+            builder.RegisterSingleton<GetUniqueWorksheetNameService, IGetUniqueWorksheetName>();
+            builder.RegisterSingleton<SanitizeWorksheetNameService, ISanitizeWorksheetName>();
+            builder.RegisterSingleton<RefreshRtdAndGiveFunctionsChanceToReturnValueService, IRefreshRtdAndGiveFunctionsChanceToReturnValueService>();
+            builder.RegisterPerDependency<DoesRangeOnlyContainValuesSatisfyingPredicate, IDoesRangeOnlyContainValuesSatisfyingPredicate>();
+            builder.RegisterSingleton<GetFormulasConstantsAndBlanks, IGetFormulasConstantsAndBlanks>();
+            builder.RegisterSingleton<MessageDialogService, IMessageDialogService>();
+            builder.RegisterSingleton<PreventProductionExceptionService, IPreventProductionException>();
+        }
+
         private void RegisterStartupServices(ContainerBuilder builder)
         {
             builder.RegisterSingleton<IsRefreshRequiredAfterPresettingConnectionsService, IIsRefreshRequiredAfterPresettingConnections>();
@@ -320,7 +408,7 @@ namespace Talbevia.Reports
             // No lifetime is given here, so Autofac uses its default of one new instance per
             // dependency. The same applies to the next line.
             builder.RegisterType<InvalidateRibbonService>().As<IInvalidateRibbon>();
-            builder.RegisterType<GetExcelApplication>().As<IGetExcelApplication>();
+            builder.RegisterType<GetExcelApplication>().As<IGetExcelApplication>().SingleInstance();
 
             // One registration backs the started and finished event sources and the active count
             // observable.
@@ -648,7 +736,12 @@ namespace Talbevia.Reports
             builder.RegisterType<ProjectForecastUpdateBudgetModelConverter>().As<IProjectForecastUpdateBudgetModelConverter>().SingleInstance();
             builder.RegisterType<DisableWarningsContext>().As<IDisableWarningsContext>().SingleInstance();
             builder.RegisterPerDependency<DisableWarningsScope, IDisableWarningsScope>();
-            builder.RegisterType<ShowDialogService>().As<IShowDialog>().SingleInstance();
+            // Created by reflection when first resolved: building the container doesn't read the
+            // service's methods, which name WPF's Window (Mono, which has no WPF, can't load them).
+            builder.Register(c => (IShowDialog)Activator.CreateInstance(typeof(ShowDialogService), c.Resolve<IIsVbaExecutionContext>(),
+                    c.Resolve<ISwitchToMainThread>(), c.Resolve<IGetActiveWindowHandle>(), c.Resolve<IPreventProductionException>(),
+                    c.Resolve<Talbevia.Reports.Core.Distribution.IScheduledDistributionSettings>()))
+                .As<IShowDialog>().SingleInstance();
             // The editors below have no lifetime given, so Autofac creates a new instance for each
             // resolve.
             builder.RegisterType<ConnectionManager>().As<IConnectionManager>();

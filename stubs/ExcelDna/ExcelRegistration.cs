@@ -37,7 +37,7 @@ namespace ExcelDna.Registration
                 .SelectMany(ExcelDnaHost.GetLoadableTypes)
                 .Where(t => t.IsClass)
                 .SelectMany(PublicStaticMethods)
-                .Where(m => !m.ContainsGenericParameters && m.IsDefined(typeof(ExcelFunctionAttribute), inherit: false))
+                .Where(IsWorksheetFunction)
                 .Select(m => new ExcelFunctionRegistration(m))
                 .ToList();
         }
@@ -55,6 +55,22 @@ namespace ExcelDna.Registration
             catch (TypeLoadException)
             {
                 return Array.Empty<MethodInfo>();
+            }
+        }
+
+        /// <summary>
+        /// False too for a method the runtime can't load (under Mono, one whose signature names a
+        /// WPF type: reading it throws FileNotFoundException for PresentationFramework).
+        /// </summary>
+        private static bool IsWorksheetFunction(MethodInfo method)
+        {
+            try
+            {
+                return method.IsDefined(typeof(ExcelFunctionAttribute), inherit: false) && !method.ContainsGenericParameters;
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+                return false;
             }
         }
 

@@ -165,7 +165,7 @@ public static class CompositionRoot
         // The interface is written with its full namespace to name the Core analytics ITelemetry.
         // Removing the qualifier is only safe while no other imported namespace declares an
         // interface with the same name.
-        builder.RegisterPerConnectionScope<NxTelemetryService, Talbevia.Reports.Core.Analytics.ITelemetry>();
+        builder.RegisterPerConnectionScope<Talbevia.Reports.Core.Analytics.TelemetryService, Talbevia.Reports.Core.Analytics.ITelemetry>();
         builder.RegisterSingleton<ManagePersistentUserInfo, IManagePersistentUserInfo>();
         builder.RegisterSingleton<GetPersistentUserInfoStoragePath, IGetPersistentUserInfoStoragePath>();
         builder.RegisterSingleton<NxPersistentUserInfoSerializer, IPersistentUserInfoSerializer>();

@@ -6,6 +6,7 @@ using Talbevia.Reports.Database;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Cache
 {
@@ -19,7 +20,7 @@ namespace Talbevia.Reports.Cache
 		where TEntity : class, IEntityWithLastModifiedDateTime, new()
 	{
 		private readonly IAcumaticaConnection _connection;
-		private readonly ICancellationManager _cancellationManager;
+		private readonly IRefreshCancellationManager _cancellationManager;
 		private readonly ICacheDatabaseUpdater _cacheDatabaseUpdater;
 		private readonly IConnectionDatabaseProvider _connectionDatabaseProvider;
 		private readonly AsyncSemaphoreLocker _ensureOnlyOneWarmsUp = new AsyncSemaphoreLocker();
@@ -29,7 +30,7 @@ namespace Talbevia.Reports.Cache
 		private volatile bool _cacheWarm;
 		private bool _isDisposed;
 
-		protected CacheBase(IAcumaticaConnection connection, ICancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider)
+		protected CacheBase(IAcumaticaConnection connection, IRefreshCancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider)
 		{
 			_connection = connection;
 			_cancellationManager = cancellationManager;

@@ -6,6 +6,7 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Cache
 {
@@ -23,7 +24,7 @@ namespace Talbevia.Reports.Cache
 		private bool _isDisposed;
 
 		private AcumaticaConnection _connection;
-		private readonly ICancellationManager _cancellationManager;
+		private readonly IRefreshCancellationManager _cancellationManager;
 		private readonly ICacheDatabaseUpdater _cacheDatabaseUpdater;
 		private readonly IConnectionDatabaseProvider _connectionDatabaseProvider;
 		private bool _dbRefreshed;
@@ -50,7 +51,7 @@ namespace Talbevia.Reports.Cache
 
 		public PMForecastDetailCache(
 			AcumaticaConnection connection,
-			ICancellationManager cancellationManager,
+			IRefreshCancellationManager cancellationManager,
 			ICacheDatabaseUpdater cacheDatabaseUpdater,
 			IConnectionDatabaseProvider connectionDatabaseProvider)
 		{
@@ -199,7 +200,7 @@ namespace Talbevia.Reports.Cache
 		private bool _isDisposed;
 
 		private AcumaticaConnection _connection;
-		private readonly ICancellationManager _cancellationManager;
+		private readonly IRefreshCancellationManager _cancellationManager;
 		private readonly ICacheDatabaseUpdater _cacheDatabaseUpdater;
 		private readonly IConnectionDatabaseProvider _connectionDatabaseProvider;
 		private bool _dbRefreshed;
@@ -224,7 +225,7 @@ namespace Talbevia.Reports.Cache
 		public HashSet<PMHistoryKey> HistorySegments { get; } = new HashSet<PMHistoryKey>();
 
 		public PMBudgetCache(AcumaticaConnection connection,
-			ICancellationManager cancellationManager,
+			IRefreshCancellationManager cancellationManager,
 			ICacheDatabaseUpdater cacheDatabaseUpdater,
 			IConnectionDatabaseProvider connectionDatabaseProvider)
 		{

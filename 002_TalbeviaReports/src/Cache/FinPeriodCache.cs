@@ -2,12 +2,13 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Database;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Cache
 {
 	internal class FinPeriodCache : CacheBase<FinPeriod>
 	{
-		public FinPeriodCache(IAcumaticaConnection connection, ICancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) :
+		public FinPeriodCache(IAcumaticaConnection connection, IRefreshCancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) :
 			base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)
 		{
 			HasSegmentedKey = true;

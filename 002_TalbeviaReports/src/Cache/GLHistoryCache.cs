@@ -11,6 +11,7 @@ using Talbevia.Reports.Service;
 using Talbevia.Reports.Util.Concurrency;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Cache
 {
@@ -26,7 +27,7 @@ namespace Talbevia.Reports.Cache
 	internal class GLHistoryCache : IGLHistoryCache
 	{
 		private readonly IAcumaticaConnection _connection;
-		private readonly ICancellationManager _cancellationManager;
+		private readonly IRefreshCancellationManager _cancellationManager;
 		private readonly ICacheDatabaseUpdater _cacheDatabaseUpdater;
 		private readonly IConnectionDatabaseProvider _connectionDatabaseProvider;
 		private readonly IConnectionDatabaseWriter _connectionDatabaseWriter;
@@ -42,7 +43,7 @@ namespace Talbevia.Reports.Cache
 		private bool _isDisposed;
 
 		public GLHistoryCache(IAcumaticaConnection connection,
-			ICancellationManager cancellationManager,
+			IRefreshCancellationManager cancellationManager,
 			ICacheDatabaseUpdater cacheDatabaseUpdater,
 			IConnectionDatabaseProvider connectionDatabaseProvider,
 			IConnectionDatabaseWriter connectionDatabaseWriter,

@@ -9,6 +9,7 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Cache
 {
@@ -67,7 +68,7 @@ namespace Talbevia.Reports.Cache
 		private bool _isDisposed;
 
 		private IAcumaticaConnection _connection;
-		private readonly ICancellationManager _cancellationManager;
+		private readonly IRefreshCancellationManager _cancellationManager;
 		private readonly ICacheDatabaseUpdater _cacheDatabaseUpdater;
 		private readonly IConnectionDatabaseProvider _connectionDatabaseProvider;
 		private bool _dbRefreshed;
@@ -80,7 +81,7 @@ namespace Talbevia.Reports.Cache
 		private HashSet<int> _projectsLoaded = new HashSet<int>();
 
 		public PMHistoryCache(IAcumaticaConnection connection,
-			ICancellationManager cancellationManager,
+			IRefreshCancellationManager cancellationManager,
 			ICacheDatabaseUpdater cacheDatabaseUpdater,
 			IConnectionDatabaseProvider connectionDatabaseProvider)
 		{

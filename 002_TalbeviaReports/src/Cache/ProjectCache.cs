@@ -6,6 +6,7 @@ using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Cache
 {
@@ -22,7 +23,7 @@ namespace Talbevia.Reports.Cache
 
 		public ProjectCache(
 			AcumaticaConnection connection,
-			ICancellationManager cancellationManager,
+			IRefreshCancellationManager cancellationManager,
 			ICache<string, ProjectTask> projectTasks,
 			ICacheDatabaseUpdater cacheDatabaseUpdater,
 			IConnectionDatabaseProvider connectionDatabaseProvider) : base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)

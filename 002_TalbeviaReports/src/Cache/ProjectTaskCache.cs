@@ -3,6 +3,7 @@ using Talbevia.Reports.Cache;
 using Talbevia.Reports.Data;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Cache
 {
@@ -10,7 +11,7 @@ namespace Talbevia.Reports.Cache
 
 	internal class ProjectTaskCache : CacheBase<ProjectTask>
 	{
-		public ProjectTaskCache(AcumaticaConnection connection, ICancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) : base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)
+		public ProjectTaskCache(AcumaticaConnection connection, IRefreshCancellationManager cancellationManager, ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider) : base(connection, cancellationManager, cacheDatabaseUpdater, connectionDatabaseProvider)
 		{
 			HasSegmentedKey = true;
 		}

@@ -7,6 +7,7 @@ using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.Core;
 using Nito.Disposables;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.RestApi
 {
@@ -18,7 +19,7 @@ namespace Talbevia.Reports.RestApi
     {
         private volatile int _consumersCount;
 
-        public ConcurrentAcumaticaRequestScope(IAcumaticaConnection connection, IAuthorizationCodeFlowPrincipalManager principalManager, ICancellationManager cancellationManager, IAsyncSemaphoreLocker asyncSemaphoreLocker)
+        public ConcurrentAcumaticaRequestScope(IAcumaticaConnection connection, IAuthorizationCodeFlowPrincipalManager principalManager, IRefreshCancellationManager cancellationManager, IAsyncSemaphoreLocker asyncSemaphoreLocker)
         {
             _connection = connection;
             _principalManager = principalManager;
@@ -77,7 +78,7 @@ namespace Talbevia.Reports.RestApi
 
         private readonly IAcumaticaConnection _connection;
         private readonly IAuthorizationCodeFlowPrincipalManager _principalManager;
-        private readonly ICancellationManager _cancellationManager;
+        private readonly IRefreshCancellationManager _cancellationManager;
         private readonly IAsyncSemaphoreLocker _asyncSemaphoreLocker;
     }
 }

@@ -3,6 +3,7 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Talbevia.Reports.ErrorHandling;
 using Talbevia.Reports.Service;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.RestApi
 {
@@ -10,13 +11,13 @@ namespace Talbevia.Reports.RestApi
     {
         private readonly IAsyncPolicy _retryPolicy;
         private readonly IGetAuthorizationHeader _getAuthorizationHeader;
-        private readonly ICancellationManager _cancellationManager;
+        private readonly IRefreshCancellationManager _cancellationManager;
         private readonly HttpClient _httpClient;
 
         public IsUriAccessibleByHeadRequestService(
             IAsyncPolicy retryPolicy,
             IGetAuthorizationHeader getAuthorizationHeader,
-            ICancellationManager cancellationManager,
+            IRefreshCancellationManager cancellationManager,
             HttpClient httpClient)
         {
             _retryPolicy = retryPolicy;

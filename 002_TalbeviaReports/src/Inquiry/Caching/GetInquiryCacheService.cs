@@ -8,6 +8,7 @@ using Talbevia.Reports.Util.ResourceManagement;
 using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.Core.ResourceManagement;
 using Talbevia.Reports.ExcelInterop.WorkbookSettings;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {
@@ -20,7 +21,7 @@ namespace Talbevia.Reports.Inquiry.Caching
 		readonly IAsyncConditionalLocker _asyncConditionalLocker;
 		readonly IGetInquiryTableName _getInquiryTableName;
 		readonly IGenerateCustomInquiryType _generateCustomInquiryType;
-		readonly ICancellationManager _cancellationManager;
+		readonly IRefreshCancellationManager _cancellationManager;
 		readonly IGetEdmModel _getEdmModel;
 		readonly Func<Microsoft.OData.Edm.IEdmModel, Type, string, IInquiryOptionSet, IInquiryCache> _inquiryCacheFactory;
 		readonly ConcurrentBag<IInquiryCache> _caches = new ConcurrentBag<IInquiryCache>();
@@ -29,7 +30,7 @@ namespace Talbevia.Reports.Inquiry.Caching
 			IAsyncConditionalLocker asyncConditionalLocker,
 			IGetInquiryTableName getInquiryTableName,
 			IGenerateCustomInquiryType generateCustomInquiryType,
-			ICancellationManager cancellationManager,
+			IRefreshCancellationManager cancellationManager,
 			IGetEdmModel edmModelGetter,
 			Func<Microsoft.OData.Edm.IEdmModel, Type, string, IInquiryOptionSet, IInquiryCache> inquiryCacheFactory
 		)

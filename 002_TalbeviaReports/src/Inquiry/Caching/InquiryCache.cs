@@ -21,6 +21,7 @@ using Talbevia.Reports.Core.Concurrency;
 using Talbevia.Reports.Core.ResourceManagement;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.WorkbookSettings;
+using Talbevia.Reports.ExcelInterop.Refresh;
 
 namespace Talbevia.Reports.Inquiry.Caching
 {
@@ -32,7 +33,7 @@ namespace Talbevia.Reports.Inquiry.Caching
     {
         private readonly IAcumaticaConnection _connection;
         private readonly IDataProvider _dataProvider;
-        private readonly ICancellationManager _cancellationManager;
+        private readonly IRefreshCancellationManager _cancellationManager;
         private readonly IEdmModel _model;
         private readonly IEnsureOData2CompliantDateLiterals _ensureOdata2CompliantDateLiterals;
         private readonly ICoerceInquiryCacheKeys _coerceInquiryCacheKeys;
@@ -52,7 +53,7 @@ namespace Talbevia.Reports.Inquiry.Caching
         private readonly Dictionary<object[], object> _cache = new Dictionary<object[], object>(ObjectArrayEqualityComparer.Instance);
 
         public InquiryCache(IAcumaticaConnection connection, IDataProvider dataProvider,
-            ICancellationManager cancellationManager, IEdmModel edmModel, IEnsureOData2CompliantDateLiterals ensureOdata2CompliantDateLiterals,
+            IRefreshCancellationManager cancellationManager, IEdmModel edmModel, IEnsureOData2CompliantDateLiterals ensureOdata2CompliantDateLiterals,
             ICoerceInquiryCacheKeys coerceGICacheKeys, IAsyncConditionalLocker ensureOnlyOneWarmsUp,
             ICacheDatabaseUpdater cacheDatabaseUpdater, IConnectionDatabaseProvider connectionDatabaseProvider, Type giType,
             string cacheFilter, IInquiryOptionSet options)

@@ -2,19 +2,18 @@ using System;
 using System.Collections.Generic;
 using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.Extensibility;
-using Talbevia.Reports.Core.Analytics;
 
-namespace Talbevia.NX.Tools.Analytics
+namespace Talbevia.Reports.Core.Analytics
 {
     /// <summary>
     /// One client per connection scope. Its configuration has no instrumentation key, so the
     /// client records context but sends nothing.
     /// </summary>
-    public class NxTelemetryService : ITelemetry, IDisposable
+    public class TelemetryService : ITelemetry, IDisposable
     {
         private readonly TelemetryConfiguration _configuration = new();
 
-        public NxTelemetryService() => Instance = new TelemetryClient(_configuration);
+        public TelemetryService() => Instance = new TelemetryClient(_configuration);
 
         public TelemetryClient Instance { get; }
 
