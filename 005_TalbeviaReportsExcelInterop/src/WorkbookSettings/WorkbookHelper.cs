@@ -4,6 +4,7 @@ using Microsoft.Office.Interop.Excel;
 using System;
 using System.Runtime.InteropServices;
 using Talbevia.Reports.Core;
+using Talbevia.Reports.Core.ResourceManagement;
 using Talbevia.Reports.ExcelInterop.ZeroesHiding;
 using Binder = Microsoft.CSharp.RuntimeBinder.Binder;
 using Convert = System.Convert;
@@ -52,10 +53,10 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookSettings
                 }
                 // Non-matching sheets are released right away; the matching one is kept because it
                 // is returned to the caller.
-                Marshal.ReleaseComObject(wsheet);
+                new ReleaseComObjectScope(wsheet).Dispose();
             }
 
-            Marshal.ReleaseComObject(sheets);
+            new ReleaseComObjectScope(sheets).Dispose();
 
             if (ws == null && (createIfNotFound))
             {
