@@ -1,15 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
-using ExcelDna.Integration;
 using ExcelDna.Registration;
-using ExcelHost;
 using FluentAssertions;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Talbevia.Reports.Core;
+using Talbevia.Reports.Tests;
 using Talbevia.Reports.ExcelInterop.Connection;
-using Program = ExcelHost.Program;
 
 namespace Talbevia.Reports
 {
@@ -20,25 +18,13 @@ namespace Talbevia.Reports
     [TestClass]
     public class AddInTests
     {
-        private readonly StringWriter _output = new StringWriter();
-        private HostApplication _application;
-        private Program _host;
+        private ReportsHostForTests _host;
 
         [TestInitialize]
-        public void Start()
-        {
-            _application = HostApplication.New();
-            _host = new Program(_application, _output);
-            Run($"load {typeof(AddIn).Assembly.Location}", "new");
-        }
+        public void Start() => _host = new ReportsHostForTests();
 
         [TestCleanup]
-        public void Stop()
-        {
-            Run("quit");
-            ExcelDnaHost.SetMacroQueue(null);
-            ServiceLocator.Container = null;
-        }
+        public void Stop() => _host.Dispose();
 
         [TestMethod]
         public void AutoOpen__Registers_Localized_Functions__Builds_The_Container__A_Cell_Computes_UNIQUEBYPATTERN()
@@ -47,23 +33,23 @@ namespace Talbevia.Reports
                 .FunctionAttribute.Description.Should().Be("Account name from the system");
             Common.Container.Should().NotBeNull().And.BeSameAs(ServiceLocator.Container);
 
-            Run("set Sheet1!A1 10-100", "set Sheet1!A2 20-100", "set Sheet1!A3 10-200",
+            _host.Run("set Sheet1!A1 10-100", "set Sheet1!A2 20-100", "set Sheet1!A3 10-200",
                 "set Sheet1!B1 =UNIQUEBYPATTERN(A1:A3,\"##-???\")", "print Sheet1!B1:B2");
 
-            Printed().Should().EndWith(new[] { "10", "20" });
+            _host.Printed().Should().EndWith(new[] { "10", "20" });
         }
 
         [TestMethod]
         public void Workbook_Opened__Its_Connections_Loaded__Ribbon_ClearCache_Empties_Their_Function_Results()
         {
             var path = Path.Combine(Path.GetTempPath(), $"reports-{Guid.NewGuid():N}.xml");
-            var connection = new AcumaticaConnection("Demo", "http://127.0.0.1:5080", "Demo", "admin", null, ConnectionStatus.Connected) { ID = Guid.NewGuid() };
-            Common.SaveConnectionsToWorkbook(_application.ActiveWorkbook, new[] { connection });
+            var connection = new AcumaticaConnection("Demo", "http://127.0.0.1:5080", "Demo", "tester", null, ConnectionStatus.Connected) { ID = Guid.NewGuid() };
+            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
             try
             {
-                Run($"save {path}", "close", $"open {path}");
+                _host.Run($"save {path}", "close", $"open {path}");
 
-                var loaded = Common.GetLoadedConnections(_application.ActiveWorkbook).Single();
+                var loaded = Common.GetLoadedConnections(_host.Application.ActiveWorkbook).Single();
                 loaded.Name.Should().Be("Demo");
                 loaded.Url.Should().Be("http://127.0.0.1:5080");
                 loaded.ID.Should().Be(connection.ID);
@@ -71,7 +57,7 @@ namespace Talbevia.Reports
                 loaded.Status = ConnectionStatus.Connected;
                 var results = Common.GetConnectionScope(loaded).FunctionResultCache;
                 results[new FunctionCallInfo("ACCOUNTNAME", new object[] { "Demo", "1000" })] = "Cash";
-                Run("ribbon ClearCache");
+                _host.Run("ribbon ClearCache");
                 results.Should().BeEmpty();
             }
             finally
@@ -83,19 +69,10 @@ namespace Talbevia.Reports
         [TestMethod]
         public void Function_Naming_A_Connection_The_Workbook_Does_Not_Hold__Shows_The_Connection_Not_Found_Error()
         {
-            Run("set Sheet1!A1 =ACCOUNTNAME(\"Nope\",\"1000\")", "print Sheet1!A1");
+            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Nope\",\"1000\")", "print Sheet1!A1");
 
-            Printed().Last().Should().Be("Talbevia Reports ERROR: Connection Nope is not found in the workbook");
+            _host.Printed().Last().Should().Be("Talbevia Reports ERROR: Connection Nope is not found in the workbook");
         }
 
-        private void Run(params string[] commands)
-        {
-            foreach (var command in commands)
-            {
-                _host.Execute(command);
-            }
-        }
-
-        private string[] Printed() => _output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
     }
 }

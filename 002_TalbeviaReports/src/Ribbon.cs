@@ -36,13 +36,15 @@ namespace Talbevia.Reports
       <tab id=""TalbeviaReports"" getLabel=""GetRibbonName"">
         <group id=""ConnectionsGroup"" getLabel=""GetLocalizedLabel"">
           <button id=""ConnectionManager"" getLabel=""GetLocalizedLabel"" onAction=""OnConnectionManager"" getEnabled=""GetEnabledWorkbookOpen"" />
-          <button id=""Options"" getLabel=""GetLocalizedLabel"" onAction=""OnOptions"" getEnabled=""GetEnabledWorkbookOpen"" />
           <button id=""ClearCache"" getLabel=""GetLocalizedLabel"" onAction=""OnClearCache"" getEnabled=""GetEnabledWorkbookOpen"" />
           <menu id=""RefreshAll"" getLabel=""GetLocalizedLabel"" getEnabled=""GetEnabledWorkbookOpen"">
             <button id=""RefreshSmart"" getLabel=""GetLocalizedLabel"" onAction=""OnRefreshSmart"" />
             <button id=""RefreshFull"" getLabel=""GetLocalizedLabel"" onAction=""OnRefreshFull"" />
             <button id=""RefreshCancel"" getLabel=""GetLocalizedLabel"" onAction=""OnRefreshCancel"" />
           </menu>
+        </group>
+        <group id=""OptionsGroup"" getLabel=""GetLocalizedLabel"">
+          <button id=""Options"" getLabel=""GetLocalizedLabel"" onAction=""OnOptions"" getEnabled=""GetEnabledWorkbookOpen"" />
         </group>
         <group id=""WritebackGroup"" getLabel=""GetLocalizedLabel"">
           <menu id=""GLWriteBack"" getLabel=""GetLocalizedLabel"" getEnabled=""GetEnabledWorkbookOpen"">

@@ -143,7 +143,7 @@ namespace ExcelDna.Integration
 
         /// <summary>
         /// Loads an add-in assembly as Excel-DNA does: records the calling thread as the main
-        /// thread (<see cref="ExcelDnaUtil.MainManagedThreadId"/>, first load only), then creates
+        /// thread (<see cref="ExcelDnaUtil.MainManagedThreadId"/>, when no other add-in is loaded), then creates
         /// each public, concrete <see cref="IExcelAddIn"/> class of the assembly (public
         /// parameterless constructor) and calls its AutoOpen. An exception from AutoOpen reaches
         /// the caller. Returns the add-in objects created.
@@ -161,7 +161,7 @@ namespace ExcelDna.Integration
                     throw new InvalidOperationException($"The add-in assembly {assembly.GetName().Name} is already loaded.");
                 }
 
-                ExcelDnaUtil.RecordMainManagedThread(Thread.CurrentThread.ManagedThreadId);
+                ExcelDnaUtil.RecordMainManagedThread(Thread.CurrentThread.ManagedThreadId, isFirstLoad: LoadedAssemblies.Count == 0);
                 // Recorded before AutoOpen, which registers the assembly's functions.
                 LoadedAssemblies.Add(assembly);
                 OpenAddIns.Add(assembly, addIns);

@@ -65,8 +65,20 @@ namespace ExcelDna.Integration
             }
         }
 
-        /// <summary>Records the main thread once; later loads keep the first one.</summary>
-        internal static void RecordMainManagedThread(int managedThreadId) =>
-            Interlocked.CompareExchange(ref _mainManagedThreadId, managedThreadId, 0);
+        /// <summary>
+        /// Records the main thread: the first load's, or, once every add-in was unloaded, the
+        /// thread of the host that loads one again.
+        /// </summary>
+        internal static void RecordMainManagedThread(int managedThreadId, bool isFirstLoad)
+        {
+            if (isFirstLoad)
+            {
+                Volatile.Write(ref _mainManagedThreadId, managedThreadId);
+            }
+            else
+            {
+                Interlocked.CompareExchange(ref _mainManagedThreadId, managedThreadId, 0);
+            }
+        }
     }
 }
