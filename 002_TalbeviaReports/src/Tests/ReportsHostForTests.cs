@@ -3,6 +3,7 @@ using System.IO;
 using ExcelDna.Integration;
 using ExcelHost;
 using Talbevia.Reports.Core;
+using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Tests
 {
@@ -37,6 +38,8 @@ namespace Talbevia.Reports.Tests
         public void Dispose()
         {
             Run("quit");
+            // Connection scopes are kept per process (by server, tenant and user): the next host starts without them.
+            ConnectionScopeManager.ClearAllScopesAsync().GetAwaiter().GetResult();
             ExcelDnaHost.SetMacroQueue(null);
             ServiceLocator.Container = null;
         }
