@@ -180,12 +180,11 @@ namespace Talbevia.Reports
                 EnsureSpecified(arguments.FromPeriod, Resources.FunctionArgumentFromPeriod);
                 EnsureSpecified(arguments.ToPeriod, Resources.FunctionArgumentToPeriod);
 
-                // Swaps the period from "MMYYYY" order into "YYYYMM" order so that ordinal string
-                // comparison sorts periods by year and then month. For example, "032024" becomes
-                // "202403". It assumes the input has at least three characters, with the
-                // two-character month first and the year starting at index 3.
-                arguments.FromPeriod = arguments.FromPeriod.Substring(3) + arguments.FromPeriod.Substring(0, 2);
-                arguments.ToPeriod = arguments.ToPeriod.Substring(3) + arguments.ToPeriod.Substring(0, 2);
+                // Swaps the period from "MM-YYYY" or "MMYYYY" order into "YYYYMM" order, the order
+                // of the cache's period keys, so that string comparison sorts periods by year and
+                // then month. For example, "03-2024" and "032024" both become "202403".
+                arguments.FromPeriod = arguments.FromPeriod.Replace("-", "").Substring(2) + arguments.FromPeriod.Substring(0, 2);
+                arguments.ToPeriod = arguments.ToPeriod.Replace("-", "").Substring(2) + arguments.ToPeriod.Substring(0, 2);
 
                 foreach (var project in projects)
                 {
@@ -231,11 +230,12 @@ namespace Talbevia.Reports
             await _ensureFinancialPeriodExists.EnsureExistsAsync(arguments.FromPeriod);
             await _ensureFinancialPeriodExists.EnsureExistsAsync(arguments.ToPeriod);
 
-            // Same reorder as the forecast branch, for example "112023" to "202311". It runs after
-            // EnsureExistsAsync, so the existence check sees the period in its original form.
-            // Moving this line above that check would look up the reordered string instead.
-            arguments.FromPeriod = arguments.FromPeriod.Substring(3) + arguments.FromPeriod.Substring(0, 2);
-            arguments.ToPeriod = arguments.ToPeriod.Substring(3) + arguments.ToPeriod.Substring(0, 2);
+            // Same reorder as the forecast branch, for example "11-2023" or "112023" to "202311".
+            // It runs after EnsureExistsAsync, so the existence check sees the period in its
+            // original form. Moving this line above that check would look up the reordered string
+            // instead.
+            arguments.FromPeriod = arguments.FromPeriod.Replace("-", "").Substring(2) + arguments.FromPeriod.Substring(0, 2);
+            arguments.ToPeriod = arguments.ToPeriod.Replace("-", "").Substring(2) + arguments.ToPeriod.Substring(0, 2);
 
             foreach (var project in projects)
             {
