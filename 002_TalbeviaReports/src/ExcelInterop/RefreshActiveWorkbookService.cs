@@ -54,6 +54,9 @@ namespace Talbevia.Reports.ExcelInterop
                 _clearCachesForNonOfflineConnections.ClearCachesForNonOfflineConnections(workbookName);
             }
 
+            // Stored before the recalculation, so that LASTREFRESHDATE and LASTREFRESHBY show this refresh.
+            _updateWorkbookLastRefreshInfo.UpdateWorkbookLastRefreshInfo(workbookName);
+
             // New connection scopes, so the recalculation does not get back the function results
             // and cancelled tokens of the former ones.
             _resetWorkbookScope.ResetWorkbookScope(workbookName);
@@ -65,8 +68,6 @@ namespace Talbevia.Reports.ExcelInterop
             {
                 await _refreshPivotTablesAndExternalRanges.RefreshAsync(workbookName, cancellationToken);
             }
-
-            _updateWorkbookLastRefreshInfo.UpdateWorkbookLastRefreshInfo(workbookName);
         }
     }
 }
