@@ -58,11 +58,18 @@ namespace Talbevia.Reports
 
         /// <summary>
         /// Runs a function that needs no connection at once, on Excel's thread, without caching;
-        /// an exception reaches Excel-DNA.
+        /// an exception reaches Excel-DNA. An array result is resized as a connected function's is.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static TResult RunSynchronousConnectionless<TResult>(Func<IFunctionComputationContext, TResult> computation) =>
-            computation(CreateConnectionlessContext(GetCallingFunctionName()));
+        public static TResult RunSynchronousConnectionless<TResult>(Func<IFunctionComputationContext, TResult> computation)
+        {
+            var context = CreateConnectionlessContext(GetCallingFunctionName());
+            var result = computation(context);
+            if (result is object[,] array && context.ExcelReference != null)
+                Common.Container.Resolve<IArrayResizer>().QueueResizeJob(array, context.ExcelReference, context.CallerFunctionName, context.CellAddressR1C1);
+
+            return result;
+        }
 
         private static object Run<TResult>(string connectionName, Func<IFunctionComputationContext, Task<TResult>> computation, object[] arguments, string callerFunctionName, bool skipFunctionResultCache)
         {

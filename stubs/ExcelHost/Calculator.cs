@@ -298,7 +298,7 @@ namespace ExcelHost
                     }
 
                     _dirty.Add(cell);
-                    queue.Enqueue(new Formula.Area(cell.Sheet, cell.SpillArea ?? Rect.Cell(cell.Row, cell.Column)));
+                    queue.Enqueue(new Formula.Area(cell.Sheet, cell.SpillArea ?? cell.ArrayArea ?? Rect.Cell(cell.Row, cell.Column)));
                 }
             }
         }
@@ -317,7 +317,7 @@ namespace ExcelHost
         private void EnsureArea(Formula.Area area)
         {
             foreach (var cell in _dirty.Where(c => c.Sheet == area.Sheet
-                                                   && (area.Rect.Contains(c.Row, c.Column) || (c.SpillArea?.Intersects(area.Rect) ?? false))).ToList())
+                                                   && (area.Rect.Contains(c.Row, c.Column) || ((c.SpillArea ?? c.ArrayArea)?.Intersects(area.Rect) ?? false))).ToList())
             {
                 Ensure(cell);
             }
@@ -406,7 +406,9 @@ namespace ExcelHost
                 passed.Add(types[i] == typeof(object) ? ExcelMissing.Value : ToParameter(ExcelMissing.Value, types[i]));
             }
 
-            var caller = new ExcelReference(evaluation.Row - 1, evaluation.Row - 1, evaluation.Column - 1, evaluation.Column - 1, evaluation.Sheet.SheetId);
+            // A legacy array formula's caller is all of its cells, as Excel-DNA gives it.
+            var callerArea = evaluation.Sheet.GetCell(evaluation.Row, evaluation.Column)?.ArrayArea ?? Rect.Cell(evaluation.Row, evaluation.Column);
+            var caller = new ExcelReference(callerArea.Top - 1, callerArea.Bottom - 1, callerArea.Left - 1, callerArea.Right - 1, evaluation.Sheet.SheetId);
             ExcelDnaHost.SetSheetName(caller.SheetId, evaluation.Sheet.Workbook.Name, evaluation.Sheet.Name);
             try
             {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
+using System.Text.RegularExpressions;
 using ExcelDna.Integration;
 using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
@@ -140,6 +141,20 @@ namespace ExcelHost
         public void Calculate() => Calculator.Calculate();
 
         public Range Intersect(Range Arg1, Range Arg2) => HostRange.Intersect(Arg1, Arg2);
+
+        /// <summary>Converts the absolute R1C1 cell references (R2C3) of a formula or address to A1 ($C$2); other conversions are not made here.</summary>
+        public object ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle = null, object ToAbsolute = null, object RelativeTo = null)
+        {
+            if (FromReferenceStyle != XlReferenceStyle.xlR1C1 || !(ToReferenceStyle is XlReferenceStyle.xlA1) || !HostWorksheet.IsMissing(ToAbsolute))
+            {
+                throw new NotSupportedException("The Excel stand-in converts only from R1C1 to A1, keeping references absolute.");
+            }
+
+            return Regex.Replace(Convert.ToString(Formula, CultureInfo.InvariantCulture), @"(?<![\w.])R(\d+|\[-?\d+\])?C(\d+|\[-?\d+\])?(?![\w\[])", m =>
+                m.Groups[1].Value.StartsWith("[", StringComparison.Ordinal) || m.Groups[2].Value.StartsWith("[", StringComparison.Ordinal) || m.Groups[1].Length == 0 || m.Groups[2].Length == 0
+                    ? throw new NotSupportedException("The Excel stand-in converts only absolute R1C1 cell references to A1, not " + m.Value + ".")
+                    : "$" + CellAddress.ColumnName(int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)) + "$" + m.Groups[1].Value);
+        }
 
         public Range Union(params object[] Args) => HostRange.Union(Args.Where(a => a is Range).Cast<Range>().ToList());
 

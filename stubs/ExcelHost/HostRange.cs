@@ -232,10 +232,27 @@ namespace ExcelHost
             }
         }
 
-        /// <summary>Part of a legacy (Ctrl+Shift+Enter) array formula: none are made here.</summary>
-        public object HasArray => false;
+        /// <summary>Part of a legacy (Ctrl+Shift+Enter) array formula.</summary>
+        public object HasArray => ArrayAnchorOfFirstCell != null;
 
-        public Range CurrentArray => throw HostErrors.Failed("CurrentArray", "the cell is not part of an array formula");
+        public Range CurrentArray =>
+            New(Sheet, new[] { ArrayAnchorOfFirstCell?.ArrayArea ?? throw HostErrors.Failed("CurrentArray", "the cell is not part of an array formula") }).As<Range>();
+
+        /// <summary>Late-bound: enters a legacy array formula over the first area (reading gives the first cell's formula).</summary>
+        public object FormulaArray
+        {
+            get => FormulaOf(Sheet.GetCell(First.Top, First.Left));
+            set => Sheet.WriteArrayFormula(First, Convert.ToString(value, CultureInfo.InvariantCulture), As<Range>());
+        }
+
+        private Cell ArrayAnchorOfFirstCell
+        {
+            get
+            {
+                var cell = Sheet.GetCell(First.Top, First.Left);
+                return cell?.ArrayAnchor ?? (cell?.ArrayArea != null ? cell : null);
+            }
+        }
 
         /// <summary>Late-bound: the cell belongs to a dynamic array's spill.</summary>
         public bool HasSpill
@@ -607,6 +624,7 @@ namespace ExcelHost
         private static object FormulaOf(Cell cell) =>
             cell == null ? string.Empty
             : cell.Formula != null ? cell.FormulaText
+            : cell.ArrayAnchor != null ? cell.ArrayAnchor.FormulaText
             : cell.Value is double d ? d.ToString("R", CultureInfo.InvariantCulture)
             : CellValues.Display(cell.Value, null);
 

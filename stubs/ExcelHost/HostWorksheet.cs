@@ -293,6 +293,14 @@ namespace ExcelHost
         {
             var changed = new List<Rect>();
             var formulaCells = new List<Cell>();
+            // A legacy array formula's cells change all together, or not at all.
+            var written = new HashSet<(int Row, int Column)>(items.Select(i => (i.Row, i.Column)));
+            var arrays = items.Select(i => GetCell(i.Row, i.Column)).Select(c => c?.ArrayAnchor ?? (c?.ArrayArea != null ? c : null)).Where(a => a != null).Distinct();
+            if (arrays.Any(a => written.Count(w => a.ArrayArea.Value.Contains(w.Row, w.Column)) < a.ArrayArea.Value.RowCount * a.ArrayArea.Value.ColumnCount))
+            {
+                throw HostErrors.Failed("Value", "you can't change part of an array");
+            }
+
             foreach (var (row, column, input) in items)
             {
                 // A Formula comes parsed already (one formula written into many cells).
@@ -323,6 +331,12 @@ namespace ExcelHost
                 }
 
                 cell = cell ?? EnsureCell(row, column);
+                if (cell.ArrayArea is Rect array)
+                {
+                    ClearArray(cell);
+                    changed.Add(array);
+                }
+
                 if (cell.SpillAnchor != null)
                 {
                     // Written over a spilled array: its formula shows #SPILL! when computed.
@@ -393,6 +407,11 @@ namespace ExcelHost
         /// <summary>Keeps a formula's new result in its cell, spilling an array; returns the areas whose values changed.</summary>
         internal List<Rect> SetFormulaResult(Cell anchor, object result)
         {
+            if (anchor.ArrayArea is Rect arrayArea)
+            {
+                return SetArrayResult(arrayArea, result);
+            }
+
             var oldArea = anchor.SpillArea ?? Rect.Cell(anchor.Row, anchor.Column);
             var before = CellsIn(oldArea).ToDictionary(c => (c.Row, c.Column), c => c.Value);
             ClearSpill(anchor);
@@ -437,6 +456,70 @@ namespace ExcelHost
             var differs = CellsIn(union).Any(c => !before.TryGetValue((c.Row, c.Column), out var old) || !Equals(old, c.Value))
                           || before.Keys.Any(k => !(GetCell(k.Row, k.Column) is Cell c) || !Equals(before[k], c.Value));
             return differs ? new List<Rect> { oldArea, newArea } : new List<Rect>();
+        }
+
+        /// <summary>
+        /// Enters a legacy array formula (Range.FormulaArray) over the area: its first cell holds
+        /// it, its result fills the area (cells past the result's end show #N/A).
+        /// </summary>
+        internal void WriteArrayFormula(Rect area, string text, Range target)
+        {
+            Formula formula;
+            try
+            {
+                formula = Formula.Parse(text, this, area.Top, area.Left);
+            }
+            catch (FormatException ex)
+            {
+                throw new COMException(ex.Message, HostErrors.ExcelError);
+            }
+
+            WriteCells(CellsIn(area).Select(c => (c.Row, c.Column, (object)null)).ToList(), target);
+            var anchor = EnsureCell(area.Top, area.Left);
+            for (var r = area.Top; r <= area.Bottom; r++)
+            {
+                for (var c = area.Left; c <= area.Right; c++)
+                {
+                    if (r != area.Top || c != area.Left)
+                    {
+                        EnsureCell(r, c).ArrayAnchor = anchor;
+                    }
+                }
+            }
+
+            anchor.Formula = formula;
+            anchor.ArrayArea = area;
+            ApplicationModel.Calculator.Changed(this, new[] { area }, new[] { anchor });
+        }
+
+        private List<Rect> SetArrayResult(Rect area, object result)
+        {
+            var differs = false;
+            for (var r = 0; r < area.RowCount; r++)
+            {
+                for (var c = 0; c < area.ColumnCount; c++)
+                {
+                    var value = !(result is object[,] array) ? result
+                        : r < array.GetLength(0) && c < array.GetLength(1) ? array[r, c] : CellValues.NA;
+                    var cell = EnsureCell(area.Top + r, area.Left + c);
+                    differs |= !Equals(cell.Value, value);
+                    cell.Value = value;
+                }
+            }
+
+            return differs ? new List<Rect> { area } : new List<Rect>();
+        }
+
+        private void ClearArray(Cell anchor)
+        {
+            foreach (var cell in CellsIn(anchor.ArrayArea.Value).Where(c => c.ArrayAnchor == anchor).ToList())
+            {
+                cell.Value = null;
+                cell.ArrayAnchor = null;
+                RemoveIfEmpty(cell);
+            }
+
+            anchor.ArrayArea = null;
         }
 
         private void ClearSpill(Cell anchor)
@@ -513,12 +596,14 @@ namespace ExcelHost
                 copy.Formula = cell.Formula == null ? null : copies.Aggregate(cell.Formula, (f, pair) => f.Retarget(pair.Key, pair.Value));
             }
 
-            foreach (var cell in _cells.Values.Where(c => c.SpillAnchor != null || c.SpillArea != null || c.BlockedSpillArea != null))
+            foreach (var cell in _cells.Values.Where(c => c.SpillAnchor != null || c.SpillArea != null || c.BlockedSpillArea != null || c.ArrayAnchor != null || c.ArrayArea != null))
             {
                 var copy = target.GetCell(cell.Row, cell.Column);
                 copy.SpillAnchor = cell.SpillAnchor == null ? null : target.GetCell(cell.SpillAnchor.Row, cell.SpillAnchor.Column);
                 copy.SpillArea = cell.SpillArea;
                 copy.BlockedSpillArea = cell.BlockedSpillArea;
+                copy.ArrayAnchor = cell.ArrayAnchor == null ? null : target.GetCell(cell.ArrayAnchor.Row, cell.ArrayAnchor.Column);
+                copy.ArrayArea = cell.ArrayArea;
             }
 
             target.HiddenRows.UnionWith(HiddenRows);

@@ -12,17 +12,20 @@ namespace Talbevia.Reports.ExcelInterop
     /// Where Excel has no dynamic arrays, an array result shows only in the cells its formula was
     /// entered in. A queued job enters the caller's formula again as an array formula over as many
     /// cells as the result has, on the main thread once Excel allows it. A result that already
-    /// fits needs no job.
+    /// fits needs no job, nor does any where Excel spills arrays itself.
     /// </summary>
     public class ArrayResizer : ManagedDisposableBase, IArrayResizer
     {
         private readonly IGetExcelApplication _getExcelApplication;
+        private readonly IAreDynamicArraysSupported _areDynamicArraysSupported;
         private readonly Subject<ResizeJob> _resizeJobs = new Subject<ResizeJob>();
         private readonly IDisposable _subscription;
 
-        public ArrayResizer(IGetExcelApplication getExcelApplication, IMainThreadDispatcherScheduler mainThreadDispatcherScheduler)
+        public ArrayResizer(IGetExcelApplication getExcelApplication, IMainThreadDispatcherScheduler mainThreadDispatcherScheduler,
+            IAreDynamicArraysSupported areDynamicArraysSupported)
         {
             _getExcelApplication = getExcelApplication;
+            _areDynamicArraysSupported = areDynamicArraysSupported;
             _subscription = _resizeJobs
                 .ObserveOn(mainThreadDispatcherScheduler)
                 .Subscribe(Resize);
@@ -32,7 +35,8 @@ namespace Talbevia.Reports.ExcelInterop
         {
             var rows = array.GetLength(0);
             var columns = array.GetLength(1);
-            if (rows == caller.RowLast - caller.RowFirst + 1 && columns == caller.ColumnLast - caller.ColumnFirst + 1)
+            if (_areDynamicArraysSupported.AreDynamicArraysSupported
+                || rows == caller.RowLast - caller.RowFirst + 1 && columns == caller.ColumnLast - caller.ColumnFirst + 1)
             {
                 return;
             }
@@ -49,7 +53,8 @@ namespace Talbevia.Reports.ExcelInterop
             {
                 var application = _getExcelApplication.Application;
                 string address = application.ConvertFormula(job.CellAddressR1C1, XlReferenceStyle.xlR1C1, XlReferenceStyle.xlA1);
-                var firstCell = application.Range[address, Type.Missing];
+                // An array formula's caller is all of its cells: the formula is read from the first.
+                var firstCell = application.Range[address, Type.Missing].get_Resize(1, 1);
 
                 // The cell may have been edited since it was calculated: only a formula that still
                 // calls the function is entered again.
