@@ -414,8 +414,9 @@ namespace Talbevia.Stubs.Erp
                     tenant.Hidden.Add(name);
                 return;
             }
-            if (action == "Delete" && (name == null || !Program.Data.IsExposed(tenant, name)))
-                throw Error($"Inquiry {name} was not found.");
+            if (action == "Delete" && name == null)
+                throw Error("No inquiry is named to delete.");
+            // A name with no saved inquiry gives the screen a new record, which Delete drops without an error.
             if (action == "Delete")
                 tenant.Hidden.Add(name);
             Reset();
