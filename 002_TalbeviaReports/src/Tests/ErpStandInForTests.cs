@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 
 namespace Talbevia.Reports.Tests
 {
@@ -36,8 +37,9 @@ namespace Talbevia.Reports.Tests
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
             });
-            // It says so once it serves.
+            // It says so once it serves; what it logs after is read away, so it never waits on a full pipe.
             _process.StandardOutput.ReadLine();
+            new Thread(() => _process.StandardOutput.ReadToEnd()) { IsBackground = true }.Start();
         }
 
         public string Url { get; }
