@@ -72,6 +72,8 @@ namespace ExcelDna.Integration
             return ExcelError.ExcelErrorNA;
         }
 
+        internal static void ForgetRunningWork() => RunningWork.Clear();
+
         private static object Result(Task<object> work)
         {
             try

@@ -57,9 +57,15 @@ namespace ExcelDna.Integration
         /// <summary>
         /// Where <see cref="ExcelAsyncUtil.QueueAsMacro"/> puts its work: the host's main-thread
         /// queue (run between commands and while waiting for asynchronous results). Null (the
-        /// default) runs the work at once on the calling thread.
+        /// default) runs the work at once on the calling thread. A host's main thread starts or ends
+        /// an Excel session: the asynchronous calls of an earlier one, results nobody collected
+        /// included, are forgotten.
         /// </summary>
-        public static void SetMacroQueue(Action<Action> enqueue) => Volatile.Write(ref _macroQueue, enqueue);
+        public static void SetMacroQueue(Action<Action> enqueue)
+        {
+            Volatile.Write(ref _macroQueue, enqueue);
+            ExcelAsyncUtil.ForgetRunningWork();
+        }
 
         internal static Action<Action> MacroQueue => Volatile.Read(ref _macroQueue);
 
