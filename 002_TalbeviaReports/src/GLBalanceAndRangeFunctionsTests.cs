@@ -60,6 +60,9 @@ namespace Talbevia.Reports
             cash.Should().Equal(0, 76400, 23300, 53100, 53100);
             (cash[0] + cash[1] - cash[2]).Should().Be(cash[3]);
 
+            // A period typed without its dash is the same period.
+            Balances("'10100',,", "'012024'", "'032024'").Should().Equal(cash);
+
             var payables = Balances("'20000',,", "'01-2025'", "'03-2025'");
             payables.Should().Equal(8300, 6000, 9600, 11900, 3600);
             (payables[0] + payables[2] - payables[1]).Should().Be(payables[3]);

@@ -188,11 +188,10 @@ namespace Talbevia.Reports
             if (fromDateOrPeriod.Value is string fromFinPeriod && toDateOrPeriod.Value is string toFinPeriod)
             {
                 await Task.WhenAll(_ensureFinancialPeriodExists.EnsureExistsAsync(fromFinPeriod), _ensureFinancialPeriodExists.EnsureExistsAsync(toFinPeriod));
-                // Period strings are taken as two month digits, a separator, then the year.
-                // Characters from index 3 onward are parsed as the year, and the first two as the
-                // month.
-                var fromFinYear = int.Parse(fromFinPeriod.Substring(3));
-                var toFinYear = int.Parse(toFinPeriod.Substring(3));
+                // Period strings are two month digits, then the year, with or without a dash
+                // between them ("03-2024" or "032024", as the period lookup accepts both).
+                var fromFinYear = int.Parse(fromFinPeriod.Replace("-", "").Substring(2));
+                var toFinYear = int.Parse(toFinPeriod.Replace("-", "").Substring(2));
                 var fromFinPeriodMonth = int.Parse(fromFinPeriod.Substring(0, 2));
                 var toFinPeriodMonth = int.Parse(toFinPeriod.Substring(0, 2));
                 // Periods are compared as year*100+month. For example, "03-2024" becomes 202403
