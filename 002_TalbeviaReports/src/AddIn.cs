@@ -8,6 +8,8 @@ using ExcelDna.Registration;
 using Talbevia.Reports.Core;
 using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
+using Talbevia.Reports.ExcelInterop.IntelliSense;
+using Talbevia.Reports.ExcelInterop.IntelliSense.Listeners;
 using Talbevia.Reports.Functions.Registration;
 using Talbevia.Reports.Properties;
 using Application = Microsoft.Office.Interop.Excel.Application;
@@ -86,6 +88,9 @@ namespace Talbevia.Reports
             Resolve<IAreDynamicArraysSupported>();
             Resolve<IExcelCalculatedObservable>();
             Resolve<ISafeExcelCalculatedObservable>();
+            Resolve<IArgumentAdditionalDescriptionProvider>();
+            // F2's keyboard hook is a Windows call (user32), which Mono lacks.
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT) Resolve<IBestMatchReplacer>();
         }
 
         static TService Resolve<TService>() => ServiceLocator.Container.Resolve<TService>();

@@ -59,12 +59,13 @@ namespace ExcelDna.Integration
         /// queue (run between commands and while waiting for asynchronous results). Null (the
         /// default) runs the work at once on the calling thread. A host's main thread starts or ends
         /// an Excel session: the asynchronous calls of an earlier one, results nobody collected
-        /// included, are forgotten.
+        /// included, and its add-ins' IntelliSense subscribers are forgotten.
         /// </summary>
         public static void SetMacroQueue(Action<Action> enqueue)
         {
             Volatile.Write(ref _macroQueue, enqueue);
             ExcelAsyncUtil.ForgetRunningWork();
+            IntelliSense.IntelliSenseEvents.Instance.ForgetSession();
         }
 
         internal static Action<Action> MacroQueue => Volatile.Read(ref _macroQueue);

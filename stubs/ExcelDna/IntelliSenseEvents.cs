@@ -56,6 +56,19 @@ namespace ExcelDna.IntelliSense
             _editedArgument.Set(argument);
         }
 
+        /// <summary>
+        /// A new Excel session: the subscribers of an earlier one's add-ins are forgotten, and
+        /// nothing is being edited.
+        /// </summary>
+        public void ForgetSession()
+        {
+            OnCollectingAdditionalArgumentDescription = null;
+            Invalidated = null;
+            _functionName.Forget();
+            _editedFormula.Forget();
+            _editedArgument.Forget();
+        }
+
         /// <summary>Ends editing: every stream goes back to null.</summary>
         public void ClearEditState() => SetEditState(null, null, null);
 
@@ -98,6 +111,15 @@ namespace ExcelDna.IntelliSense
                 foreach (var observer in observers)
                 {
                     observer.OnNext(value);
+                }
+            }
+
+            public void Forget()
+            {
+                lock (_gate)
+                {
+                    _observers.Clear();
+                    _value = default;
                 }
             }
 

@@ -14,6 +14,8 @@ using System.Threading;
 using System.Xml.Linq;
 using ExcelDna.Integration;
 using ExcelDna.Integration.CustomUI;
+using ExcelDna.IntelliSense;
+using ExcelDna.Registration;
 using Microsoft.Office.Interop.Excel;
 
 namespace ExcelHost
@@ -21,8 +23,8 @@ namespace ExcelHost
     /// <summary>
     /// Commands: load &lt;add-in.dll&gt; | new | open &lt;file&gt; | set &lt;Sheet!A1&gt; &lt;value or =formula&gt; |
     /// print &lt;Sheet!A1 or range&gt; | recalc | ribbon &lt;controlId&gt; | vba &lt;Method&gt; [args] |
-    /// save &lt;file&gt; | close | quit. The command loop is Excel's main thread: the add-in's queued
-    /// macros run on it between commands. Errors print as one line starting with "error:".
+    /// edit &lt;Sheet!A1&gt; &lt;partial formula&gt; | save &lt;file&gt; | close | quit. The command loop is
+    /// Excel's main thread: the add-in's queued macros run on it between commands. Errors print as one line starting with "error:".
     /// </summary>
     public sealed class Program
     {
@@ -32,6 +34,8 @@ namespace ExcelHost
         private ExcelRibbon _ribbon;
         private string _ribbonXml;
         private object _vba;
+        private bool _editing;
+        private bool _argumentEdited;
 
         public Program(HostApplication application, TextWriter output)
         {
@@ -101,6 +105,11 @@ namespace ExcelHost
             var rest = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
             try
             {
+                if (verb != "edit")
+                {
+                    EndEdit();
+                }
+
                 Run(verb, rest);
                 RunIdle();
             }
@@ -150,6 +159,10 @@ namespace ExcelHost
                 case "vba":
                     CallVba(Tokens(rest));
                     break;
+                case "edit":
+                    var at = rest.IndexOf(' ');
+                    Edit(at < 0 ? rest : rest.Substring(0, at), at < 0 ? string.Empty : rest.Substring(at + 1).TrimStart());
+                    break;
                 case "save":
                     ActiveWorkbook().SaveAs(Path.GetFullPath(rest));
                     break;
@@ -160,18 +173,130 @@ namespace ExcelHost
                     Quit();
                     break;
                 default:
-                    throw new ArgumentException($"unknown command '{verb}' (load, new, open, set, print, recalc, ribbon, vba, save, close, quit)");
+                    throw new ArgumentException($"unknown command '{verb}' (load, new, open, set, print, recalc, ribbon, vba, edit, save, close, quit)");
             }
         }
 
         private void Quit()
         {
+            EndEdit();
             HasQuit = true;
             _application.Quit();
             for (var i = _addIns.Count - 1; i >= 0; i--)
             {
                 ExcelDnaHost.UnloadAddIn(_addIns[i]);
             }
+        }
+
+        /// <summary>
+        /// Types the text into the cell's formula bar one character at a time, raising
+        /// IntelliSense's events as Excel-DNA does on each change, then prints the lines the
+        /// add-in added to the argument's tooltip. Until the next other command the cell stays in
+        /// edit mode: each Invalidate builds the tooltip again and prints it on the main thread.
+        /// </summary>
+        private void Edit(string cell, string text)
+        {
+            Range(cell).Select();
+            if (!_editing)
+            {
+                IntelliSenseEvents.Instance.Invalidated += OnIntelliSenseInvalidated;
+                _editing = true;
+            }
+
+            for (var length = 1; length <= text.Length; length++)
+            {
+                var typed = text.Substring(0, length);
+                var (function, argument) = EditedCall(typed);
+                IntelliSenseEvents.Instance.SetEditState(typed, function, argument);
+                _argumentEdited = argument != null;
+            }
+
+            PrintTooltip();
+        }
+
+        private void EndEdit()
+        {
+            if (!_editing)
+            {
+                return;
+            }
+
+            _editing = false;
+            IntelliSenseEvents.Instance.Invalidated -= OnIntelliSenseInvalidated;
+            IntelliSenseEvents.Instance.ClearEditState();
+        }
+
+        private void OnIntelliSenseInvalidated(object sender, EventArgs e) =>
+            _application.MainThread.Post(() =>
+            {
+                if (_editing)
+                {
+                    PrintTooltip();
+                }
+            });
+
+        /// <summary>As Excel-DNA, only while an argument of a registered function is typed.</summary>
+        private void PrintTooltip()
+        {
+            if (!_argumentEdited)
+            {
+                return;
+            }
+
+            foreach (var line in IntelliSenseEvents.Instance.CollectAdditionalArgumentDescription())
+            {
+                Print(line.ToString());
+            }
+        }
+
+        /// <summary>
+        /// The innermost call still open at the end of a formula being typed, when it calls a
+        /// registered function: its name and the argument being typed (its registered name and
+        /// position); nulls otherwise. Separators inside quoted text or array constants don't count.
+        /// </summary>
+        private static (string Function, (string Name, int Index)? Argument) EditedCall(string formula)
+        {
+            if (!formula.StartsWith("=", StringComparison.Ordinal))
+            {
+                return (null, null);
+            }
+
+            var separator = GetExcelListSeparatorService.Instance.ListSeparator;
+            var calls = new Stack<(string Name, int Index)>();
+            var quoted = false;
+            var braces = 0;
+            for (var i = 0; i < formula.Length; i++)
+            {
+                var c = formula[i];
+                if (c == '"') quoted = !quoted;
+                else if (quoted) continue;
+                else if (c == '{') braces++;
+                else if (c == '}') braces--;
+                else if (c == '(')
+                {
+                    var start = i;
+                    while (start > 0 && (char.IsLetterOrDigit(formula[start - 1]) || formula[start - 1] == '.' || formula[start - 1] == '_')) start--;
+                    calls.Push((formula.Substring(start, i - start), 0));
+                }
+                else if (c == ')' && calls.Count > 0) calls.Pop();
+                else if (c == separator && braces == 0 && calls.Count > 0)
+                {
+                    var call = calls.Pop();
+                    calls.Push((call.Name, call.Index + 1));
+                }
+            }
+
+            var edited = calls.Count > 0 ? calls.Peek() : default;
+            var registration = edited.Name == null ? null : ExcelRegistration.RegisteredFunctions
+                .FirstOrDefault(r => string.Equals(r.FunctionAttribute.Name, edited.Name, StringComparison.OrdinalIgnoreCase));
+            if (registration == null)
+            {
+                return (null, null);
+            }
+
+            var parameters = registration.ParameterRegistrations;
+            return (registration.FunctionAttribute.Name,
+                edited.Index < parameters.Count ? (parameters[edited.Index].ArgumentAttribute.Name, edited.Index) : ((string, int)?)null);
         }
 
         private Workbook ActiveWorkbook() =>

@@ -123,7 +123,8 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense.Listeners
             // Example: 15 matches give 15 - 9 - 1 = 5 items left undisplayed.
             int itemsNotBeingDisplayedCount = matches.Length - ValuesToDisplayBesidesBestMatch - 1;
             if (itemsNotBeingDisplayedCount <= 0) return;
-            string text = Properties.Resources.CommaEllipsisP0More.Format(itemsNotBeingDisplayedCount);
+            // The text's {0} stands before the comma; the count is its {1}.
+            string text = Properties.Resources.CommaEllipsisP0More.Format(string.Empty, itemsNotBeingDisplayedCount);
             e.AdditionalDescriptionLines.Last().Add(new TextRun { Style = FontStyle.Italic, Text = text });
         }
 
