@@ -185,6 +185,13 @@ namespace Talbevia.Reports
             builder.RegisterSingleton<DistributionReportParameterizer, IDistributionReportParameterizer>();
             builder.RegisterSingleton<DistributionTemplateManager, IDistributionTemplateManager>();
             builder.RegisterSingleton<DistributionTemplateLineProcessor, IDistributionTemplateLineProcessor>();
+            // The add-in's own: Excel's calculation awaited in process, the e-mail through Outlook,
+            // the VBA refresh callbacks run once the add-in's refresh has calculated.
+            builder.RegisterSingleton<DistributionReportCalculationEventInterceptor, IDistributionReportCalculationEventInterceptor>();
+            builder.RegisterSingleton<DistributionDefaultEmailSender, IDistributionEmailSender>();
+            builder.RegisterSingleton<FullyCalculatedAfterRefreshObservable, IFullyCalculatedAfterRefreshObservable, INotifyRefreshCompleted>();
+            builder.RegisterSingleton<VbaRefreshCompleteCallbackService, IRegisterVbaRefreshCompleteCallback, INotifyVbaRefreshComplete>();
+            builder.RegisterSingleton<InvokeVbaCallbacksService, IInvokeVbaCallbacks>();
 
             builder.RegisterPerDependency<DistributionEmailProcessingScope, IDistributionEmailProcessingScope>();
             builder.RegisterPerDependency<TemporaryHtmlPublishScope, ITemporaryHtmlPublishScope>();
@@ -326,6 +333,10 @@ namespace Talbevia.Reports
             builder.RegisterSingleton<GetReferenceComponentsService, IGetReferenceComponents>();
             builder.RegisterSingleton<IsWorkbookOpenService, IIsWorkbookOpen>();
             builder.RegisterPerDependency<TemporarilyUnselectSelectedSheetsScope, ITemporarilyUnselectSelectedSheetsScope>();
+            builder.RegisterPerDependency<CreateTemporaryWorkbookCopyScope, ICreateTemporaryWorkbookCopyScope>();
+            builder.RegisterPerDependency<UnprotectWorkbookAndWorksheetsScope, IUnprotectWorkbookAndWorksheetsScope>();
+            builder.RegisterPerDependency<NoExcelAlertsWhenScheduledDistributionScope, INoExcelAlertsWhenScheduledDistributionScope>();
+            builder.RegisterPerDependency<DisabledExcelAutoSaveScope, IDisabledExcelAutoSaveScope>();
             builder.RegisterGeneric(typeof(ExcelScopeFactory<>)).As(typeof(IExcelScopeFactory<>)).InstancePerDependency();
             builder.RegisterGeneric(typeof(ExcelScopeFactory<,>)).As(typeof(IExcelScopeFactory<,>)).InstancePerDependency();
             builder.RegisterGeneric(typeof(ExcelScopeFactory<,,>)).As(typeof(IExcelScopeFactory<,,>)).InstancePerDependency();

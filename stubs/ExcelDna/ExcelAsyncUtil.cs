@@ -1,6 +1,8 @@
 // Stand-in for Excel-DNA's ExcelAsyncUtil, written from the add-in's calls.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 
@@ -31,7 +33,10 @@ namespace ExcelDna.Integration
             action();
         }
 
-        private static readonly ConcurrentDictionary<string, Task<object>> RunningWork = new ConcurrentDictionary<string, Task<object>>();
+        private static readonly ConcurrentDictionary<string, (Task<object> Work, string Caller)> RunningWork = new ConcurrentDictionary<string, (Task<object>, string)>();
+
+        /// <summary>The calls made by each cell being computed on this thread (innermost last).</summary>
+        [ThreadStatic] private static Stack<HashSet<string>> _callsOfCellsInProgress;
 
         /// <summary>
         /// Runs an asynchronous worksheet function's work off the calling thread, as Excel-DNA
@@ -52,25 +57,52 @@ namespace ExcelDna.Integration
 
             var key = callerFunctionName + "\u0001" + string.Join("\u0001",
                 callerParameters is object[] parameters ? parameters : new[] { callerParameters });
+            if (_callsOfCellsInProgress?.Count > 0)
+            {
+                _callsOfCellsInProgress.Peek().Add(key);
+            }
+
             if (RunningWork.TryGetValue(key, out var running))
             {
-                if (!running.IsCompleted)
+                if (!running.Work.IsCompleted)
                 {
                     return ExcelError.ExcelErrorNA;
                 }
 
                 RunningWork.TryRemove(key, out _);
-                return Result(running);
+                return Result(running.Work);
             }
 
             ExcelDnaHost.AsyncWorkStarted();
-            RunningWork[key] = Task.Run(() => function()).ContinueWith(work =>
+            RunningWork[key] = (Task.Run(() => function()).ContinueWith(work =>
             {
                 ExcelDnaHost.AsyncWorkFinished();
                 return work;
-            }, TaskScheduler.Default).Unwrap();
+            }, TaskScheduler.Default).Unwrap(), CallerKey(ExcelDnaHost.Caller));
             return ExcelError.ExcelErrorNA;
         }
+
+        /// <summary>A cell's computation begins: the asynchronous calls its formula makes are noted.</summary>
+        internal static void BeginCell() =>
+            (_callsOfCellsInProgress ?? (_callsOfCellsInProgress = new Stack<HashSet<string>>())).Push(new HashSet<string>());
+
+        /// <summary>
+        /// A cell's computation ends: as Excel disconnects the RTD topics a formula no longer
+        /// calls, a finished result the cell started and did not ask for this time is forgotten,
+        /// so a later call starts the work again.
+        /// </summary>
+        internal static void EndCell(ExcelReference caller)
+        {
+            var called = _callsOfCellsInProgress.Pop();
+            var callerKey = CallerKey(caller);
+            foreach (var entry in RunningWork.Where(e => e.Value.Caller == callerKey && e.Value.Work.IsCompleted && !called.Contains(e.Key)).ToList())
+            {
+                ((ICollection<KeyValuePair<string, (Task<object>, string)>>)RunningWork).Remove(entry);
+            }
+        }
+
+        private static string CallerKey(ExcelReference caller) =>
+            caller == null ? null : $"{caller.SheetId}:{caller.RowFirst}:{caller.ColumnFirst}";
 
         internal static void ForgetRunningWork() => RunningWork.Clear();
 

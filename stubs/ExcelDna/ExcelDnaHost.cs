@@ -115,6 +115,23 @@ namespace ExcelDna.Integration
         internal static bool TryGetSheetName(IntPtr sheetId, out string name) => SheetNames.TryGetValue(sheetId, out name);
 
         /// <summary>
+        /// Computes a cell's formula (the evaluation calling its functions): an asynchronous
+        /// result the cell started earlier, finished and not asked for this time, is forgotten,
+        /// as Excel disconnects the topics a formula no longer calls.
+        /// </summary>
+        public static T CalculateCell<T>(ExcelReference caller, Func<T> evaluate)
+        {
+            ExcelAsyncUtil.BeginCell();
+            try
+            {
+                return evaluate();
+            }
+            finally
+            {
+                ExcelAsyncUtil.EndCell(caller);
+            }
+        }
+
         /// Calls the function as <see cref="CallFunction"/> does, as the formula of the caller
         /// cell: <see cref="XlCall.xlfCaller"/> gives that cell while the function runs on this
         /// thread.

@@ -242,7 +242,9 @@ namespace ExcelHost
                 object result;
                 try
                 {
-                    result = ToCellResult(cell.Formula.Evaluate(new Formula.Evaluation(this, cell.Sheet, cell.Row, cell.Column)));
+                    var area = cell.ArrayArea ?? Rect.Cell(cell.Row, cell.Column);
+                    result = ExcelDnaHost.CalculateCell(new ExcelReference(area.Top - 1, area.Bottom - 1, area.Left - 1, area.Right - 1, cell.Sheet.SheetId),
+                        () => ToCellResult(cell.Formula.Evaluate(new Formula.Evaluation(this, cell.Sheet, cell.Row, cell.Column))));
                 }
                 catch (Exception ex)
                 {

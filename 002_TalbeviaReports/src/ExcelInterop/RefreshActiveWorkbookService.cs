@@ -17,11 +17,12 @@ namespace Talbevia.Reports.ExcelInterop
         private readonly IGetWorkbookOptions _getWorkbookOptions;
         private readonly IRefreshPivotTablesAndExternalRanges _refreshPivotTablesAndExternalRanges;
         private readonly IUpdateWorkbookLastRefreshInfo _updateWorkbookLastRefreshInfo;
+        private readonly INotifyRefreshCompleted _notifyRefreshCompleted;
 
         public RefreshActiveWorkbookService(ISwitchToMacroContext switchToMacroContext, IGetActiveWorkbook getActiveWorkbook,
             IClearCachesForNonOfflineConnections clearCachesForNonOfflineConnections, IResetWorkbookScope resetWorkbookScope,
             IExcelRecalculateAll excelRecalculateAll, IEnsureCalculationFinished ensureCalculationFinished, IGetWorkbookOptions getWorkbookOptions,
-            IRefreshPivotTablesAndExternalRanges refreshPivotTablesAndExternalRanges, IUpdateWorkbookLastRefreshInfo updateWorkbookLastRefreshInfo)
+            IRefreshPivotTablesAndExternalRanges refreshPivotTablesAndExternalRanges, IUpdateWorkbookLastRefreshInfo updateWorkbookLastRefreshInfo, INotifyRefreshCompleted notifyRefreshCompleted)
         {
             _switchToMacroContext = switchToMacroContext;
             _getActiveWorkbook = getActiveWorkbook;
@@ -32,11 +33,13 @@ namespace Talbevia.Reports.ExcelInterop
             _getWorkbookOptions = getWorkbookOptions;
             _refreshPivotTablesAndExternalRanges = refreshPivotTablesAndExternalRanges;
             _updateWorkbookLastRefreshInfo = updateWorkbookLastRefreshInfo;
+            _notifyRefreshCompleted = notifyRefreshCompleted;
         }
 
         /// <summary>
         /// Recalculates the active workbook and waits for its functions to finish; pivot tables and
-        /// external data ranges follow when the workbook's options ask for it. ClearCache first
+        /// external data ranges follow when the workbook's options ask for it, and then the refresh is
+        /// told complete (the VBA refresh callbacks). ClearCache first
         /// drops the cached server data of the connections that can load it again. Nothing
         /// happens without an active workbook.
         /// </summary>
@@ -68,6 +71,8 @@ namespace Talbevia.Reports.ExcelInterop
             {
                 await _refreshPivotTablesAndExternalRanges.RefreshAsync(workbookName, cancellationToken);
             }
+
+            _notifyRefreshCompleted.NotifyRefreshCompleted();
         }
     }
 }

@@ -1,0 +1,198 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Autofac;
+using ExcelDna.Integration;
+using FluentAssertions;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+using Moq;
+using Talbevia.Reports.Core.ErrorHandling;
+using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.ExcelInterop;
+using Talbevia.Reports.ExcelInterop.Concurrency;
+using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.ExcelInterop.Mvvm.Services;
+using Talbevia.Reports.ExcelInterop.VbaCallbacks;
+using Talbevia.Reports.ExcelInterop.ViewModel;
+using Talbevia.Reports.Inquiry;
+using Talbevia.Reports.Tests;
+using Application = Microsoft.Office.Interop.Excel.Application;
+
+namespace Talbevia.Reports
+{
+    /// <summary>
+    /// R19: the Reports ribbon's and Vba's triggers of refresh, zero hiding and formula removal,
+    /// run in the Excel stand-in signed in to the ERP stand-in. The container is built again with
+    /// the message boxes as mocks (their windows are WPF), the main-thread dispatcher (WPF's) posting
+    /// to the stand-in's main thread, and the progress window's view model run
+    /// as the window runs it.
+    /// </summary>
+    [TestClass]
+    public class ReportsTriggersTests
+    {
+        private readonly Mock<IMessageBoxService> _messageBox = new Mock<IMessageBoxService>();
+        private readonly Mock<IMessageBoxErrorHandler> _errorHandler = new Mock<IMessageBoxErrorHandler>();
+        private ErpStandInForTests _erp;
+        private ReportsHostForTests _host;
+        private IContainer _container;
+        private string _cacheDatabasePath;
+        private string _copyPath;
+
+        [TestInitialize]
+        public void Start()
+        {
+            _erp = new ErpStandInForTests();
+            _host = new ReportsHostForTests();
+            var autoOpenContainer = Common.Container;
+            AddIn.InitContainer(builder =>
+            {
+                builder.RegisterInstance(_messageBox.Object);
+                builder.RegisterInstance(_errorHandler.Object);
+                // Excel's main-thread dispatcher is WPF's: here it is the stand-in's main thread (its command loop).
+                var mainThread = new Mock<IDangerousRunOnMainThread>();
+                mainThread.Setup(m => m.BeginInvoke(It.IsAny<Action>())).Callback<Action>(_host.Application.MainThread.Post);
+                builder.RegisterInstance(mainThread.Object);
+                builder.Register(c => new ProgressWindow(c.Resolve<Func<bool, ILongRunningProcessViewModel>>())).As<IStartLongRunningProcess>();
+            });
+            _container = Common.Container;
+            autoOpenContainer.Dispose();
+            // What AutoOpen does with its container.
+            _container.Resolve<IGetExcelApplication>().Application = (Application)ExcelDnaUtil.Application;
+            _container.Resolve<IExcelCalculatedObservable>();
+            _container.Resolve<ISafeExcelCalculatedObservable>();
+        }
+
+        [TestCleanup]
+        public void Stop()
+        {
+            _host.Dispose();
+            _erp.Dispose();
+            if (_cacheDatabasePath != null) File.Delete(_cacheDatabasePath);
+            if (_copyPath != null) File.Delete(_copyPath);
+        }
+
+        [TestMethod]
+        public void Ribbon_RefreshSmart__Recomputes_The_Cell_With_The_Account_Changed_On_The_Server()
+        {
+            SignIn();
+            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")");
+            WaitForCalculationsToSettle();
+            var refreshed = 0;
+            _container.Resolve<IFullyCalculatedAfterRefreshObservable>().FullyCalculatedAfterRefresh.Subscribe(_ => refreshed++);
+            // The server changes one account; the smart refresh asks for what changed since.
+            File.WriteAllText(_erp.DataFile, File.ReadAllText(_erp.DataFile)
+                .Replace("\"Description\": \"Cash in bank\", \"AccountClass\": \"CASH\", \"Type\": \"Asset\", \"AccountGroupID\": null, \"IsYtdNetIncAccountID\": false, \"ConsolAccountCD\": \"1000\", \"LastModifiedDateTime\": \"2024-01-02T09:15:00.000\"",
+                         "\"Description\": \"Main bank\", \"AccountClass\": \"CASH\", \"Type\": \"Asset\", \"AccountGroupID\": null, \"IsYtdNetIncAccountID\": false, \"ConsolAccountCD\": \"1000\", \"LastModifiedDateTime\": \"2026-01-02T09:15:00.000\""));
+
+            var printed = RunUntilPrinted("ribbon RefreshSmart", "Sheet1!A1", "Main bank");
+            printed.Should().Be("Main bank");
+            WaitUntil(() => refreshed == 1);
+            refreshed.Should().Be(1, "the refresh, once calculated, is told complete (the VBA refresh callbacks)");
+            _errorHandler.Invocations.Should().BeEmpty();
+        }
+
+        [TestMethod]
+        public void Vba_HideZeroRows__Hides_The_Zero_Row__AutoHide_Reapplied_From_The_Ribbon__UnhideAll_Shows_All()
+        {
+            _host.Run("set Sheet1!A1 Revenue", "set Sheet1!B1 100", "set Sheet1!A2 Costs", "set Sheet1!B2 0", "set Sheet1!A3 Other", "set Sheet1!B3 =B1-B2");
+            var sheet = _host.Application.ActiveWorkbookModel.ActiveSheetModel;
+
+            _host.Run("vba HideZeroRows Sheet1!B1:B3");
+            sheet.HiddenRows.Should().BeEquivalentTo(new[] { 2 });
+
+            // Remembered: once the cost is booked the revenue-less row is the one hidden.
+            _host.Run("vba AddToAutoHideUnhideRows Sheet1!B1:B3", "set Sheet1!B2 100", "set Sheet1!B1 0", "ribbon ReapplyHideZeroRanges");
+            WaitUntil(() => sheet.HiddenRows.SetEquals(new[] { 1 }));
+            sheet.HiddenRows.Should().BeEquivalentTo(new[] { 1 });
+
+            _host.Run("vba UnhideAll");
+            sheet.HiddenRows.Should().BeEmpty();
+            _host.Run("vba ProcessAllAutoHideRanges");
+            sheet.HiddenRows.Should().BeEmpty("UnhideAll forgot the sheet's remembered ranges");
+        }
+
+        [TestMethod]
+        public void Vba_CopyWorkbookWithoutFormulas__Saves_A_Copy_With_Values_In_Place_Of_Talbevia_Formulas_Only()
+        {
+            SignIn();
+            _copyPath = Path.Combine(Path.GetTempPath(), $"copy-{Guid.NewGuid():N}.xlsx");
+            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2");
+
+            // Refused while Excel's calculation is not yet seen settled, as at Excel's start.
+            _host.Run($"vba CopyWorkbookWithoutFormulas {_copyPath}");
+            _messageBox.Verify(m => m.ShowOrScheduleWarning(Core.Properties.Resources.ProductName, Core.Properties.Resources.CalculationsInProgress, It.IsAny<IntPtr?>()));
+            File.Exists(_copyPath).Should().BeFalse();
+
+            WaitForCalculationsToSettle();
+            _host.Run($"vba CopyWorkbookWithoutFormulas {_copyPath}");
+
+            File.Exists(_copyPath).Should().BeTrue();
+            var copy = _host.Application.OpenWorkbooks.Single(w => w.FullName == _copyPath);
+            var cells = copy.SheetList.Single(s => s.Name == "Sheet1");
+            (cells.GetCell(1, 1).Formula, cells.GetCell(1, 1).Value).Should().Be((null, "Cash in bank"));
+            cells.GetCell(1, 3).Formula.Should().NotBeNull();
+        }
+
+        private void SignIn()
+        {
+            var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
+            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
+            File.Delete(_cacheDatabasePath);
+            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
+            var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection);
+            inquiryManager.Value.GetODataInquiryListAsync().GetAwaiter().GetResult();
+            inquiryManager.DisposeAsync().AsTask().GetAwaiter().GetResult();
+
+            connection.Status = ConnectionStatus.Connected;
+        }
+
+        /// <summary>
+        /// The ribbon's refresh runs on after its click returns: the cell is printed (Excel's main
+        /// thread running between commands) until it shows the value or ten seconds pass.
+        /// </summary>
+        private string RunUntilPrinted(string command, string address, string expected)
+        {
+            _host.Run(command);
+            WaitUntil(() =>
+            {
+                _host.Run($"print {address}");
+                return _host.Printed().Last() == expected;
+            });
+            return _host.Printed().Last();
+        }
+
+        private void WaitForCalculationsToSettle() =>
+            WaitUntil(() => !_container.Resolve<IIsCalculationInProgressObservable>().CurrentIsCalculationInProgress);
+
+        private void WaitUntil(Func<bool> condition)
+        {
+            var until = DateTime.UtcNow.AddSeconds(10);
+            while (!condition() && DateTime.UtcNow < until)
+            {
+                _host.Run("print Sheet1!A1");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// The progress window: it runs its view model's command when shown and closes with its
+        /// result.
+        /// </summary>
+        private sealed class ProgressWindow : IStartLongRunningProcess
+        {
+            private readonly Func<bool, ILongRunningProcessViewModel> _viewModelFactory;
+
+            public ProgressWindow(Func<bool, ILongRunningProcessViewModel> viewModelFactory) => _viewModelFactory = viewModelFactory;
+
+            public async Task<bool> ExecuteAsync(Func<IReportProgress, Task> action, bool shouldDisableEvents)
+            {
+                var viewModel = _viewModelFactory(shouldDisableEvents);
+                viewModel.Worker = action;
+                await viewModel.ExecuteCommand.ExecuteAsync(null);
+                return viewModel.DialogResult == true;
+            }
+        }
+    }
+}
