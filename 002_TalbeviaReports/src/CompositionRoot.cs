@@ -824,6 +824,7 @@ namespace Talbevia.Reports
         private void RegisterTemplateServices(ContainerBuilder builder)
         {
             builder.RegisterSingleton<IsSheetForTemplateTypeService, IIsSheetForTemplateType>();
+            builder.RegisterSingleton<ApplyTemplateStyles, IApplyTemplateStyles>();
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using Autofac;
 using ExcelDna.Integration;
 using FluentAssertions;
@@ -10,12 +9,12 @@ using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Moq;
 using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.Core.Util;
+using Talbevia.Reports.Distribution;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.VbaCallbacks;
-using Talbevia.Reports.ExcelInterop.ViewModel;
 using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 using Application = Microsoft.Office.Interop.Excel.Application;
@@ -23,11 +22,10 @@ using Application = Microsoft.Office.Interop.Excel.Application;
 namespace Talbevia.Reports
 {
     /// <summary>
-    /// R19: the Reports ribbon's and Vba's triggers of refresh, zero hiding and formula removal,
-    /// run in the Excel stand-in signed in to the ERP stand-in. The container is built again with
-    /// the message boxes as mocks (their windows are WPF), the main-thread dispatcher (WPF's) posting
-    /// to the stand-in's main thread, and the progress window's view model run
-    /// as the window runs it.
+    /// R19: the Reports ribbon's and Vba's triggers of refresh, zero hiding, formula removal and
+    /// distribution, run in the Excel stand-in signed in to the ERP stand-in. The container is built
+    /// again with the message boxes as mocks (their windows are WPF) and the main-thread dispatcher
+    /// (WPF's) posting to the stand-in's main thread.
     /// </summary>
     [TestClass]
     public class ReportsTriggersTests
@@ -54,7 +52,8 @@ namespace Talbevia.Reports
                 var mainThread = new Mock<IDangerousRunOnMainThread>();
                 mainThread.Setup(m => m.BeginInvoke(It.IsAny<Action>())).Callback<Action>(_host.Application.MainThread.Post);
                 builder.RegisterInstance(mainThread.Object);
-                builder.Register(c => new ProgressWindow(c.Resolve<Func<bool, ILongRunningProcessViewModel>>())).As<IStartLongRunningProcess>();
+                // The progress window (WPF): the distribution runs here stop before it opens.
+                builder.RegisterInstance(new Mock<IStartLongRunningProcess>(MockBehavior.Strict).Object);
             });
             _container = Common.Container;
             autoOpenContainer.Dispose();
@@ -135,6 +134,16 @@ namespace Talbevia.Reports
             cells.GetCell(1, 3).Formula.Should().NotBeNull();
         }
 
+        [TestMethod]
+        public void Vba_RunDistributionList_And_Ribbon_Validate__On_A_Sheet_Holding_No_List__Stop_With_The_Template_Error()
+        {
+            _host.Run("vba RunDistributionList Sheet1", "ribbon ValidateDistributionList");
+
+            _host.Printed().Should().Contain("error: " + Core.Properties.Resources.InvalidTemplate);
+            _errorHandler.Verify(h => h.HandleIfNeeded(It.IsAny<DistributionListValidationException>(), It.IsAny<IntPtr?>()));
+            _messageBox.Invocations.Should().BeEmpty("nothing was distributed nor found valid");
+        }
+
         private void SignIn()
         {
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
@@ -173,25 +182,6 @@ namespace Talbevia.Reports
             {
                 _host.Run("print Sheet1!A1");
                 Thread.Sleep(50);
-            }
-        }
-
-        /// <summary>
-        /// The progress window: it runs its view model's command when shown and closes with its
-        /// result.
-        /// </summary>
-        private sealed class ProgressWindow : IStartLongRunningProcess
-        {
-            private readonly Func<bool, ILongRunningProcessViewModel> _viewModelFactory;
-
-            public ProgressWindow(Func<bool, ILongRunningProcessViewModel> viewModelFactory) => _viewModelFactory = viewModelFactory;
-
-            public async Task<bool> ExecuteAsync(Func<IReportProgress, Task> action, bool shouldDisableEvents)
-            {
-                var viewModel = _viewModelFactory(shouldDisableEvents);
-                viewModel.Worker = action;
-                await viewModel.ExecuteCommand.ExecuteAsync(null);
-                return viewModel.DialogResult == true;
             }
         }
     }
