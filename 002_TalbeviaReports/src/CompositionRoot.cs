@@ -813,6 +813,7 @@ namespace Talbevia.Reports
         private void RegisterTemplateServices(ContainerBuilder builder)
         {
             builder.RegisterSingleton<IsSheetForTemplateTypeService, IIsSheetForTemplateType>();
+            builder.RegisterSingleton<ApplyTemplateStyles, IApplyTemplateStyles>();
         }
 
         /// <summary>

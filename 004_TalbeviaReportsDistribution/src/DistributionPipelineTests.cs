@@ -199,8 +199,8 @@ namespace Talbevia.Reports.Distribution
             var table = new Mock<ListObject>();
             table.SetupGet(x => x.ListColumns).Returns(columns.Object);
             table.SetupGet(x => x.DataBodyRange.Row).Returns(10);
-            // Range.Value is a parameterized property read as Value[Type.Missing].
-            table.SetupGet(x => x.DataBodyRange.Value).Returns(() => new Dictionary<object, object> { [Type.Missing] = _rows });
+            // Range.Value, read with its optional data type left out.
+            table.SetupGet(x => x.DataBodyRange.Value).Returns(() => _rows);
             _list.Setup(x => x.ListObjects["Detail"]).Returns(table.Object);
         }
 

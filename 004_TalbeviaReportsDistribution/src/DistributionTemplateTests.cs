@@ -106,10 +106,9 @@ namespace Talbevia.Reports.Distribution
             listColumns.Setup(x => x[It.IsAny<object>()]).Returns((object index) => columns[(int)index - 1]);
             var table = sheet.Setup(x => x.ListObjects["Detail"]).ReturnsMock();
             table.SetupGet(x => x.ListColumns).Returns(listColumns.Object);
-            // Excel's Value is the parameterized Value[RangeValueDataType]; the stand-in's Value is
-            // plain, so what it returns is indexed with Type.Missing for the rows.
+            // Range.Value, read with its optional data type left out.
             var body = table.GetterReturnsMock(x => x.DataBodyRange);
-            body.SetupGet(x => x.Value).Returns(new Dictionary<object, object> { [Type.Missing] = OneBased(rows) });
+            body.SetupGet(x => x.Value).Returns(OneBased(rows));
             body.SetupGet(x => x.Row).Returns(8);
             return sheet;
         }

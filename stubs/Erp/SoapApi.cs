@@ -122,8 +122,8 @@ namespace Talbevia.Stubs.Erp
                             w.WriteStartElement("Containers", Ns);
                             foreach (var container in outputs.GroupBy(o => Program.Data.Screens.TryGetValue(screenID, out var map) && map.TryGetValue(o.ObjectName ?? "", out var c) ? c : o.ObjectName))
                             {
+                                // Fields come before Name, in the contract's order.
                                 w.WriteStartElement("Container", Ns);
-                                w.WriteElementString("Name", Ns, container.Key);
                                 w.WriteStartElement("Fields", Ns);
                                 foreach (var field in container)
                                 {
@@ -132,6 +132,7 @@ namespace Talbevia.Stubs.Erp
                                     w.WriteEndElement();
                                 }
                                 w.WriteEndElement();
+                                w.WriteElementString("Name", Ns, container.Key);
                                 w.WriteEndElement();
                             }
                             w.WriteEndElement();

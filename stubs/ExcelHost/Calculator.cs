@@ -372,6 +372,28 @@ namespace ExcelHost
         /// </summary>
         internal object CallFunction(Formula.Evaluation evaluation, string name, object[] arguments)
         {
+            // Excel's own IF and AND, which the add-ins' templates write into cells: IF(test, then, else), AND(tests...).
+            if (string.Equals(name, "IF", StringComparison.OrdinalIgnoreCase) || string.Equals(name, "AND", StringComparison.OrdinalIgnoreCase))
+            {
+                var values = arguments.Select(a => a is ExcelMissing ? null : Scalar(a)).ToList();
+                var tests = values.Take(name.Length == 2 ? 1 : values.Count).ToList();
+                var failed = tests.FirstOrDefault(v => v is ExcelError) ?? (tests.Any(v => v is string) ? (object)CellValues.Value : null);
+                if (failed != null)
+                {
+                    return failed;
+                }
+
+                var truth = tests.All(v => v is bool b ? b : v is double d && d != 0);
+                return name.Length == 2 ? (truth ? values.ElementAtOrDefault(1) ?? 0d : values.ElementAtOrDefault(2) ?? (object)false) : truth;
+            }
+
+            // SUM of the numbers of its arguments (text and empty cells left out), the first error if any.
+            if (string.Equals(name, "SUM", StringComparison.OrdinalIgnoreCase))
+            {
+                var items = arguments.Select(ArgumentValue).SelectMany(v => v is object[,] cells ? cells.Cast<object>() : new[] { v }).ToList();
+                return items.FirstOrDefault(v => v is ExcelError) ?? items.OfType<double>().Sum();
+            }
+
             var registration = ExcelRegistration.RegisteredFunctions
                 .FirstOrDefault(r => string.Equals(r.FunctionAttribute.Name, name, StringComparison.OrdinalIgnoreCase));
             if (registration == null)

@@ -773,6 +773,11 @@ namespace ExcelHost
                         return ParseAfterSheet(null, word);
                     }
 
+                    if (Peek(false) == '[')
+                    {
+                        return ParseThisRowOfTable(word);
+                    }
+
                     return ParseReferenceOrName(null, word, false);
                 }
 
@@ -953,6 +958,45 @@ namespace ExcelHost
             }
 
             private static Coord Coord(int value, bool absolute, int origin) => new Coord(absolute ? value : value - origin, absolute);
+
+            /// <summary>
+            /// A structured reference to this row of a table's columns, Table[@Column] or
+            /// Table[@[First]:[Last]]: the cells of the formula's row under those captions.
+            /// </summary>
+            private Node ParseThisRowOfTable(string tableName)
+            {
+                var table = _sheet.Workbook.SheetList.SelectMany(s => s.Tables).FirstOrDefault(t => string.Equals(t.Name, tableName, StringComparison.OrdinalIgnoreCase))
+                            ?? throw Error("no table " + tableName);
+                Expect("[");
+                Expect("@");
+                var captions = new List<string>();
+                do
+                {
+                    var bracketed = Accept("[");
+                    var start = _position;
+                    while (_position < _text.Length && _text[_position] != ']')
+                    {
+                        _position++;
+                    }
+
+                    captions.Add(_text.Substring(start, _position - start).Trim());
+                    if (bracketed)
+                    {
+                        Expect("]");
+                    }
+                }
+                while (Accept(":"));
+                Expect("]");
+                var columns = captions.Select(caption => Enumerable.Range(table.Rect.Left, table.Rect.Right - table.Rect.Left + 1)
+                    .FirstOrDefault(c => string.Equals(Convert.ToString(table.Sheet.GetCell(table.Rect.Top, c)?.Value, CultureInfo.InvariantCulture), caption, StringComparison.OrdinalIgnoreCase)))
+                    .ToList();
+                if (columns.Any(c => c == 0))
+                {
+                    throw Error("table " + tableName + " has no column " + string.Join(" or ", captions));
+                }
+
+                return new ReferenceNode(table.Sheet, null, Coord(_row, false, _row), Coord(columns.First(), true, _column), Coord(_row, false, _row), Coord(columns.Last(), true, _column), columns.Count > 1);
+            }
 
             private string PeekWordAfterColon()
             {

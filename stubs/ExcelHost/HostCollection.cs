@@ -1,11 +1,11 @@
-// Stand-in for Excel's plain collections the add-ins walk (Areas, ListObjects, PivotTables, SlicerCaches...): a fixed list of items.
+// Stand-in for Excel's plain collections the add-ins walk (Areas, PivotTables, SlicerCaches...): a fixed list of items.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace ExcelHost
 {
-    /// <summary>Items by 1-based index, a count, and enumeration; a workbook here holds no tables, pivots or slicers, so those are empty.</summary>
+    /// <summary>Items by 1-based index, a count, and enumeration; a workbook here holds no pivots or slicers, so those are empty.</summary>
     public class HostCollection : HostObject
     {
         private readonly List<object> _items;

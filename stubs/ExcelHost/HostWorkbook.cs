@@ -252,7 +252,8 @@ namespace ExcelHost
                 case HostRange range:
                     formula = Formula.ReferTo(range.AreaList.Select(a => new Formula.Area(range.Sheet, a)));
                     break;
-                case string text:
+                // A text without "=" is a constant, as Excel keeps it (="text").
+                case string text when text.StartsWith("=", StringComparison.Ordinal):
                     try
                     {
                         formula = Formula.Parse(text, origin, 1, 1, qualifyReferences: true);

@@ -126,7 +126,10 @@ namespace ExcelHost
 
         public Names Names => HostNames.New(Workbook, this).As<Names>();
 
-        public ListObjects ListObjects => HostCollection.New(typeof(ListObjects), Enumerable.Empty<object>()).As<ListObjects>();
+        public ListObjects ListObjects => HostListObjects.New(this).As<ListObjects>();
+
+        /// <summary>The sheet's tables, in the order they were added.</summary>
+        internal List<HostListObject> Tables { get; } = new List<HostListObject>();
 
         /// <summary>No filter is ever set on a sheet here, so there is none.</summary>
         public AutoFilter AutoFilter => null;
@@ -306,7 +309,12 @@ namespace ExcelHost
                 // A Formula comes parsed already (one formula written into many cells).
                 var formula = input as Formula;
                 object constant = null;
-                if (formula == null && input is string text && text.Length > 1 && text[0] == '=')
+                // A cell formatted as text ("@") keeps what is written as text, as Excel does.
+                if (input is string asText && GetCell(row, column)?.NumberFormat == "@")
+                {
+                    constant = asText.Length == 0 ? null : asText;
+                }
+                else if (formula == null && input is string text && text.Length > 1 && text[0] == '=')
                 {
                     try
                     {

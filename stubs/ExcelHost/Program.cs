@@ -129,7 +129,8 @@ namespace ExcelHost
                     Print(workbooks.Open(rest).Name);
                     break;
                 case "set":
-                    var split = rest.IndexOf(' ');
+                    // A quoted sheet name may hold spaces: the address ends at the first space after it.
+                    var split = rest.IndexOf(' ', rest.StartsWith("'", StringComparison.Ordinal) ? Math.Max(0, rest.IndexOf("'!", StringComparison.Ordinal)) : 0);
                     var target = Range(split < 0 ? rest : rest.Substring(0, split));
                     var value = split < 0 ? string.Empty : rest.Substring(split + 1).Trim();
                     target.Value2 = value.Length > 1 && value.StartsWith("\"", StringComparison.Ordinal) && value.EndsWith("\"", StringComparison.Ordinal)

@@ -32,6 +32,12 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
         private readonly Dictionary<string, TemplateFieldAttribute> _headerFields;
         private readonly Dictionary<string, TemplateFieldAttribute> _detailFields;
         public abstract string Title { get; }
+
+        /// <summary>
+        /// Where the labels, hints and list values of the fields are looked up; a template of
+        /// another assembly gives its own resources.
+        /// </summary>
+        protected virtual System.Resources.ResourceManager ResourceManager => Resources.ResourceManager;
         private readonly Lazy<ISpecializeComException> _specializeComException = new Lazy<ISpecializeComException>(() => ServiceLocator.Container.Resolve<ISpecializeComException>());
         private readonly Lazy<ISwitchToMacroContext> _switchToMacroContext = new Lazy<ISwitchToMacroContext>(() => ServiceLocator.Container.Resolve<ISwitchToMacroContext>());
         private readonly Lazy<IApplyTemplateStyles> _applyTemplateStyles = new Lazy<IApplyTemplateStyles>(() => ServiceLocator.Container.Resolve<IApplyTemplateStyles>());
@@ -127,7 +133,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                 }
 
                 Microsoft.Office.Interop.Excel.Range nameCell = _worksheet.Cells[templateField.Row, templateField.Column];
-                nameCell.Value2 = $"{ResourceManagerHelper.GetResource(Resources.ResourceManager, templateField.Name)}:";
+                nameCell.Value2 = $"{ResourceManagerHelper.GetResource(ResourceManager, templateField.Name)}:";
                 _applyTemplateStyles.Value.ApplyToHeaderTitleCell(nameCell);
 
                 Microsoft.Office.Interop.Excel.Range valueCell = _worksheet.Cells[templateField.Row, templateField.Column + 1];
@@ -159,13 +165,13 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
             }
         }
 
-        private static void AddHintIfNeeded(TemplateFieldAttribute templateField, Microsoft.Office.Interop.Excel.Range value) {
+        private void AddHintIfNeeded(TemplateFieldAttribute templateField, Microsoft.Office.Interop.Excel.Range value) {
             // No tooltip key means no input message is set.
             if (templateField.LabelTooltipLocalizedTextKey == null) {
                 return;
             }
 
-            string hintText = ResourceManagerHelper.GetResource(Resources.ResourceManager, templateField.LabelTooltipLocalizedTextKey);
+            string hintText = ResourceManagerHelper.GetResource(ResourceManager, templateField.LabelTooltipLocalizedTextKey);
             value.Validation.InputMessage = hintText;
         }
 
@@ -194,7 +200,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                 // ListColumns is 1-based and follows the dictionary's enumeration order, so column
                 // N gets the N-th detail field.
                 var column = table.ListColumns[columnCount];
-                column.Name = ResourceManagerHelper.GetResource(Resources.ResourceManager, templateField.Name);
+                column.Name = ResourceManagerHelper.GetResource(ResourceManager, templateField.Name);
                 column.Range.ColumnWidth = templateField.Width;
 
                 if (templateField.LabelTooltipLocalizedTextKey != null) {
@@ -220,13 +226,13 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
             }
         }
 
-        private static void SetRangeValidation(Microsoft.Office.Interop.Excel.Range column, TemplateFieldAttribute templateField) {
+        private void SetRangeValidation(Microsoft.Office.Interop.Excel.Range column, TemplateFieldAttribute templateField) {
             _ = column.Select();
             var validation = column.Validation;
 
             if (templateField.ValidationValues != null) {
                 var validationValues = templateField.ValidationValues
-                    .Select(resourceName => ResourceManagerHelper.GetResource(Resources.ResourceManager, resourceName))
+                    .Select(resourceName => ResourceManagerHelper.GetResource(ResourceManager, resourceName))
                     .ToArray();
 
                 // The list source is one comma-joined string, so a localized value containing a
@@ -339,7 +345,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                     try {
                         // Reading Range.Name throws when the column has no defined name. Such
                         // columns are skipped rather than treated as a failure.
-                        if (GetShortNameFromNameRange(column.Range.Name) == nameRefersTo) {
+                        if (GetShortNameFromNameRange((Microsoft.Office.Interop.Excel.Name)column.Range.Name) == nameRefersTo) {
                             columnWithNameFound = true;
                             break;
                         }
@@ -350,7 +356,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
 
                 if (!columnWithNameFound) {
                     errorList.Add(new TemplateValidationError(
-                    message: Resources.ColumnNotFoundInTemplate.Format(ResourceManagerHelper.GetResource(Resources.ResourceManager, templateField.Name)),
+                    message: Resources.ColumnNotFoundInTemplate.Format(ResourceManagerHelper.GetResource(ResourceManager, templateField.Name)),
                     isTemplateSchemaRelated: true
                     ));
                 }
@@ -414,7 +420,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                 if (value != null) {
                     // A cell holding an Excel error value aborts the whole read with
                     // ErrorInCellException.
-                    VerifyExcelErrors(value.Value2, nameRefersTo);
+                    VerifyExcelErrors((object)value.Value2, nameRefersTo);
                     header[nameRefersTo] = value.Value2;
                 }
             }
@@ -431,7 +437,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
 
             var columnMap = GetTableColumnMap(table);
             // Value returns a 1-based two-dimensional array: rows by columns of the data body.
-            object[,] data = table.DataBodyRange.Value[Type.Missing];
+            object[,] data = table.DataBodyRange.Value;
             // currentRow tracks the worksheet row number, because selectedDetailRows holds sheet
             // rows, not table positions. A null selection reads every row.
             var currentRow = table.DataBodyRange.Row - 1;
@@ -492,7 +498,7 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                 var tableColumn = tbl.ListColumns[columnNumber];
             
                 try {
-                    var columnName = GetShortNameFromNameRange(tableColumn.Range.Name);
+                    var columnName = GetShortNameFromNameRange((Microsoft.Office.Interop.Excel.Name)tableColumn.Range.Name);
                 
                     if (columnName.StartsWith(TableName, StringComparison.InvariantCulture)) {
                         // Removes the "Detail" prefix so the key matches the TDetail property

@@ -79,7 +79,8 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 
         /// <summary>
         /// Blank amounts count as zero. A row's period amounts are its Period1, Period2... columns
-        /// in order; with no period columns the budget sends none.
+        /// in order; with no period columns the budget sends none. Rows without an account are no
+        /// budget lines: the distributed amount's formula fills every row of the table.
         /// </summary>
         private static GLBudget ToGLBudget(TemplateData<GLBudgetWritebackTemplateHeader, GLBudgetWritebackTemplateDetail> data, string name)
         {
@@ -92,7 +93,7 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
                 Release = data.Header.Release,
             };
 
-            budget.Details.AddRange(data.Detail.Select(row => new GLBudgetDetail
+            budget.Details.AddRange(data.Detail.Where(row => !string.IsNullOrWhiteSpace(row.Account)).Select(row => new GLBudgetDetail
             {
                 Account = row.Account,
                 Subaccount = row.Subaccount,

@@ -28,6 +28,8 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 
         public override string Title => Resources.GLBudgetWritebackTitle;
 
+        protected override System.Resources.ResourceManager ResourceManager => Resources.ResourceManager;
+
         public string DefaultConnectionName { get; set; }
 
         public int DefaultFinancialYear { get; set; }

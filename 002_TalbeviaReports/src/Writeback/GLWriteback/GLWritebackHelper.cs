@@ -122,7 +122,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                 }
                 else
                 {
-                    throw new TalbeviaException(Resources.ErrorCreatingBatch.Format(transaction.ErrorMessage)) { Title = Resources.GLWritebackSheet, ShouldOfferStackTraceDetails = false };
+                    throw new TalbeviaException(Resources.ErrorCreatingBatch + transaction.ErrorMessage) { Title = Resources.GLWritebackSheet, ShouldOfferStackTraceDetails = false };
                 }
             }
             finally

@@ -27,6 +27,8 @@ namespace Talbevia.Reports.Writeback.GLWriteback
 
         public override string Title => Resources.GLWritebackTitle;
 
+        protected override System.Resources.ResourceManager ResourceManager => Resources.ResourceManager;
+
         protected override void WriteTemplateInternal()
         {
             // The base layout is written first. The named cells below are filled in afterwards.
