@@ -19,7 +19,6 @@ using Talbevia.Reports.ExcelInterop.Licensing;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.Tests.TestUtils;
 using Talbevia.Reports.Inquiry;
-using Talbevia.Reports.Service;
 using Talbevia.Reports.Tests;
 
 namespace Talbevia.Reports.Writeback
@@ -75,8 +74,10 @@ namespace Talbevia.Reports.Writeback
         public void R12_Journal_Via_Soap__New_Worksheet_From_The_Ribbon__Vba_Import__Batch_Released__Its_Number_On_The_Sheet__Asked_Before_Again()
         {
             SignInAsync(oAuth: false).GetAwaiter().GetResult();
-            _host.Run("ribbon GLNewWorksheet");
+            _host.Run("ribbon GLNewWorksheet", $"print {Sheet}O8");
+            _host.Printed().Last().Should().Be("Billable");
             FillJournal(release: "yes");
+            _host.Run($"set {Sheet}O9 Billable Status - Checked");
 
             _host.Run("vba ImportGLWritebackSheet \"Source Sheet\"", $"print {Sheet}I3");
 
@@ -85,8 +86,9 @@ namespace Talbevia.Reports.Writeback
             Value(batch, "Status").Should().Be("Released");
             Value(batch, "PostPeriod").Should().Be("032024");
             Value(batch, "DebitTotal").Should().Be("100");
-            batch["Details"].Select(d => Value((JObject)d, "Account") + "/" + Value((JObject)d, "Subaccount") + " " + Value((JObject)d, "DebitAmount") + "-" + Value((JObject)d, "CreditAmount"))
-                .Should().Equal("10100/00-0000 100-", "40000/10-0000 -100");
+            // The first line's Billable cell holds the list's "checked" value: it goes non-billable.
+            batch["Details"].Select(d => Value((JObject)d, "Account") + "/" + Value((JObject)d, "Subaccount") + " " + Value((JObject)d, "DebitAmount") + "-" + Value((JObject)d, "CreditAmount") + " " + Value((JObject)d, "NonBillable"))
+                .Should().Equal("10100/00-0000 100- True", "40000/10-0000 -100 False");
             MessageBoxes.Verify(m => m.ShowOrScheduleInfo("Source Sheet", It.Is<string>(t => t.StartsWith("Batch 000001 created successfully.")), null));
 
             // A second import asks first; cancelled, nothing is sent.
@@ -115,7 +117,7 @@ namespace Talbevia.Reports.Writeback
         }
 
         [TestMethod]
-        public void R12_Mistakes__An_Unknown_Account_Is_Caught_Against_The_Cache__An_Unbalanced_Release_Gives_The_Servers_Reason()
+        public void Mistakes__An_Unknown_Account_Caught_Against_The_Cache__A_Journal_Sheet_Imported_As_A_Budget__An_Unbalanced_Release_Refused_By_The_Server()
         {
             SignInAsync(oAuth: false).GetAwaiter().GetResult();
             _host.Run("ribbon GLNewWorksheet");
@@ -124,12 +126,16 @@ namespace Talbevia.Reports.Writeback
             _host.Run("vba ImportGLWritebackSheet \"Source Sheet\"");
             _host.Printed().Last().Should().Be("error: The account 99999 specified does not exist in the system.");
 
+            // The journal sheet is no budget sheet.
+            _host.Run("vba ImportBudgetWritebackSheet \"Source Sheet\"");
+            _host.Printed().Last().Should().Be("error: Invalid Template");
+
             _host.Run($"set {Sheet}B10 40000", $"set {Sheet}K10 90", "vba ImportGLWritebackSheet \"Source Sheet\"");
             _host.Printed().Last().Should().Be("error: An error happened while creating the batch Error: Batch is out of balance: debits 100.00, credits 90.00.");
         }
 
         [TestMethod]
-        public void R13_Budget__New_Worksheet_Through_Its_View_Model__Vba_Import__Lines_Saved_And_Released()
+        public void R13_Budget__New_Worksheet_As_Its_Dialogs_Command_Writes_It__Vba_Import__Lines_Saved_And_Released()
         {
             var connection = SignInAsync(oAuth: false).GetAwaiter().GetResult();
             // The window (WPF) can't open under Mono, nor its view model be made (its base class is
