@@ -1,8 +1,9 @@
 // Stand-in for the ERP server's REST contract-based API and its token endpoint, written from the add-in's calls:
 // GET /entity (version and endpoints), entity/auth/login and logout (session cookie), JournalTransaction and
 // BudgetForecast (PUT, GET by keys or id) with their actions ReleaseJournalTransaction and
-// UpdateBudgetBalanceForAllLines answered 202 with a Location polled until 204, and identity/connect/token
-// (password and refresh_token grants) for Bearer tokens.
+// UpdateBudgetBalanceForAllLines answered 202 with a Location polled until 204, identity/connect/token
+// (password, authorization_code and refresh_token grants) for Bearer tokens, and identity/connect/authorize
+// (the user's sign-in as Basic credentials, answered with a redirect carrying a one-time code).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,7 @@ namespace Talbevia.Stubs.Erp
     {
         static readonly Dictionary<string, (int pollsLeft, Action complete)> _operations = new Dictionary<string, (int, Action)>();
         static readonly Dictionary<string, Principal> _refreshTokens = new Dictionary<string, Principal>();
+        static readonly Dictionary<string, (Principal principal, string clientId, string redirectUri)> _codes = new Dictionary<string, (Principal, string, string)>();
 
         public static void Handle(Request request)
         {
@@ -24,6 +26,8 @@ namespace Talbevia.Stubs.Erp
             var path = string.Join("/", s);
             if (request.Method == "POST" && path == "identity/connect/token")
                 Token(request);
+            else if (request.Method == "GET" && path == "identity/connect/authorize")
+                Authorize(request);
             else if (request.Method == "POST" && path == "entity/auth/login")
             {
                 var body = ParseBody(request);
@@ -123,7 +127,30 @@ namespace Talbevia.Stubs.Erp
                 throw new HttpError(405, $"{request.Method} /{string.Join("/", s)} is not served.");
         }
 
-        /// <summary>The token endpoint: a client of the data file and a user's password, or a refresh token.</summary>
+        /// <summary>
+        /// The sign-in page: a client of the data file asks for a code; the user signs in (Basic credentials of a user
+        /// of the client's tenant, else 401 asking for them) and is sent to the redirect address with the code, or with
+        /// the error when the request is not for a code.
+        /// </summary>
+        static void Authorize(Request request)
+        {
+            var (clientId, redirectUri) = (request.Query["client_id"], request.Query["redirect_uri"]);
+            if (string.IsNullOrEmpty(redirectUri) || !Program.Data.Clients.Any(c => c.Id == clientId))
+                throw new HttpError(400, "invalid_client");
+            var separator = redirectUri.Contains("?") ? "&" : "?";
+            if (request.Query["response_type"] != "code")
+            {
+                Program.Reply(request, 302, null, null, ("Location", $"{redirectUri}{separator}error=unsupported_response_type"));
+                return;
+            }
+            var principal = Program.Authenticate(request, clientId.Contains("@") ? clientId.Substring(clientId.LastIndexOf('@') + 1) : null)
+                            ?? throw new HttpError(401, "Sign in to authorize the application.");
+            var code = Guid.NewGuid().ToString("N");
+            _codes[code] = (principal, clientId, redirectUri);
+            Program.Reply(request, 302, null, null, ("Location", $"{redirectUri}{separator}code={code}"));
+        }
+
+        /// <summary>The token endpoint: a client of the data file and a user's password, a code it was given, or a refresh token.</summary>
         static void Token(Request request)
         {
             var form = HttpUtility.ParseQueryString(request.Body ?? "");
@@ -133,6 +160,13 @@ namespace Talbevia.Stubs.Erp
             Principal principal = null;
             if (form["grant_type"] == "password")
                 principal = Program.SignIn(form["username"], form["password"], client.Id.Contains("@") ? client.Id.Substring(client.Id.LastIndexOf('@') + 1) : null);
+            else if (form["grant_type"] == "authorization_code")
+            {
+                // A code serves once, for the client and redirect address it was given to.
+                if (_codes.TryGetValue(form["code"] ?? "", out var given) && given.clientId == client.Id && given.redirectUri == form["redirect_uri"])
+                    principal = given.principal;
+                _codes.Remove(form["code"] ?? "");
+            }
             else if (form["grant_type"] == "refresh_token" && _refreshTokens.TryGetValue(form["refresh_token"] ?? "", out principal))
                 _refreshTokens.Remove(form["refresh_token"]);
             else if (form["grant_type"] != "refresh_token")

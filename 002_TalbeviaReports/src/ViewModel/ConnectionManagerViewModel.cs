@@ -133,7 +133,6 @@ namespace Talbevia.Reports.ViewModel
 			// changed something. Otherwise closing leaves it untouched.
 			if (_isDirty)
 			{
-				Common.GetWorkbookOptions(_workbook);
 				Common.SaveConnectionsToWorkbook(_workbook, Connections.Select(c => c.Connection));
 			}
 			DialogResult = true;
@@ -145,7 +144,7 @@ namespace Talbevia.Reports.ViewModel
 			if (_showConfirmationDialog.ShowConfirmationYesNo(Resources.InquiriesConfigurationPromptTitle, Resources.RecreateInquiriesConfirmation, Owner) != System.Windows.Forms.DialogResult.Yes)
 				return;
 			// A new source is created for each run. CancelConnect cancels whichever source is
-			// current and would throw if no run had created one yet.
+			// current, if a run is going.
 			_cancellationSource = new CancellationTokenSource();
 			IsBusy = true;
 			try
@@ -166,6 +165,7 @@ namespace Talbevia.Reports.ViewModel
 				IsBusy = false;
 				ProgressStatus = "";
 				_cancellationSource.Dispose();
+				_cancellationSource = null;
 			}
 		}
 
@@ -308,6 +308,7 @@ namespace Talbevia.Reports.ViewModel
 					IsBusy = false;
 					ProgressStatus = "";
 					_cancellationSource.Dispose();
+				_cancellationSource = null;
 				}
 
 				// When Excel alerts are turned off, no dialog may be shown. The window closes
@@ -368,7 +369,7 @@ namespace Talbevia.Reports.ViewModel
 
 		private void CancelConnect()
 		{
-			_cancellationSource.Cancel();
+			_cancellationSource?.Cancel();
 		}
 
 		#endregion

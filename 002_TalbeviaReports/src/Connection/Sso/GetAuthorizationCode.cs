@@ -30,20 +30,20 @@ namespace Talbevia.Reports.Connection.Sso
         private readonly INamedPipe _namedPipe;
         private readonly IGetUniqueIdByUserSession _getUniqueIdByUserSession;
         private readonly RegistryKeyStorage.Factory _registryKeyStorageFactory;
-        private readonly Talbevia.Reports.ExcelInterop.Connection.IGetConnectionScope _getConnectionScope;
+        private readonly IConnectionScopeResolver _connectionScopeResolver;
 
         public GetAuthorizationCode(
             IEnsureCustomProtocolRegistered ensureCustomProtocolRegistered,
             INamedPipe namedPipe,
             IGetUniqueIdByUserSession getUniqueIdByUserSession,
             RegistryKeyStorage.Factory registryKeyStorageFactory,
-            Talbevia.Reports.ExcelInterop.Connection.IGetConnectionScope getConnectionScope)
+            IConnectionScopeResolver connectionScopeResolver)
         {
             _ensureCustomProtocolRegistered = ensureCustomProtocolRegistered;
             _namedPipe = namedPipe;
             _getUniqueIdByUserSession = getUniqueIdByUserSession;
             _registryKeyStorageFactory = registryKeyStorageFactory;
-            _getConnectionScope = getConnectionScope;
+            _connectionScopeResolver = connectionScopeResolver;
         }
 
         /// <summary>
@@ -56,7 +56,12 @@ namespace Talbevia.Reports.Connection.Sso
             _registryKeyStorageFactory(AuthorizationRegistryKey)
                 .SetValue(_getUniqueIdByUserSession.GetUniqueIdPerUserSession(), Common.ExcelApplication.Hwnd, RegistryValueKind.DWord);
 
-            var signInUri = _getConnectionScope.GetConnectionScope(connection).Context.Resolve<IGetAuthorizationCodeRetrievalUri>().Uri;
+            // The connection is the editor's copy until the sign-in succeeds: no scope is kept for it.
+            string signInUri;
+            await using (var retrievalUri = _connectionScopeResolver.ResolveWithoutCaching<IGetAuthorizationCodeRetrievalUri>(connection))
+            {
+                signInUri = retrievalUri.Value.Uri;
+            }
 
             // The pipe listens before the browser opens, so the result can't come before it does.
             var receiving = _namedPipe.ReceiveAsync(cancellationToken);
