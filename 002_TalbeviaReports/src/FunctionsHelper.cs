@@ -16,6 +16,7 @@ using Talbevia.Reports.ExcelInterop.WorkbookSettings.Options;
 using Talbevia.Reports.Functions.Common;
 using Talbevia.Reports.Functions.Tracking;
 using Talbevia.Reports.Properties;
+using Talbevia.Reports.Service;
 
 namespace Talbevia.Reports
 {
@@ -83,10 +84,20 @@ namespace Talbevia.Reports
                 var context = new FunctionComputationContext(caller, callerFunctionName, (string)XlCall.Excel(XlCall.xlfReftext, caller, false), workbookName, connection,
                     Common.Container.Resolve<IGetWorkbookOptions>().GetWorkbookOptions(workbookName));
 
+                // While a drilldown collects, the cell computes now and afresh, so what it reads is
+                // collected, tagged with its connection and options.
+                var drilldownDataCollector = Common.Container.Resolve<IDrilldownDataCollector>();
+                var isDrilldown = drilldownDataCollector.IsActive;
+                if (isDrilldown)
+                {
+                    drilldownDataCollector.CurrentConnection = connection;
+                    drilldownDataCollector.CurrentOptions = context.WorkbookOptions;
+                }
+
                 var resultCache = Common.GetConnectionScope(connection).FunctionResultCache;
                 var callInfo = new FunctionCallInfo(callerFunctionName, arguments);
                 object result;
-                if (skipFunctionResultCache || !resultCache.TryGetValue(callInfo, out result))
+                if (skipFunctionResultCache || isDrilldown || !resultCache.TryGetValue(callInfo, out result))
                 {
                     ExcelFunc compute = () =>
                     {
@@ -106,7 +117,7 @@ namespace Talbevia.Reports
 
                     // Excel-DNA keys a running call by function name and parameters, compared one
                     // by one, so two cells with the same call share one computation.
-                    result = AsyncCalculations
+                    result = AsyncCalculations && !isDrilldown
                         ? ExcelAsyncUtil.Run(callerFunctionName, new object[] { connection.Identifier }.Concat(arguments ?? new object[0]).ToArray(), compute)
                         : compute();
                 }

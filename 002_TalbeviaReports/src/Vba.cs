@@ -205,9 +205,9 @@ namespace Talbevia.Reports
                 // Created before Run so the returned list is empty, not null, when the cell has no
                 // drilldown data.
                 ret = new ArrayList();
-                // The lookups run on a thread-pool task, which keeps their continuations off the
-                // Excel thread while scope.Run waits for them.
-                scope.Run(() => Task.Run(async () =>
+                // The drilldown reads the cell's precedents from Excel, so it runs on the macro's
+                // (Excel's) thread; scope.Run pumps its continuations there.
+                scope.Run(async () =>
                 {
                     var (drilldownDataCollection, _) =
                         await Common.Container.Resolve<IDrilldownBusiness>().GetDrilldownDataForCell(Cell);
@@ -216,7 +216,7 @@ namespace Talbevia.Reports
                     {
                         // Only general ledger history entries produce summary lines; any other
                         // drilldown entity is skipped.
-                        if (dataEntry.Entity is GLHistory glHist)
+                        if (dataEntry.Entity is GLHistoryDrilldownRow { History: var glHist })
                         {
                             // Caches are resolved from the scope of the entry's own connection, so
                             // IDs are translated against the site that produced the data.
@@ -252,7 +252,7 @@ namespace Talbevia.Reports
                     {
                         ret.Add(summaryLine);
                     }
-                }));
+                });
             }
 
             return ret;

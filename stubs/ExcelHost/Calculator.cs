@@ -376,7 +376,7 @@ namespace ExcelHost
                 .FirstOrDefault(r => string.Equals(r.FunctionAttribute.Name, name, StringComparison.OrdinalIgnoreCase));
             if (registration == null)
             {
-                return CellValues.Name;
+                return string.Equals(name, "SUM", StringComparison.OrdinalIgnoreCase) ? Sum(arguments) : CellValues.Name;
             }
 
             var types = registration.FunctionLambda.Parameters.Select(p => p.Type).ToArray();
@@ -422,6 +422,44 @@ namespace ExcelHost
         }
 
         /// <summary>An argument as Excel-DNA hands it to an object parameter: a one-cell reference is its value, a larger one an object[,]; empty cells are ExcelEmpty.</summary>
+        /// <summary>
+        /// Excel's SUM, the one worksheet function of Excel's own here: the numbers of the cells
+        /// read (their text, logical values and blanks left out), and the values given (logical
+        /// values and numbers typed as text counted); the first error is the result.
+        /// </summary>
+        private object Sum(object[] arguments)
+        {
+            var sum = 0d;
+            foreach (var argument in arguments)
+            {
+                var values = argument is Formula.Area area ? Read(area).Cast<object>() : argument is object[,] array ? array.Cast<object>() : null;
+                foreach (var value in values ?? new[] { argument })
+                {
+                    switch (value)
+                    {
+                        case ExcelError error:
+                            return error;
+                        case double number:
+                            sum += number;
+                            break;
+                        case bool flag when values == null:
+                            sum += flag ? 1 : 0;
+                            break;
+                        case string text when values == null:
+                            if (!double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var parsed))
+                            {
+                                return CellValues.Value;
+                            }
+
+                            sum += parsed;
+                            break;
+                    }
+                }
+            }
+
+            return sum;
+        }
+
         private object ArgumentValue(object argument)
         {
             if (argument is Formula.Area area)

@@ -142,6 +142,16 @@ namespace ExcelHost
 
         public Range Intersect(Range Arg1, Range Arg2) => HostRange.Intersect(Arg1, Arg2);
 
+        public WorksheetFunction WorksheetFunction => HostWorksheetFunction.New().As<WorksheetFunction>();
+
+        /// <summary>Selects the range (or the address given), going to its sheet; the window is not scrolled here.</summary>
+        public void Goto(object Reference = null, object Scroll = null)
+        {
+            var range = Reference as HostRange ?? (Reference is string address ? (HostRange)(object)get_Range(address) : null)
+                        ?? throw new NotSupportedException("The Excel stand-in goes to a range or an address only.");
+            range.Select();
+        }
+
         /// <summary>Converts the absolute R1C1 cell references (R2C3) of a formula or address to A1 ($C$2); other conversions are not made here.</summary>
         public object ConvertFormula(object Formula, XlReferenceStyle FromReferenceStyle, object ToReferenceStyle = null, object ToAbsolute = null, object RelativeTo = null)
         {

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using Microsoft.Office.Interop.Excel;
 
 namespace ExcelHost
@@ -191,6 +192,40 @@ namespace ExcelHost
             set => Write(value);
         }
 
+        /// <summary>
+        /// Written in R1C1 form, its references (absolute, or relative to the first cell) are read
+        /// as A1 references; reading gives the A1 text.
+        /// </summary>
+        public object FormulaR1C1
+        {
+            get => Formula;
+            set => Write(Regex.Replace(Convert.ToString(value, CultureInfo.InvariantCulture), @"(?<![\w.$])R(\d+|\[-?\d+\])?C(\d+|\[-?\d+\])?(?![\w\[])", m =>
+            {
+                string Part(string text, int origin, Func<int, string> write) =>
+                    text.Length == 0 ? write(origin)
+                    : text[0] == '[' ? write(origin + int.Parse(text.Trim('[', ']'), CultureInfo.InvariantCulture))
+                    : "$" + write(int.Parse(text, CultureInfo.InvariantCulture));
+                return Part(m.Groups[2].Value, First.Left, CellAddress.ColumnName) + Part(m.Groups[1].Value, First.Top, r => r.ToString(CultureInfo.InvariantCulture));
+            }));
+        }
+
+        /// <summary>Late-bound accessor form of Value; the data type asked for is not kept.</summary>
+        public void set_Value(object RangeValueDataType, object value) => Write(value);
+
+        public Hyperlinks Hyperlinks => HostHyperlinks.New().As<Hyperlinks>();
+
+        /// <summary>Late-bound: the range's columns holding cells get the width of their longest text shown (row heights are not kept).</summary>
+        public object AutoFit()
+        {
+            foreach (var column in AreaList.SelectMany(a => Sheet.CellsIn(a)).GroupBy(c => c.Column))
+            {
+                New(Sheet, new[] { new Rect(1, column.Key, CellAddress.MaxRows, column.Key) }, RangeKind.Columns).ColumnWidth =
+                    Math.Max(column.Max(c => CellValues.Display(c.Value, c.NumberFormat).Length), 1);
+            }
+
+            return true;
+        }
+
         /// <summary>Late-bound: the formula in R1C1 form is not kept; reading gives the A1 text.</summary>
         public object FormulaLocal
         {
@@ -335,7 +370,8 @@ namespace ExcelHost
 
         public Interior Interior => FormatBag("interior", typeof(Interior)).As<Interior>();
 
-        public Borders Borders => FormatBag("borders", typeof(Borders)).As<Borders>();
+        /// <summary>Borders[edge] is each edge's border, its LineStyle... kept as set.</summary>
+        public Borders Borders => FormatBag("borders", typeof(Borders)).OnCall("get__Default", arguments => FormatBag("border" + arguments[0], typeof(Border)).As<Border>()).As<Borders>();
 
         public Validation Validation
         {
@@ -502,20 +538,60 @@ namespace ExcelHost
         }
 
         /// <summary>
-        /// Follows a drawn dependents' arrow: the dependent cell; past the last arrow the range itself;
-        /// a link past the first fails with a COMException naming NavigateArrow, as Excel's does.
+        /// Draws the precedents' tracer arrows of the first cell's formula (kept for
+        /// <see cref="NavigateArrow"/>), or removes them: an arrow for each area it reads on its
+        /// sheet, in the formula's order, then one arrow for the areas on other sheets, a link each.
+        /// </summary>
+        public object ShowPrecedents(object Remove = null)
+        {
+            var remove = !IsMissing(Remove) && Convert.ToBoolean(Remove, CultureInfo.InvariantCulture);
+            var cell = Sheet.GetCell(First.Top, First.Left);
+            var areas = remove || cell?.Formula == null
+                ? new List<Formula.Area>()
+                : cell.Formula.References(Sheet, cell.Row, cell.Column, Calc).GroupBy(a => (a.Sheet, a.Rect)).Select(g => g.First()).ToList();
+            var arrows = areas.Where(a => a.Sheet == Sheet).Select(a => new List<Formula.Area> { a }).ToList();
+            if (areas.Any(a => a.Sheet != Sheet))
+            {
+                arrows.Add(areas.Where(a => a.Sheet != Sheet).ToList());
+            }
+
+            Sheet.PrecedentArrows[get_Address()] = arrows;
+            return true;
+        }
+
+        /// <summary>
+        /// Follows a drawn arrow. Toward the precedents: selects the area the arrow's link points to
+        /// (going to its sheet) and returns it; past the last arrow the range itself is selected; a
+        /// link past the arrow's last fails. Toward the dependents: the dependent cell; past the last arrow the
+        /// range itself; a link past the first fails. Failures are COMExceptions naming
+        /// NavigateArrow, as Excel's are.
         /// </summary>
         public object NavigateArrow(object TowardPrecedent = null, object ArrowNumber = null, object LinkNumber = null)
         {
+            var arrow = IsMissing(ArrowNumber) ? 1 : Convert.ToInt32(ArrowNumber, CultureInfo.InvariantCulture);
+            var link = IsMissing(LinkNumber) ? 1 : Convert.ToInt32(LinkNumber, CultureInfo.InvariantCulture);
             if (!IsMissing(TowardPrecedent) && Convert.ToBoolean(TowardPrecedent, CultureInfo.InvariantCulture))
             {
-                throw new NotSupportedException("The Excel stand-in does not implement Range.NavigateArrow toward precedents.");
+                Sheet.PrecedentArrows.TryGetValue(get_Address(), out var arrows);
+                arrows = arrows ?? new List<List<Formula.Area>>();
+                if (arrow > arrows.Count)
+                {
+                    Select();
+                    return As<Range>();
+                }
+
+                if (link > arrows[arrow - 1].Count)
+                {
+                    throw new COMException("NavigateArrow method of Range class failed", HostErrors.ExcelError);
+                }
+
+                var precedent = New(arrows[arrow - 1][link - 1].Sheet, new[] { arrows[arrow - 1][link - 1].Rect });
+                precedent.Select();
+                return precedent.As<Range>();
             }
 
             Sheet.Arrows.TryGetValue(get_Address(), out var dependents);
             dependents = dependents ?? new List<Cell>();
-            var arrow = IsMissing(ArrowNumber) ? 1 : Convert.ToInt32(ArrowNumber, CultureInfo.InvariantCulture);
-            var link = IsMissing(LinkNumber) ? 1 : Convert.ToInt32(LinkNumber, CultureInfo.InvariantCulture);
             if (arrow > dependents.Count)
             {
                 return As<Range>();

@@ -44,6 +44,9 @@ namespace ExcelHost
         /// <summary>The dependents' tracer arrows drawn from a range (by address), until ClearArrows.</summary>
         internal Dictionary<string, List<Cell>> Arrows { get; } = new Dictionary<string, List<Cell>>();
 
+        /// <summary>The precedents' tracer arrows drawn to a range (by address), each with its links, until ClearArrows.</summary>
+        internal Dictionary<string, List<List<Formula.Area>>> PrecedentArrows { get; } = new Dictionary<string, List<List<Formula.Area>>>();
+
         /// <summary>Formatting kept by address (Font, Interior, Borders... of a range).</summary>
         internal Dictionary<string, HostBag> Formats { get; } = new Dictionary<string, HostBag>();
 
@@ -152,8 +155,44 @@ namespace ExcelHost
 
         public void Delete() => Workbook.DeleteSheet(this);
 
-        /// <summary>Removes the tracer arrows ShowDependents drew.</summary>
-        public void ClearArrows() => Arrows.Clear();
+        /// <summary>Removes the tracer arrows ShowDependents and ShowPrecedents drew.</summary>
+        public void ClearArrows()
+        {
+            Arrows.Clear();
+            PrecedentArrows.Clear();
+        }
+
+        /// <summary>
+        /// The sheet's sort: SortFields.Add takes a key column (ascending unless Order is
+        /// xlDescending), SetRange the rows, Header xlYes keeps the first row in place, Apply sorts
+        /// the rows top to bottom (<see cref="SortRows"/>).
+        /// </summary>
+        public Sort Sort
+        {
+            get
+            {
+                var sort = FormatBag("sort", new[] { typeof(Sort) });
+                var fields = FormatBag("sortfields", new[] { typeof(SortFields) });
+                var keys = (List<(int Column, bool Descending)>)(fields.Get("Keys") ?? fields.Set("Keys", new List<(int, bool)>()).Get("Keys"));
+                fields.OnCall("Clear", keys.Clear).OnCall("Add", arguments =>
+                {
+                    keys.Add((((HostRange)arguments[0]).Column, !IsMissing(arguments[2]) && Convert.ToInt32(arguments[2]) == (int)XlSortOrder.xlDescending));
+                    return null;
+                });
+                return sort.Set("SortFields", fields.As<SortFields>())
+                    .OnCall("SetRange", arguments => sort.Set("Range", arguments[0]))
+                    .OnCall("Apply", () =>
+                    {
+                        var range = (HostRange)(sort.Get("Range") ?? throw HostErrors.Failed("Apply", "no range was set to sort"));
+                        if (range.Sheet != this || range.AreaList.Count != 1 || !(sort.Get("Orientation") is null || Convert.ToInt32(sort.Get("Orientation")) == (int)XlSortOrientation.xlSortColumns))
+                        {
+                            throw new NotSupportedException("The Excel stand-in sorts the rows of one area of the sheet, top to bottom.");
+                        }
+
+                        SortRows(range.AreaList[0], sort.Get("Header") is object header && Convert.ToInt32(header) == (int)XlYesNoGuess.xlYes, keys);
+                    }).As<Sort>();
+            }
+        }
 
         public void Activate()
         {
@@ -229,6 +268,80 @@ namespace ExcelHost
             }
         }
 
+        /// <summary>
+        /// Reorders the rows of the area (all but the first with a header) by the keys' columns,
+        /// as Excel sorts: numbers before text (case ignored) before logical values before errors,
+        /// blanks last whatever the order; rows of equal keys keep their order. The cells move with
+        /// their values, formulas and number formats, and so do the single cells' formats.
+        /// </summary>
+        internal void SortRows(Rect area, bool header, IReadOnlyList<(int Column, bool Descending)> keys)
+        {
+            var top = header ? area.Top + 1 : area.Top;
+            var rows = CellsIn(new Rect(top, area.Left, area.Bottom, area.Right)).Select(c => c.Row).Distinct().ToList();
+            if (rows.Count == 0)
+            {
+                return;
+            }
+
+            (int Rank, object Value) Key(int row, int column)
+            {
+                var value = GetCell(row, column)?.Value;
+                return value is double || value is string || value is bool ? (value is double ? 0 : value is string ? 1 : 2, value) : value == null ? (4, null) : (3, value.ToString());
+            }
+
+            int CompareRows(int a, int b)
+            {
+                foreach (var (column, descending) in keys)
+                {
+                    var (x, y) = (Key(a, column), Key(b, column));
+                    var order = x.Rank != y.Rank ? x.Rank.CompareTo(y.Rank)
+                        : x.Value is string text ? string.Compare(text, (string)y.Value, StringComparison.CurrentCultureIgnoreCase)
+                        : Comparer<object>.Default.Compare(x.Value, y.Value);
+                    if (order != 0)
+                    {
+                        return descending && x.Rank != 4 && y.Rank != 4 ? -order : order;
+                    }
+                }
+
+                return 0;
+            }
+
+            var sorted = Enumerable.Range(top, rows.Max() - top + 1).OrderBy(r => r, Comparer<int>.Create(CompareRows)).ToList();
+            var moved = new List<Cell>();
+            foreach (var cell in CellsIn(new Rect(top, area.Left, top + sorted.Count - 1, area.Right)).ToList())
+            {
+                if (cell.SpillArea != null || cell.SpillAnchor != null || cell.ArrayArea != null || cell.ArrayAnchor != null)
+                {
+                    throw new NotSupportedException("The Excel stand-in does not sort rows holding array formulas.");
+                }
+
+                moved.Add(cell);
+                _cells.Remove((cell.Row, cell.Column));
+            }
+
+            // Formats are kept by kind and address ("font@$B$3"): a single cell's move with it.
+            var formats = Formats.Select(f => (f.Key, f.Value, At: f.Key.IndexOf('@')))
+                .Select(f => (f.Key, Bag: f.Value, Kind: f.Key.Substring(0, f.At + 1),
+                    IsCell: CellAddress.TryParseCell(f.Key.Substring(f.At + 1), out var row, out var column, out _, out _), Row: row, Column: column))
+                .Where(f => f.IsCell && f.Row >= top && f.Row < top + sorted.Count && area.Contains(f.Row, f.Column)).ToList();
+            formats.ForEach(f => Formats.Remove(f.Key));
+            for (var i = 0; i < sorted.Count; i++)
+            {
+                foreach (var old in moved.Where(c => c.Row == sorted[i]))
+                {
+                    var cell = EnsureCell(top + i, old.Column);
+                    cell.Value = old.Value;
+                    cell.Formula = old.Formula;
+                    cell.NumberFormat = old.NumberFormat;
+                }
+
+                foreach (var format in formats.Where(f => f.Row == sorted[i]))
+                {
+                    Formats[format.Kind + CellAddress.FormatCell(top + i, format.Column, true, true)] = format.Bag;
+                }
+            }
+        }
+
         public IReadOnlyList<Cell> AllCells => _cells.Values.OrderBy(c => c.Row).ThenBy(c => c.Column).ToList();
 
         public IReadOnlyList<Cell> FormulaCells => _cells.Values.Where(c => c.Formula != null).ToList();
@@ -286,7 +399,7 @@ namespace ExcelHost
 
         /// <summary>
         /// Writes cells as Range.Value/Formula do: text starting with '=' is a formula, other text
-        /// is read as typed (asText keeps it text), other values are kept as values. Then the
+        /// is read as typed (kept as text in a cell formatted as text), other values are kept as values. Then the
         /// formulas reading them are computed (automatic calculation) and SheetChange is raised.
         /// </summary>
         internal void WriteCells(IReadOnlyList<(int Row, int Column, object Input)> items, Range target)
@@ -319,7 +432,8 @@ namespace ExcelHost
                 }
                 else if (formula == null)
                 {
-                    constant = CellValues.FromCom(input);
+                    // A cell formatted as text (@) keeps text as typed ("000000" stays text), as Excel's does.
+                    constant = input is string typed && typed.Length > 0 && GetCell(row, column)?.NumberFormat == "@" ? typed : CellValues.FromCom(input);
                 }
 
                 var dateFormat = input is DateTime ? "m/d/yyyy" : null;

@@ -1,8 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Autofac;
 using ExcelDna.Integration;
 using ExcelHost;
 using Talbevia.Reports.Core;
+using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Connection;
 
 namespace Talbevia.Reports.Tests
@@ -21,6 +24,19 @@ namespace Talbevia.Reports.Tests
             Application = HostApplication.New();
             _program = new Program(Application, _output);
             Run($"load {typeof(AddIn).Assembly.Location}", "new");
+        }
+
+        /// <summary>
+        /// The same, with the add-in's container built again with the test's registrations (e.g.
+        /// message boxes in place of the WPF dialogs, which Mono can't load) and AutoOpen's steps
+        /// after the container taken again.
+        /// </summary>
+        public ReportsHostForTests(Action<ContainerBuilder> onBeforeBuild) : this()
+        {
+            AddIn.InitContainer(onBeforeBuild);
+            ServiceLocator.Container.Resolve<IGetExcelApplication>().Application = Application.As<Microsoft.Office.Interop.Excel.Application>();
+            typeof(AddIn).GetMethod("BootstrapServices", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            AppEventsSink.HandleWorkbookOpen(Application.As<Microsoft.Office.Interop.Excel.Application>().ActiveWorkbook);
         }
 
         public HostApplication Application { get; }
