@@ -107,7 +107,8 @@ namespace Talbevia.Reports.Drilldown
             _host.Run("set Sheet1!A1 =ACCOUNTTURNOVER(\"Demo\",\"ACTUAL\",,\"10100\",,\"MAIN\",\"11-2024\",\"02-2025\")");
             _host.Application.get_Range("Sheet1!A1").Select();
 
-            _host.Run("ribbon Drilldown");
+            // From the cell's context menu this time.
+            _host.Run("ribbon DrilldownContextMenu");
 
             // Debits 12400 + 12800 + 10000 + 10400, credits 7500 a period; 92600 at the end of 02-2025.
             var rows = DrilldownRows();
@@ -123,7 +124,7 @@ namespace Talbevia.Reports.Drilldown
             _host.Run("set Sheet1!A1 =ACCOUNTENDINGBALANCE(\"Demo\",\"ACTUAL\",,\"10100\",,,\"03-2024\")",
                 "set Sheet1!B1 =SUM(A1:A1)",
                 "set Sheet1!C1 =1+2");
-            var sheet = _host.Application.ActiveWorkbook.Worksheets.Count;
+            var sheets = _host.Application.ActiveWorkbook.Worksheets.Count;
 
             // A cell computing without Talbevia functions: nothing to show.
             _host.Application.get_Range("Sheet1!C1").Select();
@@ -142,7 +143,8 @@ namespace Talbevia.Reports.Drilldown
             _messageBoxes.Verify(m => m.ShowOrScheduleWarning(Resources.ProtectedSheetWarningTitle, Resources.ProtectedSheetWarning, It.IsAny<nint?>()));
             _messageBoxes.Verify(m => m.ShowOrScheduleInfo(Resources.DrilldownNoDataTitle, Resources.DrilldownNoData, It.IsAny<nint?>()), Times.Exactly(2));
 
-            _host.Application.ActiveWorkbook.Worksheets.Count.Should().Be(sheet);
+            // No drilldown sheet was added.
+            _host.Application.ActiveWorkbook.Worksheets.Count.Should().Be(sheets);
         }
 
         private string[] Cells(string address) =>
