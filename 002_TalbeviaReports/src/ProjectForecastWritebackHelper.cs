@@ -93,8 +93,17 @@ public class ProjectForecastWritebackHelper
             calculate();
             _dataCollector.StopCollecting();
 
-            // WaitOrCancel lets the progress cancellation token end the wait for the upload.
-            await _projectForecastUpload.UploadAsync(progress).WaitOrCancel(progress.CancellationToken);
+            try
+            {
+                // WaitOrCancel lets the progress cancellation token end the wait for the upload.
+                await _projectForecastUpload.UploadAsync(progress).WaitOrCancel(progress.CancellationToken);
+            }
+            finally
+            {
+                // Calculated again while the collected data holds what the upload wrote, so each
+                // cell shows its line's status before the data is cleared.
+                calculate();
+            }
         });
     }
 

@@ -1,12 +1,13 @@
 // Stand-in for the ERP server's REST contract-based API and its token endpoint, written from the add-in's calls:
 // GET /entity (version and endpoints), entity/auth/login and logout (session cookie), JournalTransaction and
 // BudgetForecast (PUT, GET by keys or id) with their actions ReleaseJournalTransaction and
-// UpdateBudgetBalanceForAllLines answered 202 with a Location polled until 204, and identity/connect/token
+// UpdateBudgetBalanceForAllLines answered 202 with a Location polled until 204 (done by then whether polled or not), and identity/connect/token
 // (password and refresh_token grants) for Bearer tokens.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -101,7 +102,12 @@ namespace Talbevia.Stubs.Erp
             {
                 // A long-running action: 202 with the Location of its status, which answers 202 while it runs, then 204.
                 var id = Guid.NewGuid().ToString();
-                _operations[id] = (Program.Polls, start(ParseBody(request)["entity"] as JObject ?? throw new HttpError(400, "The action's body has no entity.")));
+                var complete = start(ParseBody(request)["entity"] as JObject ?? throw new HttpError(400, "The action's body has no entity."));
+                var done = false;
+                Action completeOnce = () => { if (!done) { done = true; complete(); } };
+                _operations[id] = (Program.Polls, completeOnce);
+                // The server runs the action whether its status is polled or not: done by the time the polls would take.
+                Task.Delay(500 * (Program.Polls + 1)).ContinueWith(_ => { lock (Program.Lock) completeOnce(); });
                 Program.Reply(request, 202, null, null, ("Location", location + id));
             }
             else if (request.Method == "GET" && rest.Length == 3 && rest[0] == action && rest[1] == "status" && _operations.TryGetValue(rest[2], out var operation))

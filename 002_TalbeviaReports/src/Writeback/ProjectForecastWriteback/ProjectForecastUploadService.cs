@@ -67,7 +67,7 @@ namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
                         }
                         catch (Exception ex)
                         {
-                            UpdateWritebackDatasStatus(writebackDataBatchOfLines, string.Format(Resources.FunctionError, ex.Message));
+                            UpdateWritebackDatasStatus(writebackDataBatchOfLines, string.Format(Resources.FunctionError, Resources.ProductName, ex.Message));
                             // Rethrowing stops every later batch, the budget step and other
                             // connections, whose items keep their previous status.
                             throw;
@@ -95,7 +95,7 @@ namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
                     }
                     catch (Exception ex)
                     {
-                        UpdateWritebackDatasStatus(budgetsWritebackData, string.Format(Resources.FunctionError, ex.Message));
+                        UpdateWritebackDatasStatus(budgetsWritebackData, string.Format(Resources.FunctionError, Resources.ProductName, ex.Message));
                         throw;
                     }
                 }
