@@ -27,7 +27,7 @@ namespace Talbevia.Reports.Writeback
 {
     /// <summary>
     /// R14: project forecast lines typed into cells (WRITEBACKPROJECTFORECAST and
-    /// WRITEBACKPROJECTUPDATEBUDGET) imported through the Vba object into the ERP stand-in, read
+    /// WRITEBACKPROJECTUPDATEBUDGET) imported from the ribbon and through the Vba object into the ERP stand-in, read
     /// back from its forecast and budget rows. The progress dialog can't open under Mono: its view
     /// model runs the worker as the window would; message boxes are recorded.
     /// </summary>
@@ -66,7 +66,7 @@ namespace Talbevia.Reports.Writeback
         }
 
         [TestMethod]
-        public void R14_Lines_Imported_Through_Vba_Reach_The_Forecast_Rows__The_Budget_Takes_The_Revised_Totals__The_Cells_Show_Their_Status()
+        public void R14_Lines_Imported_From_The_Ribbon_Reach_The_Forecast_Rows__The_Budget_Takes_The_Revised_Totals__The_Cells_Show_Their_Status()
         {
             _host.Run(
                 "set Sheet1!A1 =WRITEBACKPROJECTFORECAST(\"Demo\",\"PRJ001\",\"R5\",\"BUILD\",\"MATERIAL\",\"02-200\",\"CEMENT\",\"01-2025\",10,150,12,180,\"Cement\")",
@@ -77,14 +77,20 @@ namespace Talbevia.Reports.Writeback
                 "print Sheet1!A1:A4");
             _host.Printed().Skip(_host.Printed().Length - 4).Should().AllBe("Pending");
 
-            _host.Run("vba ImportProjectForecastSheet Sheet1", "print Sheet1!A1:A4");
+            // The ribbon's button returns at once; the import goes on in Excel's idle time.
+            _host.Run("ribbon ProjectForecastImport", "print Sheet1!A1:A4");
+            for (var wait = 0; wait < 300 && _host.Printed().Last() == "Pending"; wait++)
+            {
+                Thread.Sleep(100);
+                _host.Run("print Sheet1!A1:A4");
+            }
 
             _host.Printed().Skip(_host.Printed().Length - 4).Should().Equal("Project Line Update Status", "Project Line Update Status", "Project Line Update Status", "Project Budget Update Status");
             Rows("PMForecastDetail", "RevisionID eq 'R5'").Select(r => $"{r["TaskID"]} {r["CostCodeID"]} {r["AccountGroupID"]} {r["InventoryID"]} {r["FinPeriodID"]} {r["Qty"]} {r["CuryAmount"]} {r["RevisedQty"]} {r["CuryRevisedAmount"]}")
                 .Should().BeEquivalentTo("2 3 2 2 012025 10 150 12 180", "2 3 2 2 022025 20 300 22 330", "1 1 3 1 012025 5 500 6 600");
             // The budget update runs on the server after it was asked for (R5's revised totals replace 16500 and 22000).
             string[] budget = null;
-            for (var wait = 0; wait < 50 && (budget == null || !budget.Contains("1 1 3 1 600 6")); wait++)
+            for (var wait = 0; wait < 150 && (budget == null || !budget.Contains("1 1 3 1 600 6")); wait++)
             {
                 Thread.Sleep(100);
                 budget = Rows("PMBudget", "ProjectID eq 2").Select(r => $"{r["TaskID"]} {r["CostCodeID"]} {r["AccountGroupID"]} {r["InventoryID"]} {r["CuryRevisedAmount"]} {r["RevisedQty"]}").ToArray();
