@@ -15,6 +15,7 @@ using Talbevia.Reports.Connection;
 using Talbevia.Reports.Connection.Sso;
 using Talbevia.Reports.Core.ErrorHandling;
 using Talbevia.Reports.ExcelInterop;
+using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.Mvvm;
@@ -61,6 +62,10 @@ namespace Talbevia.Reports.ViewModel
                 builder.RegisterType<Row>().As<IConnectionListViewModel>();
                 builder.RegisterType<Browser>().As<IGetAuthorizationCode>();
                 builder.Register(c => new EditorWindow(c.Resolve<ILifetimeScope>(), _typedInEditor)).As<IConnectionEditor>().SingleInstance();
+                // Excel's main-thread dispatcher is WPF's: here it is the stand-in's main thread (its command loop).
+                var mainThread = new Mock<IDangerousRunOnMainThread>();
+                mainThread.Setup(m => m.BeginInvoke(It.IsAny<Action>())).Callback<Action>(_host.Application.MainThread.Post);
+                builder.RegisterInstance(mainThread.Object);
             });
             Common.Container.Resolve<IGetExcelApplication>().Application = application;
         }
@@ -158,6 +163,36 @@ namespace Talbevia.Reports.ViewModel
             var principalManager = Common.GetConnectionScope(connection).Context.Resolve<IAuthorizationCodeFlowPrincipalManager>();
             Func<Task> again = () => principalManager.SetPrincipalAsync(Browser.LastCode, default);
             again.Should().ThrowAsync<TalbeviaWebException>().WithMessage("*invalid_grant*").GetAwaiter().GetResult();
+        }
+
+        [TestMethod]
+        public void Recreate_Inquiries_Confirmed__The_Tenants_Missing_Inquiries_Appear_In_Its_Service_Document()
+        {
+            // The second tenant lacks the project inquiries.
+            var connection = new AcumaticaConnection("Second", _erp.Url, "Second", "jane", "jane123", ConnectionStatus.Connected) { ID = Guid.NewGuid() };
+            _confirmation.Setup(c => c.ShowConfirmationYesNo(Resources.InquiriesConfigurationPromptTitle, Resources.RecreateInquiriesConfirmation, It.IsAny<IntPtr?>()))
+                .Returns(System.Windows.Forms.DialogResult.Yes);
+            var manager = OpenManager(ConnectionManagerMode.Default);
+
+            // The command's first step hands over to Excel's main thread: the stand-in's runs while the test waits.
+            var run = ((IAsyncCommand<IConnectionListViewModel>)manager.RecreateInquiriesCommand).ExecuteAsync(new Row { Connection = connection });
+            var until = DateTime.UtcNow.AddSeconds(30);
+            while (!run.IsCompleted && DateTime.UtcNow < until)
+            {
+                _host.Application.MainThread.RunOne(TimeSpan.FromMilliseconds(50));
+            }
+
+            run.IsCompleted.Should().BeTrue();
+            _errorsShown.Should().BeEmpty();
+            _messageBox.Verify(m => m.ShowOrScheduleInfo(Resources.InquiriesConfigurationPromptTitle, Resources.CreateInquiriesCompleted, It.IsAny<IntPtr?>()));
+            var inquiries = Task.Run(async () =>
+            {
+                await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
+                {
+                    return await inquiryManager.Value.GetODataInquiryListAsync();
+                }
+            }).GetAwaiter().GetResult();
+            inquiries.Should().Contain(new[] { "TalbeviaReportsPro-PMHistory", "TalbeviaReportsPro-PMBudget", "TalbeviaReportsPro-PMForecastDetail" });
         }
 
         private IConnectionManagerViewModel OpenManager(ConnectionManagerMode mode)
