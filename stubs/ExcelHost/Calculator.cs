@@ -396,6 +396,13 @@ namespace ExcelHost
                 return items.FirstOrDefault(v => v is ExcelError) ?? items.OfType<double>().Sum();
             }
 
+            // COUNTA: how many of its values aren't empty (errors and "" counted, as Excel counts them).
+            if (string.Equals(name, "COUNTA", StringComparison.OrdinalIgnoreCase))
+            {
+                return (double)arguments.Select(ArgumentValue).SelectMany(v => v is object[,] cells ? cells.Cast<object>() : new[] { v })
+                    .Count(v => !(v is ExcelEmpty) && !(v is ExcelMissing));
+            }
+
             var registration = ExcelRegistration.RegisteredFunctions
                 .FirstOrDefault(r => string.Equals(r.FunctionAttribute.Name, name, StringComparison.OrdinalIgnoreCase));
             if (registration == null)

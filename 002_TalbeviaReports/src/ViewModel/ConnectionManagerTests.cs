@@ -275,7 +275,7 @@ namespace Talbevia.Reports.ViewModel
             }
         }
 
-        private sealed class Row : IConnectionListViewModel
+        internal sealed class Row : IConnectionListViewModel
         {
             private AcumaticaConnection _connection;
 

@@ -17,6 +17,7 @@ using Talbevia.Reports.Core.Util;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Licensing;
+using Talbevia.Reports.ExcelInterop.Mvvm;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.ViewModel;
 using Talbevia.Reports.Inquiry;
@@ -50,6 +51,8 @@ namespace Talbevia.Reports.Writeback
                 builder.RegisterInstance(_messageBoxes.Object).As<IMessageBoxService>();
                 builder.RegisterInstance(_errors.Object).As<IMessageBoxErrorHandler>();
                 builder.RegisterType<ProgressDialogRunByItsViewModel>().As<IStartLongRunningProcess>();
+                // The new-worksheet dialog's connection rows pick their colours from WPF's brushes, which Mono hasn't.
+                builder.RegisterType<ViewModel.ConnectionManagerTests.Row>().As<Service.IConnectionListViewModel>();
                 // The licensing server can't be reached here: it answers as for a site it holds no licence for.
                 builder.RegisterInstance(Mock.Of<ILicenseProvider>(p => p.GetLicenseAsync(It.IsAny<string>(), It.IsAny<CancellationToken>()) == Task.FromException<License>(new LicenseNotFoundException())));
             });
@@ -125,6 +128,32 @@ namespace Talbevia.Reports.Writeback
             Rows("PMForecastDetail", "RevisionID eq 'R6'").Select(r => (string)r["FinPeriodID"]).Should().BeEquivalentTo(Enumerable.Range(1, 10).Select(m => $"{m:00}2025"));
             _errors.Verify(e => e.HandleIfNeeded(It.Is<Exception>(x => x.Message == "Task 'PHASE1' was not found."), It.IsAny<IntPtr?>()), Times.Once);
             _messageBoxes.Verify(m => m.ShowOrScheduleInfo(It.IsAny<string>(), It.IsAny<string>()), Times.Never);
+        }
+
+        [TestMethod]
+        public void R14_New_Worksheet_As_Its_Dialogs_Command_Writes_It__A_Typed_Line_And_The_Budget_Update_Show_Pending()
+        {
+            // The dialog's list holds the workbook's one connection, preselected; OK runs the command (the view model is internal: read as its binding reads it).
+            var dialog = (BasicDialogViewModel)Common.Container.Resolve(typeof(AddIn).Assembly.GetType("Talbevia.Reports.Service.INewProjectForecastWorksheetViewModel", true));
+            var written = ((IAsyncCommand)dialog.GetType().GetProperty("NewProjectForecastWorksheetCommand").GetValue(dialog)).ExecuteAsync(null);
+            for (var i = 0; i < 100 && !written.IsCompleted; i++)
+            {
+                Thread.Sleep(50);
+                _host.Run("recalc");
+            }
+
+            written.GetAwaiter().GetResult();
+            dialog.DialogResult.Should().BeTrue();
+            var sheet = "'" + Properties.Resources.ProjectForecastWritebackSheet + "'!";
+            _host.Run($"print {sheet}A3:E3", $"print {sheet}A7:K7", $"print {sheet}J8:K8");
+            // The labels read 002's resources; an empty row's status and the budget update without project stay blank.
+            _host.Printed().Should().EndWith(new[] { "Connection:\tDemo\t\tUpdate Project Forecast:\t",
+                "Task\tAccount Group\tCost Code\tInventoryID\tFinancial Period\tOriginal Quantity\tOriginal Amount\tRevised Quantity\tRevised Amount\tDescription\tProject Line Update Status", "\t" });
+
+            _host.Run($"set {sheet}B4 PRJ001", $"set {sheet}B5 R5",
+                $"set {sheet}A8 BUILD", $"set {sheet}B8 MATERIAL", $"set {sheet}E8 01-2025", $"set {sheet}F8 10", $"set {sheet}G8 150",
+                $"print {sheet}K8", $"print {sheet}E3");
+            _host.Printed().Should().EndWith(new[] { "Pending", "Pending" });
         }
 
         private async Task SignInAsync()

@@ -19,6 +19,8 @@ namespace Talbevia.Reports.Writeback.ProjectForecastWriteback
 
         public override string Title => Resources.ProjectForecastWritebackTitle;
 
+        protected override System.Resources.ResourceManager ResourceManager => Resources.ResourceManager;
+
         public string DefaultConnectionName { get; set; }
 
         protected override void WriteTemplateInternal()
