@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Autofac;
 using ExcelDna.Integration;
 using FluentAssertions;
@@ -32,6 +33,7 @@ namespace Talbevia.Reports
     {
         private readonly Mock<IMessageBoxService> _messageBox = new Mock<IMessageBoxService>();
         private readonly Mock<IMessageBoxErrorHandler> _errorHandler = new Mock<IMessageBoxErrorHandler>();
+        private readonly Mock<IStartLongRunningProcess> _progressWindow = new Mock<IStartLongRunningProcess>(MockBehavior.Strict);
         private ErpStandInForTests _erp;
         private ReportsHostForTests _host;
         private IContainer _container;
@@ -52,8 +54,8 @@ namespace Talbevia.Reports
                 var mainThread = new Mock<IDangerousRunOnMainThread>();
                 mainThread.Setup(m => m.BeginInvoke(It.IsAny<Action>())).Callback<Action>(_host.Application.MainThread.Post);
                 builder.RegisterInstance(mainThread.Object);
-                // The progress window (WPF): the distribution runs here stop before it opens.
-                builder.RegisterInstance(new Mock<IStartLongRunningProcess>(MockBehavior.Strict).Object);
+                // The progress window (WPF): set up by the test that gets that far.
+                builder.RegisterInstance(_progressWindow.Object);
             });
             _container = Common.Container;
             autoOpenContainer.Dispose();
@@ -144,6 +146,26 @@ namespace Talbevia.Reports
             _messageBox.Invocations.Should().BeEmpty("nothing was distributed nor found valid");
         }
 
+        [TestMethod]
+        public void Ribbon_NewDistributionList_Then_DistributeAll__Saves_The_Row_s_Excel_Copy_Into_Its_Folder()
+        {
+            // Not signed in: with a connection the run's workbook refresh does not end here (see the report).
+            _copyPath = Path.Combine(Path.GetTempPath(), $"dist-{Guid.NewGuid():N}.xlsx");
+            // The progress window runs its work as the window would.
+            _progressWindow.Setup(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
+                .Returns<Func<IReportProgress, Task>, bool>(async (work, _) => { await work(Mock.Of<IReportProgress>()); return true; });
+            _host.Run("set Sheet1!A1 Revenue", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2", "ribbon NewDistributionList",
+                $"set 'Distribution List'!A9 {Core.Properties.Resources.DistributionFormatExcelRemoveTalbevia}", $"set 'Distribution List'!B9 {Path.GetFileName(_copyPath)}",
+                "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}", "ribbon DistributeAll");
+            WaitUntil(() => File.Exists(_copyPath), 60);
+
+            File.Exists(_copyPath).Should().BeTrue();
+            var cells = _host.Application.OpenWorkbooks.Single(w => w.FullName == _copyPath).SheetList.Single(s => s.Name == "Sheet1");
+            cells.GetCell(1, 1).Value.Should().Be("Revenue");
+            cells.GetCell(1, 3).Formula.Should().NotBeNull("only Talbevia formulas are removed");
+            _errorHandler.Invocations.Should().BeEmpty();
+        }
+
         private void SignIn()
         {
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
@@ -175,9 +197,9 @@ namespace Talbevia.Reports
         private void WaitForCalculationsToSettle() =>
             WaitUntil(() => !_container.Resolve<IIsCalculationInProgressObservable>().CurrentIsCalculationInProgress);
 
-        private void WaitUntil(Func<bool> condition)
+        private void WaitUntil(Func<bool> condition, int seconds = 10)
         {
-            var until = DateTime.UtcNow.AddSeconds(10);
+            var until = DateTime.UtcNow.AddSeconds(seconds);
             while (!condition() && DateTime.UtcNow < until)
             {
                 _host.Run("print Sheet1!A1");

@@ -36,4 +36,22 @@ namespace ExcelHost
 
         public IEnumerator GetEnumerator() => _items.ToList().GetEnumerator();
     }
+
+    /// <summary>A workbook's custom XML parts, selected by the namespace of their root element.</summary>
+    public class HostCustomXmlParts : HostCollection
+    {
+        private readonly List<object> _parts;
+
+        protected HostCustomXmlParts(List<object> parts)
+            : base(parts)
+        {
+            _parts = parts;
+        }
+
+        public static Microsoft.Office.Core.CustomXMLParts New(IEnumerable<object> parts) =>
+            Create<HostCustomXmlParts>(new[] { typeof(Microsoft.Office.Core.CustomXMLParts) }, parts.ToList()).As<Microsoft.Office.Core.CustomXMLParts>();
+
+        public Microsoft.Office.Core.CustomXMLParts SelectByNamespace(string NamespaceURI) =>
+            New(_parts.Cast<Microsoft.Office.Core.CustomXMLPart>().Where(p => System.Xml.Linq.XElement.Parse(p.XML).Name.NamespaceName == NamespaceURI));
+    }
 }

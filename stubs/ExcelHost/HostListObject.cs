@@ -81,6 +81,9 @@ namespace ExcelHost
         public Range DataBodyRange => HostRange.New(Sheet, new[] { new Rect(Rect.Top + 1, Rect.Left, Rect.Bottom, Rect.Right) }).As<Range>();
 
         public ListColumns ListColumns => HostListColumns.New(this).As<ListColumns>();
+
+        /// <summary>No filter is ever set on a table here, so there is none.</summary>
+        public AutoFilter AutoFilter => null;
     }
 
     /// <summary>The columns of a table, by 1-based index or caption; Add widens the table by one column on the right.</summary>

@@ -360,6 +360,12 @@ namespace ExcelHost
             set => Format(typeof(Interior)).Set("HorizontalAlignment", value);
         }
 
+        public object WrapText
+        {
+            get => Format(typeof(Interior)).Get("WrapText") ?? false;
+            set => Format(typeof(Interior)).Set("WrapText", value);
+        }
+
         public object ColumnWidth
         {
             get => Format(typeof(Interior)).Get("ColumnWidth") ?? 8.43;

@@ -66,6 +66,9 @@ namespace ExcelHost
 
         public SlicerCaches SlicerCaches => HostCollection.New(typeof(SlicerCaches), Enumerable.Empty<object>()).As<SlicerCaches>();
 
+        /// <summary>Custom XML parts: nothing adds them here, so a workbook holds none.</summary>
+        public Microsoft.Office.Core.CustomXMLParts CustomXMLParts => HostCustomXmlParts.New(Enumerable.Empty<object>());
+
         public string Password { get; set; } = string.Empty;
 
         public bool ProtectStructure { get; private set; }
