@@ -39,6 +39,7 @@ namespace Talbevia.Reports
         private IContainer _container;
         private string _cacheDatabasePath;
         private string _copyPath;
+        private string _bookPath;
 
         [TestInitialize]
         public void Start()
@@ -72,6 +73,7 @@ namespace Talbevia.Reports
             _erp.Dispose();
             if (_cacheDatabasePath != null) File.Delete(_cacheDatabasePath);
             if (_copyPath != null) File.Delete(_copyPath);
+            if (_bookPath != null) File.Delete(_bookPath);
         }
 
         [TestMethod]
@@ -154,16 +156,19 @@ namespace Talbevia.Reports
             // The progress window runs its work as the window would.
             _progressWindow.Setup(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
                 .Returns<Func<IReportProgress, Task>, bool>(async (work, _) => { await work(Mock.Of<IReportProgress>()); return true; });
-            _host.Run("set Sheet1!A1 Revenue", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2", "ribbon NewDistributionList",
+            // The run ends saving the list's workbook: one saved before, as a new one can't be saved without a name.
+            _bookPath = Path.Combine(Path.GetTempPath(), $"book-{Guid.NewGuid():N}.xlsx");
+            _host.Run("set Sheet1!A1 Revenue", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2", $"save {_bookPath}", "ribbon NewDistributionList",
                 $"set 'Distribution List'!A9 {Core.Properties.Resources.DistributionFormatExcelRemoveTalbevia}", $"set 'Distribution List'!B9 {Path.GetFileName(_copyPath)}",
                 "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}", "ribbon DistributeAll");
-            WaitUntil(() => File.Exists(_copyPath), 60);
+            WaitUntil(() => _messageBox.Invocations.Count + _errorHandler.Invocations.Count > 0, 60);
 
-            File.Exists(_copyPath).Should().BeTrue();
+            _errorHandler.Invocations.Should().BeEmpty();
+            _messageBox.Verify(m => m.ShowOrScheduleInfo(Core.Properties.Resources.DistributionCompleted, Core.Properties.Resources.DistributionSuccesful));
+            _host.Run($"open {_copyPath}");
             var cells = _host.Application.OpenWorkbooks.Single(w => w.FullName == _copyPath).SheetList.Single(s => s.Name == "Sheet1");
             cells.GetCell(1, 1).Value.Should().Be("Revenue");
             cells.GetCell(1, 3).Formula.Should().NotBeNull("only Talbevia formulas are removed");
-            _errorHandler.Invocations.Should().BeEmpty();
         }
 
         private void SignIn()
