@@ -4,10 +4,12 @@ using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Templates;
+using Talbevia.Reports.Writeback.GLWriteback;
 
 namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 {
@@ -90,44 +92,8 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
                 return errors;
             }
 
-            var connection = Common.Container.Resolve<IFindConnection>().FindByName(Worksheet.Parent.Name as string, data.Header.ConnectionName);
-
-            if (connection == null)
-            {
-                errors.AddValidationError(Resources.ConnectionNotFoundInWorkbook, data.Header.ConnectionName);
-                return errors;
-            }
-
-            if (connection.Status != ConnectionStatus.Connected)
-            {
-                errors.AddValidationError(Resources.ConnectionNotOpen, data.Header.ConnectionName);
-                return errors;
-            }
-
-            IComponentContext scopedContext = Common.GetConnectionScope(connection).Context;
-            ICache<string, Account> accountsCache = scopedContext.Resolve<ICache<string, Account>>();
-            ICache<string, Subaccount> subaccountsCache = scopedContext.Resolve<ICache<string, Subaccount>>();
-
-            foreach (var row in data.Detail)
-            {
-                if (!string.IsNullOrWhiteSpace(row.Account))
-                {
-                    var account = await accountsCache.GetAsync(row.Account.TrimEnd()).ConfigureAwait(true);
-                    if (account == null)
-                        errors.AddValidationError(Resources.AccountNotFound, row.Account);
-                    else if (!account.Active)
-                        errors.AddValidationError(Resources.AccountInactive, row.Account);
-                }
-
-                if (!string.IsNullOrWhiteSpace(row.Subaccount))
-                {
-                    var subaccount = await subaccountsCache.GetAsync(row.Subaccount.TrimEnd()).ConfigureAwait(true);
-                    if (subaccount == null)
-                        errors.AddValidationError(Resources.SubAccountNotFound, row.Subaccount);
-                    else if (!subaccount.Active)
-                        errors.AddValidationError(Resources.SubAccountInactive, row.Subaccount);
-                }
-            }
+            await GLWritebackTemplate.ValidateConnectionAndAccountsAsync(Worksheet, data.Header.ConnectionName,
+                data.Detail.Select(r => (r.Account, r.Subaccount)), errors).ConfigureAwait(true);
 
             return errors;
         }

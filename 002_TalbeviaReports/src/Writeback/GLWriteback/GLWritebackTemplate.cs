@@ -61,47 +61,14 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                 return errors;
             }
 
-            IFindConnection connectionFinder = Common.Container.Resolve<IFindConnection>();
-            AcumaticaConnection connection = connectionFinder.FindByName(Worksheet.Parent.Name as String, data.Header.ConnectionName);
-
+            var connection = await ValidateConnectionAndAccountsAsync(Worksheet, data.Header.ConnectionName,
+                data.Detail.Select(r => (r.Account, r.Subaccount)), errors).ConfigureAwait(true);
             if (connection == null)
             {
-                errors.AddValidationError(Resources.ConnectionNotFoundInWorkbook, data.Header.ConnectionName);
-                return errors;
-            }
-
-            if (connection.Status != ConnectionStatus.Connected)
-            {
-                errors.AddValidationError(Resources.ConnectionNotOpen, data.Header.ConnectionName);
                 return errors;
             }
 
             IComponentContext scopedContext = Common.GetConnectionScope(connection).Context;
-            ICache<String, Account> accountsCache = scopedContext.Resolve<ICache<String, Account>>();
-            ICache<String, Subaccount> subaccountsCache = scopedContext.Resolve<ICache<String, Subaccount>>();
-
-            foreach (var row in data.Detail)
-            {
-                // Blank accounts are skipped here. Trailing spaces are trimmed for the lookup, but
-                // the message shows the value as typed.
-                if (!string.IsNullOrWhiteSpace(row.Account))
-                {
-                    var acct = await accountsCache.GetAsync(row.Account.TrimEnd()).ConfigureAwait(true);
-                    if (acct == null)
-                        errors.AddValidationError(Resources.AccountNotFound, row.Account);
-                    else if (!acct.Active)
-                        errors.AddValidationError(Resources.AccountInactive, row.Account);
-                }
-
-                if (!string.IsNullOrWhiteSpace(row.Subaccount))
-                {
-                    var subacct = await subaccountsCache.GetAsync(row.Subaccount.TrimEnd()).ConfigureAwait(true);
-                    if (subacct == null)
-                        errors.AddValidationError(Resources.SubAccountNotFound, row.Subaccount);
-                    else if (!subacct.Active)
-                        errors.AddValidationError(Resources.SubAccountInactive, row.Subaccount);
-                }
-            }
 
             // The license is read only after the account checks. Project checks run only when the
             // PM module is licensed.
@@ -185,6 +152,59 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                 // May happen if this cell does not exist in the workbook
                 // Ignore
             }
+        }
+    
+        /// <summary>
+        /// The checks the GL and GL budget templates share: an unknown or closed connection adds its
+        /// error and gives null; otherwise every row's account and subaccount is looked up in the
+        /// connection's caches, the errors collected, and the connection returned.
+        /// </summary>
+        internal static async Task<AcumaticaConnection> ValidateConnectionAndAccountsAsync(Microsoft.Office.Interop.Excel.Worksheet worksheet, string connectionName,
+            IEnumerable<(string Account, string Subaccount)> rows, List<TemplateValidationError> errors)
+        {
+            IFindConnection connectionFinder = Common.Container.Resolve<IFindConnection>();
+            AcumaticaConnection connection = connectionFinder.FindByName(worksheet.Parent.Name as String, connectionName);
+
+            if (connection == null)
+            {
+                errors.AddValidationError(Resources.ConnectionNotFoundInWorkbook, connectionName);
+                return null;
+            }
+
+            if (connection.Status != ConnectionStatus.Connected)
+            {
+                errors.AddValidationError(Resources.ConnectionNotOpen, connectionName);
+                return null;
+            }
+
+            IComponentContext scopedContext = Common.GetConnectionScope(connection).Context;
+            ICache<String, Account> accountsCache = scopedContext.Resolve<ICache<String, Account>>();
+            ICache<String, Subaccount> subaccountsCache = scopedContext.Resolve<ICache<String, Subaccount>>();
+
+            foreach (var row in rows)
+            {
+                // Blank accounts are skipped here. Trailing spaces are trimmed for the lookup, but
+                // the message shows the value as typed.
+                if (!string.IsNullOrWhiteSpace(row.Account))
+                {
+                    var acct = await accountsCache.GetAsync(row.Account.TrimEnd()).ConfigureAwait(true);
+                    if (acct == null)
+                        errors.AddValidationError(Resources.AccountNotFound, row.Account);
+                    else if (!acct.Active)
+                        errors.AddValidationError(Resources.AccountInactive, row.Account);
+                }
+
+                if (!string.IsNullOrWhiteSpace(row.Subaccount))
+                {
+                    var subacct = await subaccountsCache.GetAsync(row.Subaccount.TrimEnd()).ConfigureAwait(true);
+                    if (subacct == null)
+                        errors.AddValidationError(Resources.SubAccountNotFound, row.Subaccount);
+                    else if (!subacct.Active)
+                        errors.AddValidationError(Resources.SubAccountInactive, row.Subaccount);
+                }
+            }
+
+            return connection;
         }
     }
 }
