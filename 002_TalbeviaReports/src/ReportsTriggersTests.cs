@@ -40,6 +40,7 @@ namespace Talbevia.Reports
         private string _cacheDatabasePath;
         private string _copyPath;
         private string _bookPath;
+        private string _pdfPath;
 
         [TestInitialize]
         public void Start()
@@ -51,6 +52,8 @@ namespace Talbevia.Reports
             {
                 builder.RegisterInstance(_messageBox.Object);
                 builder.RegisterInstance(_errorHandler.Object);
+                // The one-time notice of remembered ranges is a WPF window.
+                builder.RegisterInstance(new Mock<Talbevia.Reports.ExcelInterop.ZeroesHiding.INotifyAboutNewHideZeroRangesBehaviour>().Object);
                 // Excel's main-thread dispatcher is WPF's: here it is the stand-in's main thread (its command loop).
                 var mainThread = new Mock<IDangerousRunOnMainThread>();
                 mainThread.Setup(m => m.BeginInvoke(It.IsAny<Action>())).Callback<Action>(_host.Application.MainThread.Post);
@@ -74,6 +77,7 @@ namespace Talbevia.Reports
             if (_cacheDatabasePath != null) File.Delete(_cacheDatabasePath);
             if (_copyPath != null) File.Delete(_copyPath);
             if (_bookPath != null) File.Delete(_bookPath);
+            if (_pdfPath != null) File.Delete(_pdfPath);
         }
 
         [TestMethod]
@@ -117,6 +121,28 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
+        public void Ribbon_HideZeroColumns_Buttons__Act_On_The_Selection__The_Marked_One_Follows_Its_Values()
+        {
+            _host.Run("set Sheet1!A1 5", "set Sheet1!B1 0", "set Sheet1!C1 7", "set Sheet1!D1 0", "set Sheet1!E1 0");
+            var sheet = _host.Application.ActiveWorkbookModel.ActiveSheetModel;
+
+            _host.Application.get_Range("Sheet1!A1:B1").Select();
+            _host.Run("ribbon HideZeroColumnsButton");
+            WaitUntil(() => sheet.HiddenColumns.Count > 0);
+            sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 2 });
+
+            // Only the selection is marked: D1 and E1 stay shown while their zeroes stand.
+            _host.Application.get_Range("Sheet1!C1:D1").Select();
+            _host.Run("ribbon HideZeroColumnsAutoHideUnhide");
+            WaitUntil(() => sheet.HiddenColumns.SetEquals(new[] { 2, 4 }));
+            sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 2, 4 });
+            _host.Run("set Sheet1!D1 3", "set Sheet1!C1 0", "ribbon ReapplyHideZeroRanges");
+            WaitUntil(() => sheet.HiddenColumns.SetEquals(new[] { 2, 3 }));
+            sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 2, 3 });
+            _errorHandler.Invocations.Should().BeEmpty();
+        }
+
+        [TestMethod]
         public void Vba_CopyWorkbookWithoutFormulas__Saves_A_Copy_With_Values_In_Place_Of_Talbevia_Formulas_Only()
         {
             SignIn();
@@ -149,18 +175,23 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void Ribbon_NewDistributionList_Then_DistributeAll__Saves_The_Row_s_Excel_Copy_Into_Its_Folder()
+        public void Ribbon_NewDistributionList_Then_DistributeAll__Saves_Each_Row_s_Excel_Copy_Or_PDF_Into_Its_Folder()
         {
-            // Not signed in: with a connection the run's workbook refresh does not end here (see the report).
+            // No connection: with one, the run needs a licence (the Vba test below).
             _copyPath = Path.Combine(Path.GetTempPath(), $"dist-{Guid.NewGuid():N}.xlsx");
+            _pdfPath = Path.ChangeExtension(_copyPath, ".pdf");
             // The progress window runs its work as the window would.
             _progressWindow.Setup(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
                 .Returns<Func<IReportProgress, Task>, bool>(async (work, _) => { await work(Mock.Of<IReportProgress>()); return true; });
+            // Each row waits four RTD throttle intervals (Excel's 2 s by default) for the functions to return.
+            _host.Application.RTD.ThrottleInterval = 100;
             // The run ends saving the list's workbook: one saved before, as a new one can't be saved without a name.
             _bookPath = Path.Combine(Path.GetTempPath(), $"book-{Guid.NewGuid():N}.xlsx");
             _host.Run("set Sheet1!A1 Revenue", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2", $"save {_bookPath}", "ribbon NewDistributionList",
                 $"set 'Distribution List'!A9 {Core.Properties.Resources.DistributionFormatExcelRemoveTalbevia}", $"set 'Distribution List'!B9 {Path.GetFileName(_copyPath)}",
-                "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}", "ribbon DistributeAll");
+                "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}",
+                $"set 'Distribution List'!A10 {Core.Properties.Resources.DistributionFormatPDF}", $"set 'Distribution List'!B10 {Path.GetFileName(_pdfPath)}",
+                "set 'Distribution List'!C10 Sheet1", $"set 'Distribution List'!D10 {Path.GetDirectoryName(_pdfPath)}", "ribbon DistributeAll");
             WaitUntil(() => _messageBox.Invocations.Count + _errorHandler.Invocations.Count > 0, 60);
 
             _errorHandler.Invocations.Should().BeEmpty();
@@ -169,6 +200,26 @@ namespace Talbevia.Reports
             var cells = _host.Application.OpenWorkbooks.Single(w => w.FullName == _copyPath).SheetList.Single(s => s.Name == "Sheet1");
             cells.GetCell(1, 1).Value.Should().Be("Revenue");
             cells.GetCell(1, 3).Formula.Should().NotBeNull("only Talbevia formulas are removed");
+            File.ReadAllText(_pdfPath).Should().StartWith("%PDF").And.Contain("(Revenue  5  10)", "the PDF row's sheet as shown");
+        }
+
+        [TestMethod]
+        public void Vba_RunDistributionList__Of_A_Workbook_With_A_Connection__Refused_Without_A_Licence__Nothing_Written()
+        {
+            // The list's workbook saved first, then signed in (connections are kept by workbook name).
+            _bookPath = Path.Combine(Path.GetTempPath(), $"book-{Guid.NewGuid():N}.xlsx");
+            _host.Run($"save {_bookPath}");
+            SignIn();
+            _copyPath = Path.Combine(Path.GetTempPath(), $"dist-{Guid.NewGuid():N}.xlsx");
+            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")", "ribbon NewDistributionList",
+                $"set 'Distribution List'!A9 {Core.Properties.Resources.DistributionFormatExcelRemoveTalbevia}", $"set 'Distribution List'!B9 {Path.GetFileName(_copyPath)}",
+                "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}", "vba RunDistributionList \"Distribution List\"");
+            WaitUntil(() => _errorHandler.Invocations.Count > 0, 60);
+
+            // The licence server (an .example name) can't be reached: no licence, no distribution.
+            _errorHandler.Verify(h => h.HandleIfNeeded(It.IsAny<Core.Licensing.LicenseLoadException>(), It.IsAny<IntPtr?>()));
+            _progressWindow.Verify(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()), Times.Never);
+            File.Exists(_copyPath).Should().BeFalse();
         }
 
         private void SignIn()

@@ -92,6 +92,31 @@ namespace ExcelHost
             return HostRange.New(first.Sheet, new[] { first.AreaList[0].Union(second.AreaList[0]) }).As<Range>();
         }
 
+        /// <summary>
+        /// PDF only: the window's selected sheets when this one is among them (a group exports
+        /// together), else this sheet; their shown rows and columns as plain text (<see cref="PdfFile"/>).
+        /// </summary>
+        public void ExportAsFixedFormat(XlFixedFormatType Type, object Filename = null, object Quality = null, object IncludeDocProperties = null,
+            object IgnorePrintAreas = null, object From = null, object To = null, object OpenAfterPublish = null, object FixedFormatExtClassPtr = null)
+        {
+            if (Type != XlFixedFormatType.xlTypePDF)
+            {
+                throw HostErrors.Failed("ExportAsFixedFormat", "the Excel stand-in writes PDF only");
+            }
+
+            var selected = Workbook.Window.SelectedSheets.Cast<HostWorksheet>().ToList();
+            PdfFile.Write(Convert.ToString(Filename), (selected.Contains(this) ? selected : new List<HostWorksheet> { this }).Select(s => s.ShownLines()).ToList());
+        }
+
+        private IReadOnlyList<string> ShownLines()
+        {
+            var used = UsedRect ?? Rect.Cell(1, 1);
+            var columns = Enumerable.Range(used.Left, used.Right - used.Left + 1).Where(c => !HiddenColumns.Contains(c)).ToList();
+            return Enumerable.Range(used.Top, used.Bottom - used.Top + 1).Where(r => !HiddenRows.Contains(r))
+                .Select(r => string.Join("  ", columns.Select(c => GetCell(r, c) is Cell cell ? CellValues.Display(cell.Value, cell.NumberFormat) : string.Empty)).TrimEnd())
+                .ToList();
+        }
+
         public Range UsedRange => HostRange.New(this, new[] { UsedRect ?? Rect.Cell(1, 1) }).As<Range>();
 
         public Application Application => ApplicationModel.As<Application>();
