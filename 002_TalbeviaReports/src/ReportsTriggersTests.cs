@@ -101,6 +101,21 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
+        public void Ribbon_RefreshCancel__Stops_The_Server_Reads_Then_Going__The_Next_Refresh_Reads_Again()
+        {
+            SignIn();
+            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")");
+            WaitForCalculationsToSettle();
+
+            // The subaccounts aren't loaded yet: their read starts after the cancel.
+            _host.Run("ribbon RefreshCancel", "set Sheet1!B1 =SUBACCOUNTNAME(\"Demo\",\"00-0000\")");
+            RunUntilPrinted("recalc", "Sheet1!B1", "Talbevia Reports ERROR: A task was canceled.").Should().Be("Talbevia Reports ERROR: A task was canceled.");
+
+            RunUntilPrinted("ribbon RefreshSmart", "Sheet1!B1", "Default").Should().Be("Default");
+            _errorHandler.Invocations.Should().BeEmpty();
+        }
+
+        [TestMethod]
         public void Vba_HideZeroRows__Hides_The_Zero_Row__AutoHide_Reapplied_From_The_Ribbon__UnhideAll_Shows_All()
         {
             _host.Run("set Sheet1!A1 Revenue", "set Sheet1!B1 100", "set Sheet1!A2 Costs", "set Sheet1!B2 0", "set Sheet1!A3 Other", "set Sheet1!B3 =B1-B2");
