@@ -20,7 +20,9 @@ namespace Talbevia.Reports.WinApi
             '(',
             ')',
             '[',
-            ']'
+            ']',
+            '{',
+            '}'
         };
 
         public string Format(char character)

@@ -103,6 +103,13 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense
             keysSent.VerifyNoOtherCalls();
         }
 
+        /// <summary>What F2 retypes goes through this to SendKeys, where braces too are special: each sent as itself.</summary>
+        [TestMethod]
+        public void SendKeys_Text__Its_Special_Characters_Braces_Included_Sent_Literally()
+        {
+            Common.Container.Resolve<ISendKeysTextFormatter>().Format("A{1}+(2)").Should().Be("A{{}1{}}{+}{(}2{)}");
+        }
+
         /// <summary>The tooltip printed after the add-in's Invalidate, run on Excel's main thread.</summary>
         private string[] WaitForTooltip()
         {
