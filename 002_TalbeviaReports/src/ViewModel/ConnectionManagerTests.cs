@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Security;
@@ -14,6 +15,8 @@ using Moq;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.Connection.Sso;
 using Talbevia.Reports.Core.ErrorHandling;
+using Talbevia.Reports.Core.Filesystem;
+using Talbevia.Reports.Core.Licensing;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
@@ -43,6 +46,7 @@ namespace Talbevia.Reports.ViewModel
         private readonly Mock<INonThreadSafeShowMessageBox> _confirmation = new Mock<INonThreadSafeShowMessageBox>();
         private readonly List<Exception> _errorsShown = new List<Exception>();
         private readonly Queue<Action<IConnectionEditViewModel>> _typedInEditor = new Queue<Action<IConnectionEditViewModel>>();
+        private string _licenceFile;
 
         [TestInitialize]
         public void Start()
@@ -75,6 +79,7 @@ namespace Talbevia.Reports.ViewModel
         {
             _host.Dispose();
             _erp.Dispose();
+            if (_licenceFile != null) File.Delete(_licenceFile);
         }
 
         [TestMethod]
@@ -97,6 +102,27 @@ namespace Talbevia.Reports.ViewModel
             manager.DialogResult.Should().BeTrue();
             var sheet = _host.Application.ActiveWorkbook.Worksheets.Cast<Microsoft.Office.Interop.Excel.Worksheet>().Single(w => w.Name != "Sheet1");
             ((string)sheet.Cells[2, 1].Value2, (string)sheet.Cells[2, 2].Value2, (string)sheet.Cells[2, 8].Value2).Should().Be(("Demo", _erp.Url, row.Connection.ID.ToString()));
+        }
+
+        [TestMethod]
+        public void Licence_Status__A_Cached_Licence_Whose_Signature_Does_Not_Verify__Shown_Not_Active_With_Its_Modules()
+        {
+            // In the licence cache as the licensing server's download leaves it (one zipped file), fresh: not downloaded again.
+            _licenceFile = Path.Combine(Common.Container.Resolve<IGetTalbeviaAppDataPath>().GetOrCreate(), "Licenses", License.GetLicenseFileNameFromUrl(_erp.Url, false));
+            Directory.CreateDirectory(Path.GetDirectoryName(_licenceFile));
+            using (var zip = new ZipArchive(File.Create(_licenceFile), ZipArchiveMode.Create))
+            using (var xml = new StreamWriter(zip.CreateEntry("license.xml").Open()))
+            {
+                xml.Write($"<License><Info><Licensee>Demo</Licensee><Url>{_erp.Url}</Url><Properties><Property Key=\"ExpirationDate\">2099-12-31</Property>" +
+                    "<Property Key=\"Modules\">GL;PM</Property></Properties></Info><Signature>DEADBEEF</Signature></License>");
+            }
+
+            var row = new Row { Connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Connected) };
+            ((IAsyncCommand<IConnectionListViewModel>)Bound(OpenManager(ConnectionManagerMode.Default), "ShowLicenseStatusCommand")).ExecuteAsync(row).GetAwaiter().GetResult();
+
+            _errorsShown.Should().BeEmpty();
+            _messageBox.Verify(m => m.ShowOrScheduleInfo(Resources.LicenseStatusTitle, $"{Resources.LicenseStatusTitle}: {Resources.LicenseStatusExpired} \r\n{Resources.LicenseStatusModules}: GL;PM " +
+                $"\r\nURL: {_erp.Url} \r\n{Resources.LicenseStatusExpirationDate}: {new DateTime(2099, 12, 31).ToShortDateString()}", It.IsAny<IntPtr?>()));
         }
 
         [TestMethod]
