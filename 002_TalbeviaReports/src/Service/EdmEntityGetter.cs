@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.OData.Edm;
-using Talbevia.Reports.Properties;
+using Talbevia.Reports.Exceptions;
 
 namespace Talbevia.Reports.Service
 {
@@ -37,7 +37,7 @@ namespace Talbevia.Reports.Service
         public async Task<IEdmEntityType> GetEntityAsync(string entityName)
         {
             return await FindEntityAsync(entityName)
-                ?? throw new ArgumentException(Resources.FunctionGIInquiryNotFound + " " + entityName);
+                ?? throw new MetadataEntityNotFoundException(entityName);
         }
 
         public async Task<IEnumerable<string>> GetAllEntityNamesAsync()
