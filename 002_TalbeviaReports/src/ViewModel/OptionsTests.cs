@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -11,6 +13,8 @@ using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.WorkbookSettings;
+using Talbevia.Reports.Exceptions;
+using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Tests;
 
@@ -26,6 +30,7 @@ namespace Talbevia.Reports.ViewModel
     {
         private ReportsHostForTests _host;
         private readonly Mock<IRefreshActiveWorkbookService> _refresh = new Mock<IRefreshActiveWorkbookService>();
+        private readonly Mock<IGIKeyFieldsEditor> _keyFieldsWindow = new Mock<IGIKeyFieldsEditor>();
 
         [TestInitialize]
         public void Start()
@@ -38,6 +43,7 @@ namespace Talbevia.Reports.ViewModel
                 builder.RegisterInstance(new Mock<IMessageBoxErrorHandler>().Object);
                 builder.RegisterInstance(new Mock<INonThreadSafeShowMessageBox>().Object);
                 builder.RegisterInstance(_refresh.Object);
+                builder.RegisterInstance(_keyFieldsWindow.Object);
             });
             Common.Container.Resolve<IGetExcelApplication>().Application = application;
             _refresh.Setup(r => r.RefreshActiveWorkbookAsync(It.IsAny<CacheClearingBehavior>(), It.IsAny<CancellationToken?>())).Returns(Task.CompletedTask);
@@ -86,6 +92,58 @@ namespace Talbevia.Reports.ViewModel
 
             Common.GetWorkbookOptions(_host.Application.ActiveWorkbook).RefreshExternalDataOnRefresh.Should().Be(options.RefreshExternalDataOnRefresh);
             _refresh.VerifyNoOtherCalls();
+        }
+
+        /// <summary>
+        /// GIOptionEditor.ShowAsync and GIKeyFieldsEditor.Show without their windows: the editor's view model
+        /// loaded as ShowAsync loads it for an inquiry of a connection to the ERP stand-in, then typed into
+        /// and clicked; the key fields window's view model loaded as Show loads it, its buttons clicked. An
+        /// inquiry the server lacks fails the load with the error the options dialog's edit command handles.
+        /// </summary>
+        [TestMethod]
+        public void GI_Option_Editor__Smart_Refresh_Keys_Take_The_Inquirys_Spelling__An_Unknown_One_Refuses_OK_Until_The_Key_Fields_Editor_Drops_It()
+        {
+            using var erp = new ErpStandInForTests();
+            var connection = new AcumaticaConnection("Demo", erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Connected) { ID = Guid.NewGuid() };
+            var option = new GIOption { ConnectionID = connection.ID, Name = "TalbeviaReportsPro-Accounts", RefreshMode = InquiryRefreshMode.FullRefresh };
+            var editor = Common.Container.Resolve<IGIOptionEditorViewModel>();
+            editor.LoadDataAsync(Common.Container.Resolve<IGIOptionItemViewModelFactory>().Create(connection, option)).GetAwaiter().GetResult();
+
+            editor.KeyFields = new[] { "accountcd", "Nope", "type" };
+            editor.RefreshMode = InquiryRefreshMode.SmartRefresh;
+            editor.OKCommand.Execute(null);
+
+            (editor.SmartRefreshField, editor.DialogResult).Should().Be(("LastModifiedDateTime", null));
+            editor.KeyFields.Should().Equal("AccountCD", "Nope", "Type");
+            // The text has no place for the unknown names passed to it.
+            var errors = (INotifyDataErrorInfo)editor;
+            errors.GetErrors(nameof(editor.KeyFields)).Cast<string>().Should().Equal(Resources.GIOptionsInvalidKeys);
+
+            _keyFieldsWindow.Setup(w => w.Show(It.IsAny<IEnumerable<KeyFieldsItemViewModel>>(), It.IsAny<string[]>(), editor.Name))
+                .Returns<IEnumerable<KeyFieldsItemViewModel>, string[], string>((candidates, current, name) =>
+                {
+                    var keys = Common.Container.Resolve<IGIKeyFieldsViewModel>();
+                    keys.Load(candidates, current, name);
+                    // The unknown one removed, the inquiry's declared key (listed first) added and moved to the top.
+                    keys.SelectedKeyFieldIndex = 1;
+                    keys.RemoveCommand.Execute(null);
+                    keys.SelectedKeysFieldsCandidateIndex = 0;
+                    keys.AddCommand.Execute(null);
+                    keys.MoveUpCommand.Execute(null);
+                    keys.MoveUpCommand.Execute(null);
+                    keys.OKCommand.Execute(null);
+                    return keys.DialogResult == true ? keys.KeyFieldItems.Select(k => k.Name).ToArray() : null;
+                });
+            editor.EditKeyFieldsCommand.Execute(null);
+            editor.OKCommand.Execute(null);
+
+            editor.KeyFields.Should().Equal("AccountID", "AccountCD", "Type");
+            (errors.HasErrors, editor.DialogResult).Should().Be((false, (bool?)true));
+
+            // One the server no longer has goes up to the options dialog, which offers to drop it (ShowAsync passes it on).
+            option.Name = "TalbeviaReportsPro-Deleted";
+            Func<Task> deleted = () => Common.Container.Resolve<IGIOptionEditorViewModel>().LoadDataAsync(Common.Container.Resolve<IGIOptionItemViewModelFactory>().Create(connection, option));
+            deleted.Should().ThrowAsync<MetadataEntityNotFoundException>().Where(e => e.EntityName == option.Name).GetAwaiter().GetResult();
         }
     }
 }
