@@ -239,10 +239,9 @@ namespace Talbevia.Reports.ViewModel
 		private async Task ShowLicenseStatus(IConnectionListViewModel viewModel)
 		{
 			LicenseStatus status = await Common.GetLicenseStatusForUrlAsync(viewModel.Connection.Url, true);
-			// LicensedModules is joined with ';'. A null list shows as empty text. An empty list
-			// would make Aggregate throw.
+			// LicensedModules is joined with ';'. A null or empty list shows as empty text.
 			string message = $"{Resources.LicenseStatusTitle}: {(status.IsValid && !status.IsExpired ? Resources.LicenseStatusActive : Resources.LicenseStatusExpired)} " +
-				$"\r\n{Resources.LicenseStatusModules}: {status.LicensedModules?.Aggregate((a, b) => a + ";" + b)} " +
+				$"\r\n{Resources.LicenseStatusModules}: {string.Join(";", status.LicensedModules ?? Enumerable.Empty<string>())} " +
 				$"\r\nURL: { viewModel.Connection.Url} " +
 				$"\r\n{Resources.LicenseStatusExpirationDate}: {status.ExpirationDate.ToShortDateString()}";
 			_messageBoxService.ShowOrScheduleInfo(Resources.LicenseStatusTitle, message, Owner);
