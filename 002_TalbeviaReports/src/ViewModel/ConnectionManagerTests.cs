@@ -46,7 +46,7 @@ namespace Talbevia.Reports.ViewModel
         private readonly Mock<INonThreadSafeShowMessageBox> _confirmation = new Mock<INonThreadSafeShowMessageBox>();
         private readonly List<Exception> _errorsShown = new List<Exception>();
         private readonly Queue<Action<IConnectionEditViewModel>> _typedInEditor = new Queue<Action<IConnectionEditViewModel>>();
-        private string _licenceFile;
+        private readonly List<string> _licenceFiles = new List<string>();
 
         [TestInitialize]
         public void Start()
@@ -79,7 +79,7 @@ namespace Talbevia.Reports.ViewModel
         {
             _host.Dispose();
             _erp.Dispose();
-            if (_licenceFile != null) File.Delete(_licenceFile);
+            _licenceFiles.ForEach(File.Delete);
         }
 
         [TestMethod]
@@ -105,24 +105,29 @@ namespace Talbevia.Reports.ViewModel
         }
 
         [TestMethod]
-        public void Licence_Status__A_Cached_Licence_Whose_Signature_Does_Not_Verify__Shown_Not_Active_With_Its_Modules()
+        public void Licence_Status__A_Cached_Licence_Whose_Signature_Does_Not_Verify__Shown_Not_Active_With_Its_Modules__None_Listed_Shows_None()
         {
-            // In the licence cache as the licensing server's download leaves it (one zipped file), fresh: not downloaded again.
-            _licenceFile = Path.Combine(Common.Container.Resolve<IGetTalbeviaAppDataPath>().GetOrCreate(), "Licenses", License.GetLicenseFileNameFromUrl(_erp.Url, false));
-            Directory.CreateDirectory(Path.GetDirectoryName(_licenceFile));
-            using (var zip = new ZipArchive(File.Create(_licenceFile), ZipArchiveMode.Create))
-            using (var xml = new StreamWriter(zip.CreateEntry("license.xml").Open()))
+            var manager = OpenManager(ConnectionManagerMode.Default);
+            foreach (var (url, modules) in new[] { (_erp.Url, "GL;PM"), (_erp.Url + "/Bare", null) })
             {
-                xml.Write($"<License><Info><Licensee>Demo</Licensee><Url>{_erp.Url}</Url><Properties><Property Key=\"ExpirationDate\">2099-12-31</Property>" +
-                    "<Property Key=\"Modules\">GL;PM</Property></Properties></Info><Signature>DEADBEEF</Signature></License>");
+                // In the licence cache as the licensing server's download leaves it (one zipped file), fresh: not downloaded again.
+                var file = Path.Combine(Common.Container.Resolve<IGetTalbeviaAppDataPath>().GetOrCreate(), "Licenses", License.GetLicenseFileNameFromUrl(url, false));
+                _licenceFiles.Add(file);
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                using (var zip = new ZipArchive(File.Create(file), ZipArchiveMode.Create))
+                using (var xml = new StreamWriter(zip.CreateEntry("license.xml").Open()))
+                {
+                    xml.Write($"<License><Info><Licensee>Demo</Licensee><Url>{url}</Url><Properties><Property Key=\"ExpirationDate\">2099-12-31</Property>" +
+                        (modules == null ? "" : $"<Property Key=\"Modules\">{modules}</Property>") + "</Properties></Info><Signature>DEADBEEF</Signature></License>");
+                }
+
+                var row = new Row { Connection = new AcumaticaConnection("Demo", url, "Demo", "admin", "admin123", ConnectionStatus.Connected) };
+                ((IAsyncCommand<IConnectionListViewModel>)Bound(manager, "ShowLicenseStatusCommand")).ExecuteAsync(row).GetAwaiter().GetResult();
+
+                _errorsShown.Should().BeEmpty();
+                _messageBox.Verify(m => m.ShowOrScheduleInfo(Resources.LicenseStatusTitle, $"{Resources.LicenseStatusTitle}: {Resources.LicenseStatusExpired} \r\n{Resources.LicenseStatusModules}: {modules} " +
+                    $"\r\nURL: {url} \r\n{Resources.LicenseStatusExpirationDate}: {new DateTime(2099, 12, 31).ToShortDateString()}", It.IsAny<IntPtr?>()));
             }
-
-            var row = new Row { Connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Connected) };
-            ((IAsyncCommand<IConnectionListViewModel>)Bound(OpenManager(ConnectionManagerMode.Default), "ShowLicenseStatusCommand")).ExecuteAsync(row).GetAwaiter().GetResult();
-
-            _errorsShown.Should().BeEmpty();
-            _messageBox.Verify(m => m.ShowOrScheduleInfo(Resources.LicenseStatusTitle, $"{Resources.LicenseStatusTitle}: {Resources.LicenseStatusExpired} \r\n{Resources.LicenseStatusModules}: GL;PM " +
-                $"\r\nURL: {_erp.Url} \r\n{Resources.LicenseStatusExpirationDate}: {new DateTime(2099, 12, 31).ToShortDateString()}", It.IsAny<IntPtr?>()));
         }
 
         [TestMethod]
