@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Security;
@@ -14,6 +15,8 @@ using Moq;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.Connection.Sso;
 using Talbevia.Reports.Core.ErrorHandling;
+using Talbevia.Reports.Core.Filesystem;
+using Talbevia.Reports.Core.Licensing;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
@@ -43,6 +46,7 @@ namespace Talbevia.Reports.ViewModel
         private readonly Mock<INonThreadSafeShowMessageBox> _confirmation = new Mock<INonThreadSafeShowMessageBox>();
         private readonly List<Exception> _errorsShown = new List<Exception>();
         private readonly Queue<Action<IConnectionEditViewModel>> _typedInEditor = new Queue<Action<IConnectionEditViewModel>>();
+        private readonly List<string> _licenceFiles = new List<string>();
 
         [TestInitialize]
         public void Start()
@@ -75,6 +79,7 @@ namespace Talbevia.Reports.ViewModel
         {
             _host.Dispose();
             _erp.Dispose();
+            _licenceFiles.ForEach(File.Delete);
         }
 
         [TestMethod]
@@ -97,6 +102,32 @@ namespace Talbevia.Reports.ViewModel
             manager.DialogResult.Should().BeTrue();
             var sheet = _host.Application.ActiveWorkbook.Worksheets.Cast<Microsoft.Office.Interop.Excel.Worksheet>().Single(w => w.Name != "Sheet1");
             ((string)sheet.Cells[2, 1].Value2, (string)sheet.Cells[2, 2].Value2, (string)sheet.Cells[2, 8].Value2).Should().Be(("Demo", _erp.Url, row.Connection.ID.ToString()));
+        }
+
+        [TestMethod]
+        public void Licence_Status__A_Cached_Licence_Whose_Signature_Does_Not_Verify__Shown_Not_Active_With_Its_Modules__None_Listed_Shows_None()
+        {
+            var manager = OpenManager(ConnectionManagerMode.Default);
+            foreach (var (url, modules) in new[] { (_erp.Url, "GL;PM"), (_erp.Url + "/Bare", null) })
+            {
+                // In the licence cache as the licensing server's download leaves it (one zipped file), fresh: not downloaded again.
+                var file = Path.Combine(Common.Container.Resolve<IGetTalbeviaAppDataPath>().GetOrCreate(), "Licenses", License.GetLicenseFileNameFromUrl(url, false));
+                _licenceFiles.Add(file);
+                Directory.CreateDirectory(Path.GetDirectoryName(file));
+                using (var zip = new ZipArchive(File.Create(file), ZipArchiveMode.Create))
+                using (var xml = new StreamWriter(zip.CreateEntry("license.xml").Open()))
+                {
+                    xml.Write($"<License><Info><Licensee>Demo</Licensee><Url>{url}</Url><Properties><Property Key=\"ExpirationDate\">2099-12-31</Property>" +
+                        (modules == null ? "" : $"<Property Key=\"Modules\">{modules}</Property>") + "</Properties></Info><Signature>DEADBEEF</Signature></License>");
+                }
+
+                var row = new Row { Connection = new AcumaticaConnection("Demo", url, "Demo", "admin", "admin123", ConnectionStatus.Connected) };
+                ((IAsyncCommand<IConnectionListViewModel>)Bound(manager, "ShowLicenseStatusCommand")).ExecuteAsync(row).GetAwaiter().GetResult();
+
+                _errorsShown.Should().BeEmpty();
+                _messageBox.Verify(m => m.ShowOrScheduleInfo(Resources.LicenseStatusTitle, $"{Resources.LicenseStatusTitle}: {Resources.LicenseStatusExpired} \r\n{Resources.LicenseStatusModules}: {modules} " +
+                    $"\r\nURL: {url} \r\n{Resources.LicenseStatusExpirationDate}: {new DateTime(2099, 12, 31).ToShortDateString()}", It.IsAny<IntPtr?>()));
+            }
         }
 
         [TestMethod]
