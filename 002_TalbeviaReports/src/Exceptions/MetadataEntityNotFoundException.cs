@@ -10,7 +10,7 @@ namespace Talbevia.Reports.Exceptions
     public class MetadataEntityNotFoundException : TalbeviaException
     {
         public MetadataEntityNotFoundException(string entityName)
-            : base(Resources.FunctionGIInquiryNotFound)
+            : base(Resources.FunctionGIInquiryNotFound + " " + entityName)
         {
             EntityName = entityName;
         }
