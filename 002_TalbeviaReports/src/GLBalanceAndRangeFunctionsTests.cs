@@ -8,7 +8,6 @@ using FluentAssertions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.WorkbookSettings;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 
 namespace Talbevia.Reports
@@ -32,16 +31,7 @@ namespace Talbevia.Reports
             _host = new ReportsHostForTests();
 
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            // Signed in as the connection editor signs in: reading the inquiry list.
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
+            _cacheDatabasePath = await _host.SignInAsync(connection);
         }
 
         [TestCleanup]

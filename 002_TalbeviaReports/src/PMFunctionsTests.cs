@@ -6,7 +6,6 @@ using Autofac;
 using FluentAssertions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Talbevia.Reports.ExcelInterop.Connection;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 
 namespace Talbevia.Reports
@@ -150,15 +149,7 @@ namespace Talbevia.Reports
         private async Task SignInAsync()
         {
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
+            _cacheDatabasePath = await _host.SignInAsync(connection);
         }
 
         /// <summary>Types the formulas into A1, A2... of Sheet1 and gives what each cell prints ("" for an empty cell).</summary>

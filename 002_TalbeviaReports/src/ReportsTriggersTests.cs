@@ -16,7 +16,6 @@ using Talbevia.Reports.ExcelInterop.Concurrency;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.VbaCallbacks;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 using Application = Microsoft.Office.Interop.Excel.Application;
 
@@ -240,14 +239,7 @@ namespace Talbevia.Reports
         private void SignIn()
         {
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection);
-            inquiryManager.Value.GetODataInquiryListAsync().GetAwaiter().GetResult();
-            inquiryManager.DisposeAsync().AsTask().GetAwaiter().GetResult();
-
-            connection.Status = ConnectionStatus.Connected;
+            _cacheDatabasePath = _host.SignInAsync(connection).GetAwaiter().GetResult();
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using Autofac;
 using FluentAssertions;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 using Talbevia.Reports.ExcelInterop.Connection;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 
 namespace Talbevia.Reports.Connection
@@ -66,16 +65,9 @@ namespace Talbevia.Reports.Connection
         private async Task<AcumaticaConnection> SignInAsync(string password)
         {
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", password, ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            // The cache database is the user's, per server, tenant and user: each test starts without one.
+            // Known before the sign-in, which may fail: the test deletes the database either way.
             _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
+            await _host.SignInAsync(connection);
             return connection;
         }
     }

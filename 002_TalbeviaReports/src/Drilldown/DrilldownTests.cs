@@ -9,7 +9,6 @@ using Moq;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Microsoft.Office.Interop.Excel;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Tests;
 
@@ -37,15 +36,7 @@ namespace Talbevia.Reports.Drilldown
             _host = new ReportsHostForTests(builder => builder.RegisterInstance(_messageBoxes.Object).As<IMessageBoxService>());
 
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
+            _cacheDatabasePath = await _host.SignInAsync(connection);
         }
 
         [TestCleanup]

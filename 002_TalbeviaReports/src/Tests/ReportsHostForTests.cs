@@ -1,12 +1,14 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading.Tasks;
 using Autofac;
 using ExcelDna.Integration;
 using ExcelHost;
 using Talbevia.Reports.Core;
 using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Connection;
+using Talbevia.Reports.Inquiry;
 
 namespace Talbevia.Reports.Tests
 {
@@ -47,6 +49,25 @@ namespace Talbevia.Reports.Tests
             {
                 _program.Execute(command);
             }
+        }
+
+        /// <summary>
+        /// The connection saved into the active workbook and signed in as the connection editor signs
+        /// in (the inquiry list read). Its cache database, the user's per server, tenant and user, is
+        /// deleted first, so the test starts without one; its path is given back for the test to delete.
+        /// </summary>
+        public async Task<string> SignInAsync(AcumaticaConnection connection)
+        {
+            var cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
+            File.Delete(cacheDatabasePath);
+            Common.SaveConnectionsToWorkbook(Application.ActiveWorkbook, new[] { connection });
+            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
+            {
+                await inquiryManager.Value.GetODataInquiryListAsync();
+            }
+
+            connection.Status = ConnectionStatus.Connected;
+            return cacheDatabasePath;
         }
 
         public string[] Printed() => _output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);

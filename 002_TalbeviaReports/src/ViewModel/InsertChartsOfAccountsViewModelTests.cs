@@ -11,7 +11,6 @@ using Talbevia.Reports.ExcelInterop;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Mvvm;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Properties;
 using Talbevia.Reports.Service;
 using Talbevia.Reports.Tests;
@@ -46,15 +45,7 @@ namespace Talbevia.Reports.ViewModel
             });
 
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
+            _cacheDatabasePath = await _host.SignInAsync(connection);
         }
 
         [TestCleanup]

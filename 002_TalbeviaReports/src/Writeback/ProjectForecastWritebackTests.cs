@@ -20,7 +20,6 @@ using Talbevia.Reports.ExcelInterop.Licensing;
 using Talbevia.Reports.ExcelInterop.Mvvm;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.ViewModel;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 using Application = Microsoft.Office.Interop.Excel.Application;
 
@@ -159,15 +158,7 @@ namespace Talbevia.Reports.Writeback
         private async Task SignInAsync()
         {
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
+            _cacheDatabasePath = await _host.SignInAsync(connection);
         }
 
         /// <summary>The ERP stand-in's rows of an inquiry, read through its OData service as the tenant's admin.</summary>

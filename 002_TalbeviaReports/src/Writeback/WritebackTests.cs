@@ -18,7 +18,6 @@ using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.Licensing;
 using Talbevia.Reports.ExcelInterop.Mvvm.Services;
 using Talbevia.Reports.ExcelInterop.Tests.TestUtils;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 
 namespace Talbevia.Reports.Writeback
@@ -214,15 +213,7 @@ namespace Talbevia.Reports.Writeback
                 connection.Token = new AcumaticaPrincipal(JsonConvert.DeserializeObject<BearerToken>(token));
             }
 
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
+            _cacheDatabasePath = await _host.SignInAsync(connection);
             return connection;
         }
 

@@ -9,7 +9,6 @@ using Moq;
 using Talbevia.Reports.Connection;
 using Talbevia.Reports.ExcelInterop.Connection;
 using Talbevia.Reports.ExcelInterop.IntelliSense.Listeners;
-using Talbevia.Reports.Inquiry;
 using Talbevia.Reports.Tests;
 using Talbevia.Reports.WinApi;
 
@@ -33,12 +32,8 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense
             _erp = new ErpStandInForTests();
             _host = new ReportsHostForTests();
             var connection = new AcumaticaConnection("Demo", _erp.Url, "Demo", "admin", "admin123", ConnectionStatus.Disconnected) { ID = Guid.NewGuid() };
-            // The cache database is the user's, per server, tenant and user: each test starts without one.
-            _cacheDatabasePath = new Talbevia.Reports.Database.GetCacheDatabasePathService(connection).CacheDatabasePath;
-            File.Delete(_cacheDatabasePath);
-            Common.SaveConnectionsToWorkbook(_host.Application.ActiveWorkbook, new[] { connection });
             // Synchronously: the commands run on the thread that loaded the add-in, Excel's.
-            SignInAsync(connection).GetAwaiter().GetResult();
+            _cacheDatabasePath = _host.SignInAsync(connection).GetAwaiter().GetResult();
         }
 
         [TestCleanup]
@@ -120,17 +115,6 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense
             }
 
             return _host.Printed().Skip(printed).ToArray();
-        }
-
-        /// <summary>As the connection editor signs in: reading the inquiry list.</summary>
-        private static async Task SignInAsync(AcumaticaConnection connection)
-        {
-            await using (var inquiryManager = Common.Container.Resolve<IConnectionScopeResolver>().ResolveWithoutCaching<IManageInquiry>(connection))
-            {
-                await inquiryManager.Value.GetODataInquiryListAsync();
-            }
-
-            connection.Status = ConnectionStatus.Connected;
         }
     }
 }
