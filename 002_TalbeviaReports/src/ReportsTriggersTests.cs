@@ -179,6 +179,48 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
+        public void Ribbon_RemoveFormulasAll_And_TalbeviaOnly__Save_The_Proposed_Copy_With_Values_In_Place_Of_The_Mode_s_Formulas()
+        {
+            _bookPath = Path.Combine(Path.GetTempPath(), $"book-{Guid.NewGuid():N}.xlsx");
+            _copyPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(_bookPath) + " " + Core.Properties.Resources.NoFormulasFileSuffix + ".xlsx");
+            _host.Run($"save {_bookPath}");
+            SignIn();
+            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2");
+            WaitForCalculationsToSettle();
+
+            foreach (var (button, plainFormulaKept) in new[] { ("RemoveFormulasAll", false), ("RemoveFormulasTalbeviaOnly", true) })
+            {
+                // The copy is made under the name the Save As dialog proposes, then opened (and closed here to read its file).
+                _host.Run($"ribbon {button}");
+                WaitUntil(() => _host.Application.OpenWorkbooks.Any(w => w.FullName == _copyPath) || _errorHandler.Invocations.Count > 0);
+                _host.Run("close", $"open {_copyPath}");
+                var cells = _host.Application.OpenWorkbooks.Single(w => w.FullName == _copyPath).SheetList.Single(s => s.Name == "Sheet1");
+                (cells.GetCell(1, 1).Formula, cells.GetCell(1, 1).Value).Should().Be((null, "Cash in bank"), button);
+                // A number taken in place of a formula is written as an array constant (={10}), as the copy does for Excel.
+                (cells.GetCell(1, 3).FormulaText == "=B1*2").Should().Be(plainFormulaKept, button);
+                cells.GetCell(1, 3).Value.Should().Be(10d, button);
+                _host.Run("close");
+                File.Delete(_copyPath);
+            }
+
+            _errorHandler.Invocations.Should().BeEmpty();
+        }
+
+        [TestMethod]
+        public void Vba_HideZeroColumns_Then_Ribbon_UnhideAll__Shows_The_Hidden_Columns_Again()
+        {
+            _host.Run("set Sheet1!D10 0", "set Sheet1!E10 4", "set Sheet1!F10 0");
+            var sheet = _host.Application.ActiveWorkbookModel.ActiveSheetModel;
+            _host.Run("vba HideZeroColumns Sheet1!D10:F10");
+            sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 4, 6 });
+
+            _host.Run("ribbon UnhideAllButton");
+            WaitUntil(() => sheet.HiddenColumns.Count == 0);
+            sheet.HiddenColumns.Should().BeEmpty();
+            sheet.HiddenRows.Should().BeEmpty();
+        }
+
+        [TestMethod]
         public void Vba_RunDistributionList_And_Ribbon_Validate__On_A_Sheet_Holding_No_List__Stop_With_The_Template_Error()
         {
             _host.Run("vba RunDistributionList Sheet1", "ribbon ValidateDistributionList");

@@ -166,6 +166,10 @@ namespace ExcelHost
                     : "$" + CellAddress.ColumnName(int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)) + "$" + m.Groups[1].Value);
         }
 
+        /// <summary>The Save As dialog, answered as a user who accepts the proposed name: the initial file name, or False (cancelled) when none is proposed.</summary>
+        public object GetSaveAsFilename(object InitialFilename = null, object FileFilter = null, object FilterIndex = null, object Title = null, object ButtonText = null) =>
+            InitialFilename is string fileName && fileName.Length > 0 ? (object)fileName : false;
+
         public Range Union(params object[] Args) => HostRange.Union(Args.Where(a => a is Range).Cast<Range>().ToList());
 
         /// <summary>Runs a macro by name through <see cref="MacroRunner"/>, the arguments given up to the first omitted one.</summary>

@@ -319,7 +319,7 @@ namespace ExcelHost
         {
             get
             {
-                var byRows = First.IsEntireRows || Kind == RangeKind.Rows;
+                var byRows = Kind == RangeKind.Rows || (Kind != RangeKind.Columns && First.IsEntireRows);
                 var byColumns = First.IsEntireColumns || Kind == RangeKind.Columns;
                 if (!byRows && !byColumns)
                 {
@@ -336,7 +336,7 @@ namespace ExcelHost
                 var hide = Convert.ToBoolean(value, CultureInfo.InvariantCulture);
                 foreach (var area in AreaList)
                 {
-                    var byRows = area.IsEntireRows || Kind == RangeKind.Rows;
+                    var byRows = Kind == RangeKind.Rows || (Kind != RangeKind.Columns && area.IsEntireRows);
                     var byColumns = area.IsEntireColumns || Kind == RangeKind.Columns;
                     if (!byRows && !byColumns)
                     {
