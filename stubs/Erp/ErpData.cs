@@ -24,6 +24,8 @@ namespace Talbevia.Stubs.Erp
         public List<FieldDef> Fields = new List<FieldDef>();
         // "lastActivity": per key of Source and per period of Periods, the latest Source row at or before that period.
         public string Computed, Source, Periods;
+        // Read without signing in (the customization project's version, which the add-in checks before a sign-in).
+        public bool Public;
 
         public FieldDef Field(string name) => Fields.FirstOrDefault(f => f.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
     }
@@ -78,7 +80,7 @@ namespace Talbevia.Stubs.Erp
                 data.Screens[s.Key] = ((JObject)s.Value).Properties().ToDictionary(p => p.Name, p => (string)p.Value, StringComparer.OrdinalIgnoreCase);
             foreach (var i in (JObject)json["inquiries"])
             {
-                var def = new InquiryDef { Name = i.Key, Computed = (string)i.Value["computed"], Source = (string)i.Value["source"], Periods = (string)i.Value["periods"] };
+                var def = new InquiryDef { Name = i.Key, Computed = (string)i.Value["computed"], Source = (string)i.Value["source"], Periods = (string)i.Value["periods"], Public = (bool?)i.Value["public"] ?? false };
                 def.Keys.AddRange(i.Value["key"]?.Values<string>() ?? Enumerable.Empty<string>());
                 foreach (string f in i.Value["fields"])
                 {

@@ -1,7 +1,8 @@
 // Stand-in for the ERP server's OData generic inquiries, written from the add-in's calls: the service document
 // (XML for v3, JSON for v4, JSON on request), $metadata (EDMX generated from the data file's inquiries) and the
 // entity sets with $filter, $skip, $top and $select, as OData v3 JSON (light) under /OData/<tenant>/
-// and as OData v4 JSON under /ODataV4/<tenant>/ and /t/<tenant>/api/odata/gi/.
+// and as OData v4 JSON under /ODataV4/<tenant>/ and /t/<tenant>/api/odata/gi/; an inquiry marked public in the data file
+// is read without signing in.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -22,11 +23,19 @@ namespace Talbevia.Stubs.Erp
         {
             if (request.Method != "GET" && request.Method != "HEAD")
                 throw new HttpError(405, "The inquiries are read-only.");
-            var principal = Program.Authenticate(request, tenant?.Name) ?? throw new HttpError(401, "Authentication failed.");
-            if (tenant != null && tenant.Name != principal.TenantName)
-                throw new HttpError(401, $"User '{principal.UserName}' has no access to tenant '{tenant.Name}'.");
-            tenant = principal.Tenant;
             var data = Program.Data;
+            var principal = Program.Authenticate(request, tenant?.Name);
+            // A public inquiry is read without signing in, in the URL's tenant, else the first (the site's default).
+            if (principal == null && rest.Length == 1 && data.Inquiries.TryGetValue(rest[0], out var open) && open.Public)
+                tenant = tenant ?? data.Tenants.Values.First();
+            else
+            {
+                if (principal == null)
+                    throw new HttpError(401, "Authentication failed.");
+                if (tenant != null && tenant.Name != principal.TenantName)
+                    throw new HttpError(401, $"User '{principal.UserName}' has no access to tenant '{tenant.Name}'.");
+                tenant = principal.Tenant;
+            }
             var version = v4 ? ("OData-Version", "4.0") : ("DataServiceVersion", "3.0;");
             var exposed = data.Inquiries.Values.Where(i => data.IsExposed(tenant, i.Name)).ToList();
             var context = v4 ? "@odata.context" : "odata.metadata";

@@ -16,14 +16,15 @@ namespace Talbevia.Reports.RestApi
         }
 
         /// <summary>
-        /// OAuth connections send the bearer access token. Otherwise Basic is used, with
-        /// "username:password" encoded in Base64.
+        /// OAuth connections send the bearer access token, none before sign-in (the connection
+        /// editor's check for single sign-on). Otherwise Basic is used, with "username:password"
+        /// encoded in Base64.
         /// </summary>
         public string GetAuthorizationHeader()
         {
             if (_connection.UseOAuth)
             {
-                return $"Bearer {_connection.Token.AccessToken}";
+                return $"Bearer {_connection.Token?.AccessToken}";
             }
             string credentials = $"{_connection.Username}:{_connection.Password}";
             // On .NET Framework, Encoding.Default is the system ANSI code page, so the bytes of

@@ -170,12 +170,24 @@ namespace Talbevia.Reports.ViewModel
         }
 
         [TestMethod]
-        public void OAuth__The_Code_From_The_Sign_In_Page_Exchanged_For_A_Token__Refreshed_When_Expired__A_Code_Serves_Once()
+        public void OAuth__Offered_For_The_Server_s_URL__The_Code_From_The_Sign_In_Page_Exchanged_For_A_Token__Refreshed_When_Expired__A_Code_Serves_Once()
         {
-            var connection = new AcumaticaConnection { ID = Guid.NewGuid(), Name = "Demo", Url = _erp.Url, Tenant = "Demo", UseOAuth = true };
+            var connection = new AcumaticaConnection { ID = Guid.NewGuid() };
             var editor = Common.Container.Resolve<IConnectionEditViewModel>();
-            editor.Mode = ConnectionEditMode.EditConnection;
+            editor.Mode = ConnectionEditMode.AddConnection;
             editor.Connection = connection;
+
+            // Typed in the window's order: the URL is checked for single sign-on when it is left.
+            editor.ConnectionName = "Demo";
+            editor.Url = _erp.Url;
+            editor.Tenant = "Demo";
+            WaitUntil(() => editor.CanUseOAuth);
+            (editor.CanUseOAuth, editor.ConnectSSOCommand.Command.CanExecute(null)).Should().Be((true, true));
+            editor.Url = _erp.Url + "/other";
+            WaitUntil(() => !editor.CanUseOAuth);
+            (editor.CanUseOAuth, editor.ConnectSSOCommand.Command.CanExecute(null)).Should().Be((false, false), "that URL doesn't answer as the server's");
+            editor.Url = _erp.Url;
+            WaitUntil(() => editor.CanUseOAuth);
 
             editor.ConnectSSOCommand.ExecuteAsync(null).GetAwaiter().GetResult();
 
@@ -237,6 +249,15 @@ namespace Talbevia.Reports.ViewModel
 
         /// <summary>A property the window binds to that the view model's interface doesn't name, read as the binding reads it.</summary>
         private static object Bound(object viewModel, string property) => viewModel.GetType().GetProperty(property).GetValue(viewModel);
+
+        private static void WaitUntil(Func<bool> condition)
+        {
+            var until = DateTime.UtcNow.AddSeconds(10);
+            while (!condition() && DateTime.UtcNow < until)
+            {
+                Thread.Sleep(50);
+            }
+        }
 
         private static Action<IConnectionEditViewModel> Type(string name, string url, string tenant, string user, string password) => editor =>
         {
