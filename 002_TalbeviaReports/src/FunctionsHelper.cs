@@ -99,11 +99,11 @@ namespace Talbevia.Reports
                 object result;
                 if (skipFunctionResultCache || isDrilldown || !resultCache.TryGetValue(callInfo, out result))
                 {
-                    ExcelFunc compute = () =>
+                    Func<Task<object>> compute = async () =>
                     {
                         try
                         {
-                            var value = Compute(computation, context);
+                            var value = await ComputeAsync(computation, context).ConfigureAwait(false);
                             if (!skipFunctionResultCache)
                                 resultCache[callInfo] = value;
 
@@ -116,10 +116,11 @@ namespace Talbevia.Reports
                     };
 
                     // Excel-DNA keys a running call by function name and parameters, compared one
-                    // by one, so two cells with the same call share one computation.
+                    // by one, so two cells with the same call share one computation; the cell gets
+                    // the task's result when it completes, no thread waiting for it.
                     result = AsyncCalculations && !isDrilldown
-                        ? ExcelAsyncUtil.Run(callerFunctionName, new object[] { connection.Identifier }.Concat(arguments ?? new object[0]).ToArray(), compute)
-                        : compute();
+                        ? ExcelAsyncUtil.RunTask(callerFunctionName, new object[] { connection.Identifier }.Concat(arguments ?? new object[0]).ToArray(), compute)
+                        : compute().GetAwaiter().GetResult();
                 }
 
                 if (result is object[,] array)
@@ -134,15 +135,14 @@ namespace Talbevia.Reports
         }
 
         /// <summary>
-        /// Computes on a worker thread and waits for the value, counting the function as active
-        /// meanwhile.
+        /// Computes on a worker thread, counting the function as active until its value is there.
         /// </summary>
-        private static object Compute<TResult>(Func<IFunctionComputationContext, Task<TResult>> computation, IFunctionComputationContext context)
+        private static async Task<object> ComputeAsync<TResult>(Func<IFunctionComputationContext, Task<TResult>> computation, IFunctionComputationContext context)
         {
             Common.Container.Resolve<IFunctionStartedEventSource>().OnFunctionStarted();
             try
             {
-                return Task.Run(() => computation(context)).GetAwaiter().GetResult();
+                return await Task.Run(() => computation(context)).ConfigureAwait(false);
             }
             finally
             {

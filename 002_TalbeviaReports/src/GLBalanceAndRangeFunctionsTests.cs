@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using FluentAssertions;
@@ -83,6 +84,40 @@ namespace Talbevia.Reports
                     "=ACCOUNTBEGINNINGBALANCE('Demo','ACTUAL',,'30000',,,'01-2025')",
                     "=ACCOUNTTURNOVER('Demo','ACTUAL',,'40000',,,'01-2024','03-2025')")
                 .Should().Equal("175000", "0", "0", "-3200", "123500", "218000");
+        }
+
+        [TestMethod]
+        public void R4_A_Report_Of_More_Distinct_Cells_Than_The_Pool_Has_Threads__All_End_With_Their_Values()
+        {
+            // The accounts down, the months of 2024 across, one formula filled over them: each cell a
+            // distinct call, all computing at once with the thread pool held to its fewest threads.
+            var accounts = new[] { "10100", "10200", "11000", "20000", "30000", "31000", "40000", "50000", "51000", "60000", "69000" };
+            var months = Math.Min(12, 2 + 2 * Environment.ProcessorCount / accounts.Length);
+            for (var i = 0; i < accounts.Length; i++) _host.Run($"set Sheet1!A{i + 2} \"{accounts[i]}\"");
+            for (var j = 0; j < months; j++) _host.Run($"set Sheet1!{(char)('B' + j)}1 \"{j + 1:00}-2024\"");
+            ThreadPool.GetMinThreads(out var minWorkers, out var minPorts);
+            ThreadPool.GetMaxThreads(out var maxWorkers, out var maxPorts);
+            var last = $"{(char)('A' + months)}{accounts.Length + 1}";
+            _host.Application.Calculator.AsyncTimeout = TimeSpan.FromSeconds(20);
+            try
+            {
+                ThreadPool.SetMinThreads(Environment.ProcessorCount, minPorts);
+                ThreadPool.SetMaxThreads(Environment.ProcessorCount, maxPorts).Should().BeTrue();
+                _host.Run($"set Sheet1!B2:{last} =ACCOUNTTURNOVER(\"Demo\",\"ACTUAL\",,$A2,,,B$1,B$1)");
+            }
+            finally
+            {
+                ThreadPool.SetMaxThreads(maxWorkers, maxPorts);
+                ThreadPool.SetMinThreads(minWorkers, minPorts);
+            }
+
+            var printedBefore = _host.Printed().Length;
+            _host.Run($"print Sheet1!B2:{last}");
+            var values = _host.Printed().Skip(printedBefore).SelectMany(line => line.Split('\t')).ToList();
+            values.Should().HaveCount(accounts.Length * months);
+            values.Where(value => !decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out _)).Should().BeEmpty("every cell ends with its figure");
+            // 10100 in January 2024: 58400 debited, 7500 credited.
+            values.First().Should().Be("50900");
         }
 
         [TestMethod]

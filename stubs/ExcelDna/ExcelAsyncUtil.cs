@@ -39,20 +39,22 @@ namespace ExcelDna.Integration
         [ThreadStatic] private static Stack<HashSet<string>> _callsOfCellsInProgress;
 
         /// <summary>
-        /// Runs an asynchronous worksheet function's work off the calling thread, as Excel-DNA
-        /// does. With a host main thread (<see cref="ExcelDnaHost.SetMacroQueue"/>) the call gives
-        /// #N/A while the work runs (<see cref="ExcelDnaHost.PendingAsyncCount"/> counts it) and the
-        /// host calculates the cell again: the next call with the same function name and
-        /// parameters gets the value. With none, the call waits for the value. An exception from
-        /// the work reaches the caller.
+        /// Runs an asynchronous worksheet function's work, a task, as Excel-DNA does: the task is
+        /// started off the calling thread and no thread waits for it. With a host main thread
+        /// (<see cref="ExcelDnaHost.SetMacroQueue"/>) the call gives #N/A while the task runs
+        /// (<see cref="ExcelDnaHost.PendingAsyncCount"/> counts it) and the host calculates the
+        /// cell again: the next call with the same function name and parameters gets the task's
+        /// result. With none, the call waits for the result. An exception from the task reaches
+        /// the caller.
         /// </summary>
-        public static object Run(string callerFunctionName, object callerParameters, ExcelFunc function)
+        public static object RunTask<TResult>(string callerFunctionName, object callerParameters, Func<Task<TResult>> taskSource)
         {
-            if (function == null) throw new ArgumentNullException(nameof(function));
+            if (taskSource == null) throw new ArgumentNullException(nameof(taskSource));
 
+            Func<Task<object>> start = () => Task.Run(async () => (object)await taskSource());
             if (ExcelDnaHost.MacroQueue == null)
             {
-                return Result(Task.Run(() => function()));
+                return Result(start());
             }
 
             var key = callerFunctionName + "\u0001" + string.Join("\u0001",
@@ -74,7 +76,7 @@ namespace ExcelDna.Integration
             }
 
             ExcelDnaHost.AsyncWorkStarted();
-            RunningWork[key] = (Task.Run(() => function()).ContinueWith(work =>
+            RunningWork[key] = (start().ContinueWith(work =>
             {
                 ExcelDnaHost.AsyncWorkFinished();
                 return work;

@@ -78,7 +78,7 @@ namespace ExcelDna.Integration
 
         /// <summary>
         /// Called when a worksheet function starts asynchronous work whose result a later call of
-        /// the same function returns (ExcelAsyncUtil.Run returning #N/A first); the host then
+        /// the same function returns (ExcelAsyncUtil.RunTask returning #N/A first); the host then
         /// computes the caller again once <see cref="PendingAsyncCount"/> is back to zero.
         /// </summary>
         public static void AsyncWorkStarted()
