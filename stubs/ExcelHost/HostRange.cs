@@ -319,14 +319,7 @@ namespace ExcelHost
         {
             get
             {
-                var byRows = Kind == RangeKind.Rows || (Kind != RangeKind.Columns && First.IsEntireRows);
-                var byColumns = First.IsEntireColumns || Kind == RangeKind.Columns;
-                if (!byRows && !byColumns)
-                {
-                    throw HostErrors.Failed("Hidden", "only whole rows or columns are hidden");
-                }
-
-                var flags = byRows
+                var flags = HidesRows(First)
                     ? Enumerable.Range(First.Top, First.RowCount).Select(r => Sheet.HiddenRows.Contains(r)).Distinct().ToList()
                     : Enumerable.Range(First.Left, First.ColumnCount).Select(c => Sheet.HiddenColumns.Contains(c)).Distinct().ToList();
                 return flags.Count == 1 ? (object)flags[0] : null;
@@ -336,13 +329,7 @@ namespace ExcelHost
                 var hide = Convert.ToBoolean(value, CultureInfo.InvariantCulture);
                 foreach (var area in AreaList)
                 {
-                    var byRows = Kind == RangeKind.Rows || (Kind != RangeKind.Columns && area.IsEntireRows);
-                    var byColumns = area.IsEntireColumns || Kind == RangeKind.Columns;
-                    if (!byRows && !byColumns)
-                    {
-                        throw HostErrors.Failed("Hidden", "only whole rows or columns are hidden");
-                    }
-
+                    var byRows = HidesRows(area);
                     var set = byRows ? Sheet.HiddenRows : Sheet.HiddenColumns;
                     var (from, to) = byRows ? (area.Top, area.Bottom) : (area.Left, area.Right);
                     for (var i = from; i <= to; i++)
@@ -352,6 +339,25 @@ namespace ExcelHost
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Whether Hidden acts on the area's rows (else its columns): an EntireRow or EntireColumn
+        /// range says which; otherwise whole rows or whole columns must be given.
+        /// </summary>
+        private bool HidesRows(Rect area)
+        {
+            if (Kind == RangeKind.Rows || Kind == RangeKind.Columns)
+            {
+                return Kind == RangeKind.Rows;
+            }
+
+            if (area.IsEntireRows || area.IsEntireColumns)
+            {
+                return area.IsEntireRows;
+            }
+
+            throw HostErrors.Failed("Hidden", "only whole rows or columns are hidden");
         }
 
         public object HorizontalAlignment
