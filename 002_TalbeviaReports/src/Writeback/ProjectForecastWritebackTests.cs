@@ -90,11 +90,13 @@ namespace Talbevia.Reports.Writeback
             _host.Printed().Skip(_host.Printed().Length - 4).Should().Equal("Project Line Update Status", "Project Line Update Status", "Project Line Update Status", "Project Budget Update Status");
             Rows("PMForecastDetail", "RevisionID eq 'R5'").Select(r => $"{r["TaskID"]} {r["CostCodeID"]} {r["AccountGroupID"]} {r["InventoryID"]} {r["FinPeriodID"]} {r["Qty"]} {r["CuryAmount"]} {r["RevisedQty"]} {r["CuryRevisedAmount"]}")
                 .Should().BeEquivalentTo("2 3 2 2 012025 10 150 12 180", "2 3 2 2 022025 20 300 22 330", "1 1 3 1 012025 5 500 6 600");
-            // The budget update runs on the server after it was asked for (R5's revised totals replace 16500 and 22000).
+            // The budget update runs on the server after it was asked for (R5's revised totals replace 16500 and 22000);
+            // the import ends, with its info box, on Excel's main thread after it.
             string[] budget = null;
-            for (var wait = 0; wait < 150 && (budget == null || !budget.Contains("1 1 3 1 600 6")); wait++)
+            for (var wait = 0; wait < 150 && (budget == null || !budget.Contains("1 1 3 1 600 6") || _messageBoxes.Invocations.Count == 0); wait++)
             {
                 Thread.Sleep(100);
+                _host.Run("print Sheet1!A1");
                 budget = Rows("PMBudget", "ProjectID eq 2").Select(r => $"{r["TaskID"]} {r["CostCodeID"]} {r["AccountGroupID"]} {r["InventoryID"]} {r["CuryRevisedAmount"]} {r["RevisedQty"]}").ToArray();
             }
 
