@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using ExcelDna.Integration;
@@ -94,7 +93,7 @@ namespace Talbevia.Reports
 
             var printed = RunUntilPrinted("ribbon RefreshSmart", "Sheet1!A1", "Main bank");
             printed.Should().Be("Main bank");
-            WaitUntil(() => refreshed == 1);
+            _host.WaitUntil(() => refreshed == 1);
             refreshed.Should().Be(1, "the refresh, once calculated, is told complete (the VBA refresh callbacks)");
             _errorHandler.Invocations.Should().BeEmpty();
         }
@@ -125,7 +124,7 @@ namespace Talbevia.Reports
 
             // Remembered: once the cost is booked the revenue-less row is the one hidden.
             _host.Run("vba AddToAutoHideUnhideRows Sheet1!B1:B3", "set Sheet1!B2 100", "set Sheet1!B1 0", "ribbon ReapplyHideZeroRanges");
-            WaitUntil(() => sheet.HiddenRows.SetEquals(new[] { 1 }));
+            _host.WaitUntil(() => sheet.HiddenRows.SetEquals(new[] { 1 }));
             sheet.HiddenRows.Should().BeEquivalentTo(new[] { 1 });
 
             _host.Run("vba UnhideAll");
@@ -142,16 +141,16 @@ namespace Talbevia.Reports
 
             _host.Application.get_Range("Sheet1!A1:B1").Select();
             _host.Run("ribbon HideZeroColumnsButton");
-            WaitUntil(() => sheet.HiddenColumns.Count > 0);
+            _host.WaitUntil(() => sheet.HiddenColumns.Count > 0);
             sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 2 });
 
             // Only the selection is marked: D1 and E1 stay shown while their zeroes stand.
             _host.Application.get_Range("Sheet1!C1:D1").Select();
             _host.Run("ribbon HideZeroColumnsAutoHideUnhide");
-            WaitUntil(() => sheet.HiddenColumns.SetEquals(new[] { 2, 4 }));
+            _host.WaitUntil(() => sheet.HiddenColumns.SetEquals(new[] { 2, 4 }));
             sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 2, 4 });
             _host.Run("set Sheet1!D1 3", "set Sheet1!C1 0", "ribbon ReapplyHideZeroRanges");
-            WaitUntil(() => sheet.HiddenColumns.SetEquals(new[] { 2, 3 }));
+            _host.WaitUntil(() => sheet.HiddenColumns.SetEquals(new[] { 2, 3 }));
             sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 2, 3 });
             _errorHandler.Invocations.Should().BeEmpty();
         }
@@ -192,7 +191,7 @@ namespace Talbevia.Reports
             {
                 // The copy is made under the name the Save As dialog proposes, then opened (and closed here to read its file).
                 _host.Run($"ribbon {button}");
-                WaitUntil(() => _host.Application.OpenWorkbooks.Any(w => w.FullName == _copyPath) || _errorHandler.Invocations.Count > 0);
+                _host.WaitUntil(() => _host.Application.OpenWorkbooks.Any(w => w.FullName == _copyPath) || _errorHandler.Invocations.Count > 0);
                 _host.Run("close", $"open {_copyPath}");
                 var cells = _host.Application.OpenWorkbooks.Single(w => w.FullName == _copyPath).SheetList.Single(s => s.Name == "Sheet1");
                 (cells.GetCell(1, 1).Formula, cells.GetCell(1, 1).Value).Should().Be((null, "Cash in bank"), button);
@@ -215,7 +214,7 @@ namespace Talbevia.Reports
             sheet.HiddenColumns.Should().BeEquivalentTo(new[] { 4, 6 });
 
             _host.Run("ribbon UnhideAllButton");
-            WaitUntil(() => sheet.HiddenColumns.Count == 0);
+            _host.WaitUntil(() => sheet.HiddenColumns.Count == 0);
             sheet.HiddenColumns.Should().BeEmpty();
             sheet.HiddenRows.Should().BeEmpty();
         }
@@ -248,7 +247,7 @@ namespace Talbevia.Reports
                 "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}",
                 $"set 'Distribution List'!A10 {Core.Properties.Resources.DistributionFormatPDF}", $"set 'Distribution List'!B10 {Path.GetFileName(_pdfPath)}",
                 "set 'Distribution List'!C10 Sheet1", $"set 'Distribution List'!D10 {Path.GetDirectoryName(_pdfPath)}", "ribbon DistributeAll");
-            WaitUntil(() => _messageBox.Invocations.Count + _errorHandler.Invocations.Count > 0, 60);
+            _host.WaitUntil(() => _messageBox.Invocations.Count + _errorHandler.Invocations.Count > 0, 60);
 
             _errorHandler.Invocations.Should().BeEmpty();
             _messageBox.Verify(m => m.ShowOrScheduleInfo(Core.Properties.Resources.DistributionCompleted, Core.Properties.Resources.DistributionSuccesful));
@@ -270,7 +269,7 @@ namespace Talbevia.Reports
             _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")", "ribbon NewDistributionList",
                 $"set 'Distribution List'!A9 {Core.Properties.Resources.DistributionFormatExcelRemoveTalbevia}", $"set 'Distribution List'!B9 {Path.GetFileName(_copyPath)}",
                 "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}", "vba RunDistributionList \"Distribution List\"");
-            WaitUntil(() => _errorHandler.Invocations.Count > 0, 60);
+            _host.WaitUntil(() => _errorHandler.Invocations.Count > 0, 60);
 
             // The licence server (an .example name) can't be reached: no licence, no distribution.
             _errorHandler.Verify(h => h.HandleIfNeeded(It.IsAny<Core.Licensing.LicenseLoadException>(), It.IsAny<IntPtr?>()));
@@ -291,7 +290,7 @@ namespace Talbevia.Reports
         private string RunUntilPrinted(string command, string address, string expected)
         {
             _host.Run(command);
-            WaitUntil(() =>
+            _host.WaitUntil(() =>
             {
                 _host.Run($"print {address}");
                 return _host.Printed().Last() == expected;
@@ -300,16 +299,6 @@ namespace Talbevia.Reports
         }
 
         private void WaitForCalculationsToSettle() =>
-            WaitUntil(() => !_container.Resolve<IIsCalculationInProgressObservable>().CurrentIsCalculationInProgress);
-
-        private void WaitUntil(Func<bool> condition, int seconds = 10)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            while (!condition() && DateTime.UtcNow < until)
-            {
-                _host.Run("print Sheet1!A1");
-                Thread.Sleep(50);
-            }
-        }
+            _host.WaitUntil(() => !_container.Resolve<IIsCalculationInProgressObservable>().CurrentIsCalculationInProgress);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using ExcelDna.Integration;
@@ -68,6 +69,20 @@ namespace Talbevia.Reports.Tests
 
             connection.Status = ConnectionStatus.Connected;
             return cacheDatabasePath;
+        }
+
+        /// <summary>
+        /// Checks the condition until it holds or the seconds have passed, running the host's main
+        /// thread (its command loop, where work scheduled on Excel's main thread runs) between checks.
+        /// </summary>
+        public void WaitUntil(Func<bool> condition, int seconds = 10)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            while (!condition() && DateTime.UtcNow < until)
+            {
+                Run("print Sheet1!A1");
+                Thread.Sleep(50);
+            }
         }
 
         public string[] Printed() => _output.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);

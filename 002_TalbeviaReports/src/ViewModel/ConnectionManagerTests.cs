@@ -181,13 +181,13 @@ namespace Talbevia.Reports.ViewModel
             editor.ConnectionName = "Demo";
             editor.Url = _erp.Url;
             editor.Tenant = "Demo";
-            WaitUntil(() => editor.CanUseOAuth);
+            _host.WaitUntil(() => editor.CanUseOAuth);
             (editor.CanUseOAuth, editor.ConnectSSOCommand.Command.CanExecute(null)).Should().Be((true, true));
             editor.Url = _erp.Url + "/other";
-            WaitUntil(() => !editor.CanUseOAuth);
+            _host.WaitUntil(() => !editor.CanUseOAuth);
             (editor.CanUseOAuth, editor.ConnectSSOCommand.Command.CanExecute(null)).Should().Be((false, false), "that URL doesn't answer as the server's");
             editor.Url = _erp.Url;
-            WaitUntil(() => editor.CanUseOAuth);
+            _host.WaitUntil(() => editor.CanUseOAuth);
 
             editor.ConnectSSOCommand.ExecuteAsync(null).GetAwaiter().GetResult();
 
@@ -219,11 +219,7 @@ namespace Talbevia.Reports.ViewModel
 
             // The command's first step hands over to Excel's main thread: the stand-in's runs while the test waits.
             var run = ((IAsyncCommand<IConnectionListViewModel>)manager.RecreateInquiriesCommand).ExecuteAsync(new Row { Connection = connection });
-            var until = DateTime.UtcNow.AddSeconds(30);
-            while (!run.IsCompleted && DateTime.UtcNow < until)
-            {
-                _host.Application.MainThread.RunOne(TimeSpan.FromMilliseconds(50));
-            }
+            _host.WaitUntil(() => run.IsCompleted, 30);
 
             run.IsCompleted.Should().BeTrue();
             _errorsShown.Should().BeEmpty();
@@ -249,15 +245,6 @@ namespace Talbevia.Reports.ViewModel
 
         /// <summary>A property the window binds to that the view model's interface doesn't name, read as the binding reads it.</summary>
         private static object Bound(object viewModel, string property) => viewModel.GetType().GetProperty(property).GetValue(viewModel);
-
-        private static void WaitUntil(Func<bool> condition)
-        {
-            var until = DateTime.UtcNow.AddSeconds(10);
-            while (!condition() && DateTime.UtcNow < until)
-            {
-                Thread.Sleep(50);
-            }
-        }
 
         private static Action<IConnectionEditViewModel> Type(string name, string url, string tenant, string user, string password) => editor =>
         {

@@ -93,12 +93,9 @@ namespace Talbevia.Reports.Writeback
             // The budget update runs on the server after it was asked for (R5's revised totals replace 16500 and 22000);
             // the import ends, with its info box, on Excel's main thread after it.
             string[] budget = null;
-            for (var wait = 0; wait < 150 && (budget == null || !budget.Contains("1 1 3 1 600 6") || _messageBoxes.Invocations.Count == 0); wait++)
-            {
-                Thread.Sleep(100);
-                _host.Run("print Sheet1!A1");
-                budget = Rows("PMBudget", "ProjectID eq 2").Select(r => $"{r["TaskID"]} {r["CostCodeID"]} {r["AccountGroupID"]} {r["InventoryID"]} {r["CuryRevisedAmount"]} {r["RevisedQty"]}").ToArray();
-            }
+            _host.WaitUntil(() =>
+                (budget = Rows("PMBudget", "ProjectID eq 2").Select(r => $"{r["TaskID"]} {r["CostCodeID"]} {r["AccountGroupID"]} {r["InventoryID"]} {r["CuryRevisedAmount"]} {r["RevisedQty"]}").ToArray())
+                .Contains("1 1 3 1 600 6") && _messageBoxes.Invocations.Count > 0, 15);
 
             budget.Should().Contain(new[] { "2 3 2 2 510 34", "1 1 3 1 600 6" });
             _messageBoxes.Verify(m => m.ShowOrScheduleInfo(It.IsAny<string>(), It.IsAny<string>()), Times.Once);
