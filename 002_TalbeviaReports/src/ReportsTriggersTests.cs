@@ -259,6 +259,38 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
+        public void Ribbon_InsertFolderPath_With_The_Picker_Then_DistributeSelectedRows__Makes_The_Selected_Row_s_File_In_The_Chosen_Folder()
+        {
+            // Mono's folder picker lists Desktop's folders, the user's own (Personal) first.
+            var chosenFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            _copyPath = Path.Combine(Path.GetTempPath(), $"dist-{Guid.NewGuid():N}.xlsx");
+            _pdfPath = Path.Combine(chosenFolder, $"dist-{Guid.NewGuid():N}.pdf");
+            _progressWindow.Setup(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
+                .Returns<Func<IReportProgress, Task>, bool>(async (work, _) => { await work(Mock.Of<IReportProgress>()); return true; });
+            _host.Application.RTD.ThrottleInterval = 100;
+            _bookPath = Path.Combine(Path.GetTempPath(), $"book-{Guid.NewGuid():N}.xlsx");
+            _host.Run("set Sheet1!A1 Revenue", $"save {_bookPath}", "ribbon NewDistributionList",
+                $"set 'Distribution List'!A9 {Core.Properties.Resources.DistributionFormatExcelRemoveTalbevia}", $"set 'Distribution List'!B9 {Path.GetFileName(_copyPath)}",
+                "set 'Distribution List'!C9 Sheet1", $"set 'Distribution List'!D9 {Path.GetDirectoryName(_copyPath)}",
+                $"set 'Distribution List'!A10 {Core.Properties.Resources.DistributionFormatPDF}", $"set 'Distribution List'!B10 {Path.GetFileName(_pdfPath)}",
+                "set 'Distribution List'!C10 Sheet1");
+
+            _host.Application.get_Range("'Distribution List'!D10").Select();
+            AnswerFolderPickerWithItsFirstFolder();
+            _host.Run("ribbon InsertFolderPath");
+            _host.Run("print 'Distribution List'!D10");
+            _host.Printed().Last().Should().Be(chosenFolder);
+
+            _host.Run("ribbon DistributeSelectedRows");
+            _host.WaitUntil(() => _messageBox.Invocations.Count + _errorHandler.Invocations.Count > 0, 60);
+
+            _errorHandler.Invocations.Should().BeEmpty();
+            _messageBox.Verify(m => m.ShowOrScheduleInfo(Core.Properties.Resources.DistributionCompleted, Core.Properties.Resources.DistributionSuccesful));
+            File.ReadAllText(_pdfPath).Should().StartWith("%PDF").And.Contain("(Revenue)");
+            File.Exists(_copyPath).Should().BeFalse("only the selected row is distributed");
+        }
+
+        [TestMethod]
         public void Vba_RunDistributionList__Of_A_Workbook_With_A_Connection__Refused_Without_A_Licence__Nothing_Written()
         {
             // The list's workbook saved first, then signed in (connections are kept by workbook name).
@@ -296,6 +328,25 @@ namespace Talbevia.Reports
                 return _host.Printed().Last() == expected;
             });
             return _host.Printed().Last();
+        }
+
+        /// <summary>
+        /// The next folder picker (Windows Forms', on Excel's main thread) answered as a user would:
+        /// once it is open, the first folder under its root selected and OK clicked.
+        /// </summary>
+        private static void AnswerFolderPickerWithItsFirstFolder()
+        {
+            EventHandler answer = null;
+            answer = (sender, e) =>
+            {
+                var picker = System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Modal);
+                if (picker == null) return;
+                System.Windows.Forms.Application.Idle -= answer;
+                var folders = picker.Controls.OfType<System.Windows.Forms.TreeView>().Single();
+                folders.SelectedNode = folders.Nodes[0].Nodes[0];
+                picker.AcceptButton.PerformClick();
+            };
+            System.Windows.Forms.Application.Idle += answer;
         }
 
         private void WaitForCalculationsToSettle() =>

@@ -85,9 +85,17 @@ namespace ExcelHost
             return 0;
         }
 
-        /// <summary>What the main thread does between commands: queued macros, then asynchronous results that came in.</summary>
+        /// <summary>
+        /// What the main thread does between commands: Windows Forms' posted work (Excel's message loop runs it, once a control
+        /// made Windows Forms' context this thread's), queued macros, then asynchronous results that came in.
+        /// </summary>
         public void RunIdle()
         {
+            if (SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext)
+            {
+                System.Windows.Forms.Application.DoEvents();
+            }
+
             _application.MainThread.RunPending();
             _application.Calculator.ProcessIdle();
         }

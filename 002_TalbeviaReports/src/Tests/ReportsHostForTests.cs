@@ -94,6 +94,8 @@ namespace Talbevia.Reports.Tests
             ConnectionScopeManager.ClearAllScopesAsync().GetAwaiter().GetResult();
             ExcelDnaHost.SetMacroQueue(null);
             ServiceLocator.Container = null;
+            // A dialog made Windows Forms' context this thread's: the next host's main thread starts without it.
+            SynchronizationContext.SetSynchronizationContext(null);
         }
     }
 }
