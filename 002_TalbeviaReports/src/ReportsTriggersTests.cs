@@ -235,11 +235,7 @@ namespace Talbevia.Reports
             // No connection: with one, the run needs a licence (the Vba test below).
             _copyPath = Path.Combine(Path.GetTempPath(), $"dist-{Guid.NewGuid():N}.xlsx");
             _pdfPath = Path.ChangeExtension(_copyPath, ".pdf");
-            // The progress window runs its work as the window would.
-            _progressWindow.Setup(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
-                .Returns<Func<IReportProgress, Task>, bool>(async (work, _) => { await work(Mock.Of<IReportProgress>()); return true; });
-            // Each row waits four RTD throttle intervals (Excel's 2 s by default) for the functions to return.
-            _host.Application.RTD.ThrottleInterval = 100;
+            RunDistributionsInTheProgressWindow();
             // The run ends saving the list's workbook: one saved before, as a new one can't be saved without a name.
             _bookPath = Path.Combine(Path.GetTempPath(), $"book-{Guid.NewGuid():N}.xlsx");
             _host.Run("set Sheet1!A1 Revenue", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2", $"save {_bookPath}", "ribbon NewDistributionList",
@@ -265,9 +261,7 @@ namespace Talbevia.Reports
             var chosenFolder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             _copyPath = Path.Combine(Path.GetTempPath(), $"dist-{Guid.NewGuid():N}.xlsx");
             _pdfPath = Path.Combine(chosenFolder, $"dist-{Guid.NewGuid():N}.pdf");
-            _progressWindow.Setup(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
-                .Returns<Func<IReportProgress, Task>, bool>(async (work, _) => { await work(Mock.Of<IReportProgress>()); return true; });
-            _host.Application.RTD.ThrottleInterval = 100;
+            RunDistributionsInTheProgressWindow();
             _bookPath = Path.Combine(Path.GetTempPath(), $"book-{Guid.NewGuid():N}.xlsx");
             _host.Run("set Sheet1!A1 Revenue", $"save {_bookPath}", "ribbon NewDistributionList",
                 $"set 'Distribution List'!A9 {Core.Properties.Resources.DistributionFormatExcelRemoveTalbevia}", $"set 'Distribution List'!B9 {Path.GetFileName(_copyPath)}",
@@ -328,6 +322,17 @@ namespace Talbevia.Reports
                 return _host.Printed().Last() == expected;
             });
             return _host.Printed().Last();
+        }
+
+        /// <summary>
+        /// The progress window runs its work as the window would; each row waits four RTD throttle
+        /// intervals (Excel's 2 s by default) for the functions to return, here 100 ms.
+        /// </summary>
+        private void RunDistributionsInTheProgressWindow()
+        {
+            _progressWindow.Setup(p => p.ExecuteAsync(It.IsAny<Func<IReportProgress, Task>>(), It.IsAny<bool>()))
+                .Returns<Func<IReportProgress, Task>, bool>(async (work, _) => { await work(Mock.Of<IReportProgress>()); return true; });
+            _host.Application.RTD.ThrottleInterval = 100;
         }
 
         /// <summary>
