@@ -81,6 +81,7 @@ namespace Talbevia.NX.Interop
                 lazyScope.Value.Resolve<IInteropRequestHandler>().Stop();
                 lazyScope.Value.Resolve<IVbaInteropHandler>().Shutdown();
                 lazyScope.Value.Resolve<IVbaCallbackRequestListener>().Stop();
+                lazyScope.Value.Dispose();
             }
         }
 
