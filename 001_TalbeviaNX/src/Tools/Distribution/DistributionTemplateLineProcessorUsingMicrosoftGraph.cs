@@ -19,7 +19,7 @@ namespace Talbevia.NX.Tools.Distribution
             var message = new Message
             {
                 Subject = templateDetail.EmailSubject,
-                ToRecipients = templateDetail.EmailTo.Split(';').Select(email => new Recipient
+                ToRecipients = templateDetail.EmailTo.Split(';').Select(email => email.Trim()).Where(email => email.Length > 0).Select(email => new Recipient
                 {
                     EmailAddress = new EmailAddress
                     {
