@@ -120,6 +120,7 @@ namespace Talbevia.NX.Tools
             });
 
             WaitForInteropTask(interopTask);
+            if (!interopTask.IsCompleted) return 0;
 
             var activeFunctionsCountAsString = interopTask.Result.Result;
             return activeFunctionsCountAsString?.ParseAsInt() ?? 0;
