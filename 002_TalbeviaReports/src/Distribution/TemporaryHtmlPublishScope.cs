@@ -22,7 +22,7 @@ namespace Talbevia.Reports.Distribution
                 XlSourceType.xlSourceRange,
                 htmlFilePath,
                 range.Worksheet.Name,
-                range[Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing],
+                range.get_Address(Type.Missing, Type.Missing, XlReferenceStyle.xlA1, Type.Missing, Type.Missing),
                 XlHtmlType.xlHtmlStatic,
                 Type.Missing,
                 Type.Missing
