@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Talbevia.Reports.Data;
 
@@ -36,11 +37,11 @@ namespace Talbevia.Reports.Drilldown
             };
 
             if (row.FromDate.HasValue) {
-                parts.Add("StartDateUI", row.FromDate.Value.ToString(AcumaticaUrlDateFormat));
+                parts.Add("StartDateUI", row.FromDate.Value.ToString(AcumaticaUrlDateFormat, CultureInfo.InvariantCulture));
             }
 
             if (row.ToDate.HasValue) {
-                parts.Add("EndDateUI", row.ToDate.Value.ToString(AcumaticaUrlDateFormat));
+                parts.Add("EndDateUI", row.ToDate.Value.ToString(AcumaticaUrlDateFormat, CultureInfo.InvariantCulture));
             }
 
             // HasFlag matches whenever the Unposted bit is set, including combined statuses.
