@@ -17,6 +17,7 @@ namespace Talbevia.Reports.Functions.Tracking
     {
         private readonly BehaviorSubject<int> _activeFunctionsCountSubject = new BehaviorSubject<int>(0);
         private readonly IDefaultScheduler _defaultScheduler;
+        private readonly object _countGate = new object();
         private int _activeFunctionsCount;
 
         public ActiveFunctionsCountObservable(IDefaultScheduler defaultScheduler)
@@ -33,16 +34,21 @@ namespace Talbevia.Reports.Functions.Tracking
 
         public void OnFunctionFinished()
         {
-            Interlocked.Decrement(ref _activeFunctionsCount);
-            // The field is read again after the decrement, so under concurrent calls the published
-            // value can belong to another call; the sequence may repeat or skip values.
-            _activeFunctionsCountSubject.OnNext(_activeFunctionsCount);
+            lock (_countGate)
+            {
+                var count = Interlocked.Decrement(ref _activeFunctionsCount);
+                // The change and its publication happen together, so values are published in order.
+                _activeFunctionsCountSubject.OnNext(count);
+            }
         }
 
         public void OnFunctionStarted()
         {
-            Interlocked.Increment(ref _activeFunctionsCount);
-            _activeFunctionsCountSubject.OnNext(_activeFunctionsCount);
+            lock (_countGate)
+            {
+                var count = Interlocked.Increment(ref _activeFunctionsCount);
+                _activeFunctionsCountSubject.OnNext(count);
+            }
         }
 
         protected override void OnDispose()
