@@ -111,6 +111,7 @@ namespace Talbevia.Reports.Inquiry.Caching
                         var key = _keyProperties.IsEmpty() ? (++rowNumber).AsSingleElementSequence().Cast<object>().ToArray() : _keyProperties.Select(p => p.GetValue(row)).ToArray();
                         _cache.Add(key, row);
                     }
+                    InitKeyPropertiesIfNeeded(null);
                     _cacheWarm = true;
                 }
             }, _cancellationManager.Token);
@@ -267,7 +268,7 @@ namespace Talbevia.Reports.Inquiry.Caching
             {
                 foreach (var key in _options.KeyFields)
                 {
-                    var keyProperty = row.GetType().GetProperty(key);
+                    var keyProperty = (row?.GetType() ?? Type).GetProperty(key);
                     if (keyProperty != null)
                         _keyProperties.Add(keyProperty);
                     else
