@@ -156,15 +156,15 @@ namespace Talbevia.Reports.Inquiry
 		{
 			var entityAttribute = entityType.GetCustomAttribute<AcumaticaEntityAttribute>();
 			string fullName;
-			// Older templates are checked from the oldest version rule first: a pre-2019R1 name
-			// wins over a pre-2018R2 one when both apply.
-			if (!string.IsNullOrEmpty(entityAttribute.EndpointPre2019R1) && !await _is2019R1OrNewer.IsNewerAsync())
-			{
-				fullName = "Talbevia.Reports.Inquiries." + entityAttribute.EndpointPre2019R1 + ".xml";
-			}
-			else if (!string.IsNullOrEmpty(entityAttribute.EndpointPre2018R2) && !await _is2018R2OrNewer.IsNewerAsync())
+			// Older templates are checked from the oldest version rule first: a pre-2018R2 name
+			// wins over a pre-2019R1 one when both apply.
+			if (!string.IsNullOrEmpty(entityAttribute.EndpointPre2018R2) && !await _is2018R2OrNewer.IsNewerAsync())
 			{
 				fullName = "Talbevia.Reports.Inquiries." + entityAttribute.EndpointPre2018R2 + ".xml";
+			}
+			else if (!string.IsNullOrEmpty(entityAttribute.EndpointPre2019R1) && !await _is2019R1OrNewer.IsNewerAsync())
+			{
+				fullName = "Talbevia.Reports.Inquiries." + entityAttribute.EndpointPre2019R1 + ".xml";
 			}
 			else
 			{
