@@ -10,12 +10,12 @@ namespace Talbevia.Reports.Mvvm
     internal class AwaitableRelayCommand : AwaitableRelayCommand<object>, IAsyncCommand
     {
         public AwaitableRelayCommand(Func<Task> executeMethod, bool keepTargetAlive = false)
-            : base(o => executeMethod(), false)
+            : base(o => executeMethod(), keepTargetAlive)
         {
         }
 
         public AwaitableRelayCommand(Func<Task> executeMethod, Func<bool> canExecuteMethod, bool keepTargetAlive = false)
-            : base(o => executeMethod(), o => canExecuteMethod(), false)
+            : base(o => executeMethod(), o => canExecuteMethod(), keepTargetAlive)
         {
         }
     }
