@@ -23,8 +23,16 @@ namespace Talbevia.Reports.RestApi
                     return response.StatusCode;
                 }
             }
-            catch (WebException)
+            catch (WebException ex)
             {
+                var errorResponse = ex.Response as HttpWebResponse;
+                if (errorResponse != null)
+                {
+                    using (errorResponse)
+                    {
+                        return errorResponse.StatusCode;
+                    }
+                }
                 return null;
             }
         }
