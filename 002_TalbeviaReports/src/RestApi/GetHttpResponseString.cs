@@ -70,6 +70,7 @@ namespace Talbevia.Reports.RestApi
                             {
                                 // The failure is thrown inside the delegate so that the retry
                                 // policy sees it.
+                                response.Dispose();
                                 throw new HttpNonSuccessStatusCodeException(response.StatusCode);
                             }
 
