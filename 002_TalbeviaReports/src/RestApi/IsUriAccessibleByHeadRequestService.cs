@@ -46,7 +46,7 @@ namespace Talbevia.Reports.RestApi
 
                         // Cancelling the manager's token aborts the send. The exception this
                         // raises is caught below and turns into false.
-                        var response = await _httpClient
+                        using var response = await _httpClient
                             .SendAsync(request, HttpCompletionOption.ResponseHeadersRead, _cancellationManager.Token);
 
                         if (!response.IsSuccessStatusCode)
