@@ -184,9 +184,11 @@ namespace Talbevia.Reports
                         else if (value is string dateText)
                         {
                             DateTime parsedDate;
-                            // A string that does not parse leaves parsedDate at DateTime.MinValue,
-                            // and that value is stored without any error.
-                            DateTime.TryParse(dateText, out parsedDate);
+                            // A string that does not parse as a date is rejected.
+                            if (!DateTime.TryParse(dateText, out parsedDate))
+                            {
+                                throw new ArgumentException("Value '" + dateText + "' of property " + property.Name + " is not a valid date");
+                            }
                             convertedValue = parsedDate;
                         }
                         else
