@@ -20,17 +20,18 @@ namespace Talbevia.Reports.Util.Concurrency
         {
             var taskCompletionSource = new TaskCompletionSource<bool>();
             IDisposable subscription = null;
-            // The registration is never disposed, so the callback stays attached to the token
-            // after the task finishes.
+            // The registration is disposed once the task finishes, so the callback does not stay
+            // attached to the token.
             if (cancellationToken != null)
             {
-                cancellationToken.Value.Register(() =>
+                var registration = cancellationToken.Value.Register(() =>
                 {
                     // The subscription may still be null if the token fires before Subscribe
                     // returns; the null-conditional covers that.
                     subscription?.Dispose();
                     taskCompletionSource.TrySetCanceled();
                 });
+                taskCompletionSource.Task.ContinueWith(_ => registration.Dispose(), TaskContinuationOptions.ExecuteSynchronously);
             }
             subscription = observable.Subscribe(element =>
             {
