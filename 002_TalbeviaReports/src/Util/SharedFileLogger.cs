@@ -17,7 +17,11 @@ namespace Talbevia.Reports.Util
         {
             // The key is the lower-cased full path, so different spellings of one file share one
             // writer; writers stay cached and open for the process lifetime.
-            TextWriter writer = _sharedWriters.GetOrAdd(Path.GetFullPath(filePath).ToLowerInvariant(), key => File.AppendText(filePath));
+            TextWriter writer;
+            lock (_sharedWriters)
+            {
+                writer = _sharedWriters.GetOrAdd(Path.GetFullPath(filePath).ToLowerInvariant(), key => File.AppendText(filePath));
+            }
             lock (writer)
             {
                 // Flushing inside the lock makes each line reach the file before another thread
