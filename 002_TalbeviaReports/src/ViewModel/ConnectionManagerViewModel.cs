@@ -346,6 +346,7 @@ namespace Talbevia.Reports.ViewModel
 										connections.Connection.SaveCredentialsToRegistry();
 									}
 									await AutoConnect();
+									allConnected = false;
 									break;
 								}
 							}
