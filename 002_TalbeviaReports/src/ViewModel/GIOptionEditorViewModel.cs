@@ -31,6 +31,8 @@ namespace Talbevia.Reports.ViewModel
         private ObservableCollection<string> _keysFieldsCandidates;
         private ObservableCollection<string> _declaredKeyFields;
         private readonly Dictionary<string, string> _validationErrors = new Dictionary<string, string>();
+        private int _keyFieldsValidationVersion;
+        private Task _keyFieldsValidation;
         private string _title;
         private string _name;
         private bool _smartRefreshAvailable;
@@ -103,8 +105,10 @@ namespace Talbevia.Reports.ViewModel
         /// <summary>
         /// Confirmation is refused while any validation error is recorded.
         /// </summary>
-        private void OK()
+        private async void OK()
         {
+            while (_keyFieldsValidation != null && !_keyFieldsValidation.IsCompleted)
+                await _keyFieldsValidation;
             if (!HasErrors)
                 DialogResult = true;
         }
@@ -197,7 +201,7 @@ namespace Talbevia.Reports.ViewModel
                     ShowSmartRefreshField = false;
                     SmartRefreshField = null;
                 }
-                ValidateKeyFields(_keyFields);
+                _keyFieldsValidation = ValidateKeyFieldsObservedAsync(_keyFields);
             }
         }
 
@@ -213,7 +217,7 @@ namespace Talbevia.Reports.ViewModel
             set
             {
                 Set(ref _keyFields, value);
-                ValidateKeyFields(_keyFields);
+                _keyFieldsValidation = ValidateKeyFieldsObservedAsync(_keyFields);
             }
         }
         public bool ShouldLoadEntireInquiryAndFilterLocally
@@ -231,6 +235,7 @@ namespace Talbevia.Reports.ViewModel
         /// </summary>
         private async Task ValidateKeyFields(string[] keyFields)
         {
+            var version = ++_keyFieldsValidationVersion;
             RemoveError(nameof(KeyFields));
             if (RefreshMode == InquiryRefreshMode.SmartRefresh)
             {
@@ -266,6 +271,8 @@ namespace Talbevia.Reports.ViewModel
                     newKeyFields.Add(KeysFieldsCandidates.First(k => k.Equals(fieldName, StringComparison.OrdinalIgnoreCase)));
                 }
             }
+            if (version != _keyFieldsValidationVersion)
+                return;
             if (invalidFields.Count > 0)
             {
                 // If both errors apply, this message replaces the smart-refresh one, since only
@@ -282,6 +289,21 @@ namespace Talbevia.Reports.ViewModel
                 RaisePropertyChanged(nameof(KeyFields));
             }
         }
+        private async Task ValidateKeyFieldsObservedAsync(string[] keyFields)
+        {
+            var validation = ValidateKeyFields(keyFields);
+            var version = _keyFieldsValidationVersion;
+            try
+            {
+                await validation;
+            }
+            catch (Exception ex)
+            {
+                if (version == _keyFieldsValidationVersion)
+                    AddError(nameof(KeyFields), ex.Message);
+            }
+        }
+
         private void AddError(string propertyName, string message)
         {
             _validationErrors[propertyName] = message;
