@@ -92,7 +92,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                         // project and no task is not checked here.
                         if (!string.IsNullOrWhiteSpace(row.ProjectTask))
                         {
-                            Project proj = await projectsCache.GetAsync(row.Project.TrimEnd()).ConfigureAwait(true);
+                            Project proj = string.IsNullOrWhiteSpace(row.Project) ? null : await projectsCache.GetAsync(row.Project.TrimEnd()).ConfigureAwait(true);
 
                             if (proj != null)
                             {
