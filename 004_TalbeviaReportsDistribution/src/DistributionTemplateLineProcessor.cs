@@ -281,6 +281,13 @@ namespace Talbevia.Reports.Distribution
 
             targetFilePath = await ExportWorkbookAsync(workbook, item, new CopyWorkbookTarget(targetFilePath, intermediatePdfPath), sheetNames, blueprintInstanceInitialNameByFinalName, cancellationToken);
 
+            if (intermediatePdfPath != null && item.Format == Resources.DistributionFormatPDF)
+            {
+                // PDF export writes only to the given path, so the local copy for the email is exported separately.
+                intermediatePdfPath = await _exportWorkbookAndItsAttachmentsToPdf.ExportWorkbookAsync(workbook, sheetNames,
+                    blueprintInstanceInitialNameByFinalName, intermediatePdfPath, item.Password, cancellationToken);
+            }
+
             if (sendEmail)
             {
                 // destinationFileName is the sanitized name, not the random intermediate name, so
