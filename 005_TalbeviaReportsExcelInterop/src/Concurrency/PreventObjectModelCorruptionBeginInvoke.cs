@@ -120,7 +120,13 @@ namespace Talbevia.Reports.ExcelInterop.Concurrency
                 if (_isSaveInProgressObservable.CurrentIsSaveInProgress)
                 {
                     // Wait for save to end - but do not block other tasks from being scheduled first
-                    _asyncExecutor.ExecuteAsync(() => RunAsync(action, taskCompletionSource));
+                    _asyncExecutor.ExecuteAsync(() => RunAsync(action, taskCompletionSource).ContinueWith(task =>
+                    {
+                        if (task.IsCanceled)
+                            taskCompletionSource.TrySetCanceled();
+                        else if (task.IsFaulted)
+                            taskCompletionSource.TrySetException(task.Exception.InnerExceptions);
+                    }));
                     return;
                 }
 
