@@ -357,7 +357,7 @@ namespace Talbevia.Reports.ExcelInterop
             {
                 // A match that contains both R and C is treated as R1C1 and used as is; only
                 // column-only matches such as C3 are converted.
-                if (sourceData.Contains('R') && sourceData.Contains('C'))
+                if (_rcFormulaRegex.Match(sourceData).Value.Contains('R'))
                 {
                     // we're already in the R1C1 format so no need to convert anything
                 }
