@@ -51,6 +51,7 @@ namespace Talbevia.Reports.ExcelInterop.Functions
             AccountBeginningBalance,
             AccountEndingBalance,
             BranchName,
+            CompanyName,
             BranchList,
             AccountClassList,
             AccountClassName,
