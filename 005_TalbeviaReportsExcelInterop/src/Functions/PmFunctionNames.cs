@@ -39,7 +39,7 @@ namespace Talbevia.Reports.ExcelInterop.Functions
         public const string ProjectChangeOrderAmount = "PROJECTCHANGEORDERAMOUNT";
         public const string ProjectChangeOrderQuantity = "PROJECTCHANGEORDERQUANTITY";
         /// <summary>
-        /// These two constants do not appear in All below, so FormulaHelper will not detect
+        /// These two constants appear in All below, so FormulaHelper detects
         /// formulas that use them.
         /// </summary>
         public const string ProjectCommittedChangeOrderAmount = "PROJECTCOMMITTEDCHANGEORDERAMOUNT";
@@ -89,6 +89,8 @@ namespace Talbevia.Reports.ExcelInterop.Functions
             ProjectRevisedBudgetQuantity,
             ProjectChangeOrderAmount,
             ProjectChangeOrderQuantity,
+            ProjectCommittedChangeOrderAmount,
+            ProjectCommittedChangeOrderQuantity,
             ProjectCommittedAmount,
             ProjectCommittedQuantity,
             ProjectCommittedInvoicedAmount,
