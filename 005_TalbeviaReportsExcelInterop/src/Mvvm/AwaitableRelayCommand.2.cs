@@ -105,7 +105,7 @@ namespace Talbevia.Reports.ExcelInterop.Mvvm
 		/// <summary>Called to check whether the command can execute.</summary>
 		/// <returns>True if can execute, otherwise false.</returns>
 		/// <param name="parameter">The command parameter.</param>
-		public bool CanExecute(object parameter) => !_isExecuting && _underlyingCommand.CanExecute((T)parameter);
+		public bool CanExecute(object parameter) => !_isExecuting && _underlyingCommand.CanExecute(parameter);
 
 		/// <summary>
 		///     An awaitable execute method
@@ -114,7 +114,7 @@ namespace Talbevia.Reports.ExcelInterop.Mvvm
 		///     </remarks>
 		/// </summary>
 		/// <param name="parameter">Command parameter</param>
-		public async void Execute(object parameter) => await ExecuteAsync((T)parameter).ConfigureAwait(false);
+		public async void Execute(object parameter) => await ExecuteAsync(parameter is null ? default : (T)parameter).ConfigureAwait(false);
 
 		/// <inheritdoc />
 		public event EventHandler CanExecuteChanged
