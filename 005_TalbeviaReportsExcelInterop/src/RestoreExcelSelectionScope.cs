@@ -16,9 +16,9 @@ namespace Talbevia.Reports.ExcelInterop
             // captured if it is called from elsewhere.
             mainThreadAssert.EnsureThreadIsMain();
 
-            // Selection may not be a Range, for example when a chart is selected; then this
-            // assignment fails at runtime.
-            _previouslySelectedRange = getExcelApplication.Application.Selection;
+            // Selection may not be a Range, for example when a chart is selected; then no
+            // range is captured.
+            _previouslySelectedRange = getExcelApplication.Application.Selection as Range;
             _switchToMacroContext = switchToMacroContext;
         }
 
