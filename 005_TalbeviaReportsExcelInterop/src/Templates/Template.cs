@@ -161,6 +161,12 @@ namespace Talbevia.Reports.ExcelInterop.Templates {
                     }
                 }
                 SetRangeValidation(valueCell, templateField);
+                if (templateField.LabelTooltipLocalizedTextKey != null && templateField.ValidationValues == null
+                    && targetType != typeof(DateTime) && targetType != typeof(int) && targetType != typeof(decimal)) {
+                    // Fields without a validation rule get an input-only one so the hint has a
+                    // Validation object to attach to.
+                    _ = valueCell.Validation.Add(Microsoft.Office.Interop.Excel.XlDVType.xlValidateInputOnly);
+                }
                 AddHintIfNeeded(templateField, valueCell);
             }
         }
