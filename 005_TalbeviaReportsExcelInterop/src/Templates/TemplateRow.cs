@@ -77,10 +77,12 @@ namespace Talbevia.Reports.ExcelInterop.Templates
                             {
                                 if (value is string stringValue)
                                 {
-                                    // A string that does not parse becomes DateTime.MinValue, not
-                                    // null, and uses the current culture.
-                                    DateTime.TryParse(stringValue, out var dateTime);
-                                    typedValue = dateTime;
+                                    // A string that does not parse gives null; parsing uses the
+                                    // current culture.
+                                    if (DateTime.TryParse(stringValue, out var dateTime))
+                                    {
+                                        typedValue = dateTime;
+                                    }
                                 }
                                 else
                                 {
