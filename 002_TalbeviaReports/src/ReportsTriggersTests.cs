@@ -252,6 +252,18 @@ namespace Talbevia.Reports
             cells.GetCell(1, 1).Value.Should().Be("Revenue");
             cells.GetCell(1, 3).Formula.Should().NotBeNull("only Talbevia formulas are removed");
             File.ReadAllText(_pdfPath).Should().StartWith("%PDF").And.Contain("(Revenue  5  10)", "the PDF row's sheet as shown");
+
+            // A sheet locked with a password the run doesn't know stops the next run (alerts off: nobody is asked), and the
+            // workbook's structure, unprotected for the run, is protected again.
+            _host.Run("close");
+            var book = _host.Application.OpenWorkbooks.Single(w => w.FullName == _bookPath);
+            book.Protect();
+            book.SheetList.Single(s => s.Name == "Sheet1").Protect("secret");
+            _host.Application.DisplayAlerts = false;
+            _host.Run("ribbon DistributeAll");
+            _host.WaitUntil(() => _errorHandler.Invocations.Count > 0, 60);
+            _errorHandler.Verify(h => h.HandleIfNeeded(It.Is<Exception>(e => e.GetBaseException() is FailedToUnprotectWorksheetException), It.IsAny<IntPtr?>()));
+            book.ProtectStructure.Should().BeTrue();
         }
 
         [TestMethod]

@@ -46,9 +46,18 @@ namespace Talbevia.Reports.ExcelInterop
             
             // Sheet scopes are built after the workbook is unprotected, one per sheet, in the
             // workbook's sheet order.
-            foreach (Worksheet worksheet in _workbook.Worksheets)
+            try
             {
-                _unprotectWorksheetScopes.Add(unprotectWorksheetScopeFactory(worksheet));
+                foreach (Worksheet worksheet in _workbook.Worksheets)
+                {
+                    _unprotectWorksheetScopes.Add(unprotectWorksheetScopeFactory(worksheet));
+                }
+            }
+            catch
+            {
+                // No scope reaches the caller, so sheets and workbook are put back here.
+                _ = OnDisposeAsync();
+                throw;
             }
         }
 
