@@ -106,7 +106,13 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
                 return (RemoveDynamicArrayFormulaStrategy.SeparateWorksheet, columnsCount, null);
             }
 
-            object[,] rawSpillingValues = spillingToRange.Value2;
+            object rawSpillingValue = spillingToRange.Value2;
+            // A single-cell range gives a scalar Value2, not an array.
+            if (!(rawSpillingValue is object[,] rawSpillingValues))
+            {
+                rawSpillingValues = (object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
+                rawSpillingValues[1, 1] = rawSpillingValue;
+            }
 
             var valueList = new List<List<string>>(rowsCount);
             for (var rowNr = 1; rowNr <= rowsCount; rowNr++)
