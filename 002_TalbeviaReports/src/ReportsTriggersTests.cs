@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
 using ExcelDna.Integration;
@@ -39,6 +41,7 @@ namespace Talbevia.Reports
         private string _copyPath;
         private string _bookPath;
         private string _pdfPath;
+        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
 
         [TestInitialize]
         public void Start()
@@ -70,6 +73,7 @@ namespace Talbevia.Reports
         [TestCleanup]
         public void Stop()
         {
+            Thread.CurrentThread.CurrentCulture = _culture;
             _host.Dispose();
             _erp.Dispose();
             if (_cacheDatabasePath != null) File.Delete(_cacheDatabasePath);
@@ -184,7 +188,9 @@ namespace Talbevia.Reports
             _copyPath = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(_bookPath) + " " + Core.Properties.Resources.NoFormulasFileSuffix + ".xlsx");
             _host.Run($"save {_bookPath}");
             SignIn();
-            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2");
+            // A fraction (D1) under a culture whose decimal separator is a comma.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            _host.Run("set Sheet1!A1 =ACCOUNTNAME(\"Demo\",\"10100\")", "set Sheet1!B1 5", "set Sheet1!C1 =B1*2", "set Sheet1!D1 =B1/4");
             WaitForCalculationsToSettle();
 
             foreach (var (button, plainFormulaKept) in new[] { ("RemoveFormulasAll", false), ("RemoveFormulasTalbeviaOnly", true) })
@@ -198,6 +204,7 @@ namespace Talbevia.Reports
                 // A number taken in place of a formula is written as an array constant (={10}), as the copy does for Excel.
                 (cells.GetCell(1, 3).FormulaText == "=B1*2").Should().Be(plainFormulaKept, button);
                 cells.GetCell(1, 3).Value.Should().Be(10d, button);
+                (cells.GetCell(1, 4).Value, cells.GetCell(1, 5)?.Value).Should().Be((1.25d, null), button);
                 _host.Run("close");
                 File.Delete(_copyPath);
             }

@@ -692,7 +692,7 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
                         // the Formula2 assignment stores a number and not text. Other values go in
                         // as they are.
                         formulas[row, column] = numberValueWithFormattingPreserved.IsNumber()
-                            ? $"={{{numberValueWithFormattingPreserved}}}"
+                            ? FormattableString.Invariant($"={{{numberValueWithFormattingPreserved}}}")
                             : numberValueWithFormattingPreserved;
                     });
 
