@@ -62,7 +62,7 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookSettings
             {
                 // Adding a sheet makes it active, so the previously active sheet is captured first
                 // and reselected afterwards.
-                Worksheet activeSheet = workbook.ActiveSheet;
+                dynamic activeSheet = workbook.ActiveSheet;
                 // Appending after the last sheet keeps existing tab order unchanged.
                 ws = workbook.Sheets.Add(After: workbook.Sheets[workbook.Sheets.Count]);
                 ws.Name = name;
