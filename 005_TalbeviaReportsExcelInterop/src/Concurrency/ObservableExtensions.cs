@@ -37,13 +37,14 @@ namespace Talbevia.Reports.ExcelInterop.Concurrency
 
             if (cancellationToken != null)
             {
-                // The registration is never disposed, so the callback stays tied to the token for
-                // its lifetime; once the task is set, TrySetCanceled has no effect.
-                cancellationToken.Value.Register(() =>
+                // The registration is disposed once the task is set, so the callback does not stay
+                // tied to the token.
+                var registration = cancellationToken.Value.Register(() =>
                 {
                     subscription?.Dispose();
                     taskCompletionSource.TrySetCanceled();
                 });
+                taskCompletionSource.Task.ContinueWith(_ => registration.Dispose(), TaskContinuationOptions.ExecuteSynchronously);
             }
 
             subscription = observable.Subscribe(
