@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
@@ -115,8 +116,8 @@ namespace Talbevia.Reports.Drilldown
                 "&AccountGroupID=", accountGroup.AccountGroupCD,
                 "&CostCode=", costCode.Default ? "" : costCode.CostCodeCD,
                 "&InventoryID=", internalInvID,
-                "&DateFrom=", finPeriod.StartDate.ToString("yyyy-MM-dd"),
-                "&DateTo=", finPeriod.EndDate.AddDays(-1).ToString("yyyy-MM-dd")))
+                "&DateFrom=", finPeriod.StartDate.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                "&DateTo=", finPeriod.EndDate.AddDays(-1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)))
             , TextToDisplay: Properties.Resources.ViewTransactions);
 
             // Connection            
