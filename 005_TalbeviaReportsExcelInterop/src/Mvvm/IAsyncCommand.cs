@@ -1,20 +1,8 @@
-using System.Threading.Tasks;
-
 namespace Talbevia.Reports.ExcelInterop.Mvvm;
 
-using System.Windows.Input;
-
 /// <summary>
-/// Command whose execution can be awaited.
+/// Awaitable command whose parameter is a plain <see cref="object"/>.
 /// </summary>
-public interface IAsyncCommand<in T>: IRaiseCanExecuteChanged
+public interface IAsyncCommand : IAsyncCommand<object>
 {
-    Task ExecuteAsync(T obj);
-
-    bool CanExecute(object obj);
-
-    /// <summary>
-    /// Command object for UI binding.
-    /// </summary>
-    ICommand Command { get; }
 }
