@@ -12,7 +12,7 @@ using Talbevia.Reports.ExcelInterop.Connection;
 namespace Talbevia.Reports
 {
     /// <summary>
-    /// R1: the Reports add-in loaded by the Excel stand-in as Excel-DNA loads it (AutoOpen), driven
+    /// The Reports add-in loaded by the Excel stand-in as Excel-DNA loads it (AutoOpen), driven
     /// by the stand-in's typed commands.
     /// </summary>
     [TestClass]

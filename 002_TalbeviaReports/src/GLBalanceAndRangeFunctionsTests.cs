@@ -14,7 +14,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports
 {
     /// <summary>
-    /// The GL balance functions (R4) and the range expansions and history scans (R10), typed into a
+    /// The GL balance functions and the range expansions and history scans, typed into a
     /// cell of a workbook signed in to the ERP stand-in. The expected figures are those of the GL
     /// history rows of its data file (Demo tenant, ACTUAL ledger unless said otherwise).
     /// </summary>
@@ -44,7 +44,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_By_Period__Beginning_Plus_Debits_Minus_Credits_Is_The_Ending_Balance()
+        public void By_Period__Beginning_Plus_Debits_Minus_Credits_Is_The_Ending_Balance()
         {
             // An asset grows with debits: 10100 from its first period; a liability with credits.
             var cash = Balances("'10100',,", "'01-2024'", "'03-2024'");
@@ -60,7 +60,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_By_Date__The_Periods_Are_Cut_At_The_Dates()
+        public void By_Date__The_Periods_Are_Cut_At_The_Dates()
         {
             // 2024-01-15 to 2024-02-15: before it 50000 debited and 2000 credited in January; within
             // it 8400 debited, 2500 + 3000 credited in January and 2000 on the first of February.
@@ -73,7 +73,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_Income_And_Expenses_Start_Each_Year_At_Zero__Balance_Sheet_Accounts_Carry_Over()
+        public void Income_And_Expenses_Start_Each_Year_At_Zero__Balance_Sheet_Accounts_Carry_Over()
         {
             Cells("=ACCOUNTENDINGBALANCE('Demo','ACTUAL',,'40000',,,'12-2024')",
                     "=ACCOUNTBEGINNINGBALANCE('Demo','ACTUAL',,'40000',,,'01-2025')",
@@ -87,7 +87,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_A_Report_Of_More_Distinct_Cells_Than_The_Pool_Has_Threads__All_End_With_Their_Values()
+        public void A_Report_Of_More_Distinct_Cells_Than_The_Pool_Has_Threads__All_End_With_Their_Values()
         {
             // The accounts down, the months of 2024 across, one formula filled over them: each cell a
             // distinct call, all computing at once with the thread pool held to its fewest threads.
@@ -121,7 +121,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_Post_Status_Adds_The_Unposted_Amounts_To_The_Posted_Ones()
+        public void Post_Status_Adds_The_Unposted_Amounts_To_The_Posted_Ones()
         {
             Cells("=ACCOUNTENDINGBALANCE('Demo','ACTUAL',,'10100',,,'03-2025')",
                     "=ACCOUNTENDINGBALANCE('Demo','ACTUAL',,'10100',,,'03-2025',2)",
@@ -134,7 +134,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_Ranges_Select_Ledgers_Classes_Accounts_Subaccounts_And_Branches()
+        public void Ranges_Select_Ledgers_Classes_Accounts_Subaccounts_And_Branches()
         {
             Cells("=ACCOUNTENDINGBALANCE('Demo','ACTUAL,BUDGET',,'40000',,,'03-2025')",
                     "=ACCOUNTENDINGBALANCE('Demo','ACTUAL','OPEX,-COGS',,,,'03-2025')",
@@ -148,7 +148,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_Wrong_Arguments_Give_The_Error_Text()
+        public void Wrong_Arguments_Give_The_Error_Text()
         {
             Cells("=ACCOUNTENDINGBALANCE('Demo',,,'10100',,,'03-2024')",
                     "=ACCOUNTENDINGBALANCE('Demo','ACTUAL',,,,,'03-2024')",
@@ -176,7 +176,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_Ranges_Matching_Nothing_Are_Errors_Unless_The_Workbook_Ignores_Them()
+        public void Ranges_Matching_Nothing_Are_Errors_Unless_The_Workbook_Ignores_Them()
         {
             var formulas = new[]
             {
@@ -197,7 +197,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_The_Reversed_Sign_Turns_Liability_And_Income_Amounts()
+        public void The_Reversed_Sign_Turns_Liability_And_Income_Amounts()
         {
             Common.GetWorkbookOptions(_host.Application.ActiveWorkbook).AccountBalanceSign = BalanceSign.Reversed;
 
@@ -209,7 +209,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R4_A_Refresh_Reads_The_History_Changed_On_The_Server()
+        public void A_Refresh_Reads_The_History_Changed_On_The_Server()
         {
             Cells("=ACCOUNTENDINGBALANCE('Demo','ACTUAL',,'60000',,,'03-2025')").Should().Equal("6800");
 
@@ -223,7 +223,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R10_Expanded_Ranges_List_The_Matching_Codes()
+        public void Expanded_Ranges_List_The_Matching_Codes()
         {
             Cells("=EXPANDACCOUNTRANGE('Demo','1????')",
                     "=EXPANDACCOUNTRANGE('Demo','40000:59999')",
@@ -246,7 +246,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R10_Inactive_Entities_Are_Left_Out_When_IncludeInactive_Is_False__Nothing_Left_Is_An_Error()
+        public void Inactive_Entities_Are_Left_Out_When_IncludeInactive_Is_False__Nothing_Left_Is_An_Error()
         {
             // As the chart of accounts is inserted: all accounts, only the active ones.
             Cells("=EXPANDACCOUNTRANGE('Demo',,FALSE)",
@@ -262,7 +262,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R10_History_Scans_List_Accounts_With_A_Posted_Balance_Or_Activity()
+        public void History_Scans_List_Accounts_With_A_Posted_Balance_Or_Activity()
         {
             // 10200 has only unposted amounts; income and expenses have no balance at EAST in
             // 02-2025 (their last records are of 2024).
@@ -275,7 +275,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R10_History_Scans_Give_NA_When_Nothing_Has_History__An_Error_For_A_Wrong_Period()
+        public void History_Scans_Give_NA_When_Nothing_Has_History__An_Error_For_A_Wrong_Period()
         {
             Cells("=ACCOUNTSWITHHISTORY('Demo',,,,,'03-2025','01-2025')",
                     "=ACCOUNTSWITHHISTORY('Demo','BUDGET',,,,'01-2024','12-2024')",

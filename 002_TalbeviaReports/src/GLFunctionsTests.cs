@@ -15,7 +15,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports
 {
     /// <summary>
-    /// R2 GL lookups, R3 GL lists, R5 financial periods and the audit functions LASTREFRESHDATE and
+    /// GL lookups, GL lists, financial periods and the audit functions LASTREFRESHDATE and
     /// LASTREFRESHBY, typed into cells of the Excel stand-in whose workbook connection is signed in
     /// to the ERP stand-in.
     /// </summary>

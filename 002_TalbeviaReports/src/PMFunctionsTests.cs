@@ -40,7 +40,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R6_Descriptions_And_Dates_Of_Account_Groups_Cost_Codes_Items_Projects_And_Tasks()
+        public void Descriptions_And_Dates_Of_Account_Groups_Cost_Codes_Items_Projects_And_Tasks()
         {
             Compute("=ACCOUNTGROUPDESCRIPTION(\"Demo\",\"MATERIAL\")",
                     "=COSTCODEDESCRIPTION(\"Demo\",\"01-100\")",
@@ -58,7 +58,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R6_Unknown_Codes_Give_Their_Not_Found_Text__A_Blank_Code_Its_Error__The_Project_Is_Checked_Before_The_Task()
+        public void Unknown_Codes_Give_Their_Not_Found_Text__A_Blank_Code_Its_Error__The_Project_Is_Checked_Before_The_Task()
         {
             Compute("=PROJECTDESCRIPTION(\"Demo\",\"NOPE\")",
                     "=PROJECTDESCRIPTION(\"Demo\",\"\")",
@@ -74,7 +74,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R7_History_Balances_Sum_The_Periods_Before_Through_Or_Between__In_The_Project_Currency_When_Asked()
+        public void History_Balances_Sum_The_Periods_Before_Through_Or_Between__In_The_Project_Currency_When_Asked()
         {
             // PRJ001's labor: 5000, 5250, 5500 and 5750 in 03..06-2024 (50, 52, 54 and 56 hours).
             Compute("=PROJECTBEGINNINGAMOUNT(\"Demo\",\"PRJ001\",,\"LABOR\",,,\"06-2024\")",
@@ -90,7 +90,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R7_R9_A_Period_Typed_Without_Its_Dash_Gives_The_Same_Figure()
+        public void A_Period_Typed_Without_Its_Dash_Gives_The_Same_Figure()
         {
             Compute("=PROJECTENDINGAMOUNT(\"Demo\",\"PRJ001\",,\"LABOR\",,,\"062024\")",
                     "=PROJECTTURNOVERAMOUNT(\"Demo\",\"PRJ001\",,\"LABOR\",,,\"042024\",\"05-2024\")",
@@ -99,7 +99,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R7_Balance_Errors__Unmatched_Ranges__Missing_Or_Unknown_Period__A_Currency_Flag_That_Is_No_Boolean()
+        public void Balance_Errors__Unmatched_Ranges__Missing_Or_Unknown_Period__A_Currency_Flag_That_Is_No_Boolean()
         {
             Compute("=PROJECTENDINGAMOUNT(\"Demo\",\"NOPE\",,,,,\"06-2024\")",
                     "=PROJECTENDINGAMOUNT(\"Demo\",\"PRJ001\",,\"NOPE\",,,\"06-2024\")",
@@ -116,7 +116,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R8_Budget_Figures__Ranges_Add_And_Subtract__In_The_Project_Currency_When_Asked()
+        public void Budget_Figures__Ranges_Add_And_Subtract__In_The_Project_Currency_When_Asked()
         {
             Compute("=PROJECTBUDGETAMOUNT(\"Demo\",\"PRJ001\")",
                     "=PROJECTBUDGETQUANTITY(\"Demo\",\"PRJ001\",,\"MATERIAL\")",
@@ -135,7 +135,7 @@ namespace Talbevia.Reports
         }
 
         [TestMethod]
-        public void R9_Forecast_Figures_Of_A_Revision_Between_Two_Periods__An_Unknown_Revision_Gives_Zero()
+        public void Forecast_Figures_Of_A_Revision_Between_Two_Periods__An_Unknown_Revision_Gives_Zero()
         {
             Compute("=PROJECTFORECASTAMOUNT(\"Demo\",\"PRJ001\",\"R1\",,,,,\"01-2025\",\"03-2025\")",
                     "=PROJECTFORECASTQUANTITY(\"Demo\",\"PRJ001\",\"R1\",,\"MATERIAL\",,,\"01-2025\",\"03-2025\")",

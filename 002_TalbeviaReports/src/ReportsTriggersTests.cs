@@ -23,7 +23,7 @@ using Application = Microsoft.Office.Interop.Excel.Application;
 namespace Talbevia.Reports
 {
     /// <summary>
-    /// R19: the Reports ribbon's and Vba's triggers of refresh, zero hiding, formula removal and
+    /// The Reports ribbon's and Vba's triggers of refresh, zero hiding, formula removal and
     /// distribution, run in the Excel stand-in signed in to the ERP stand-in. The container is built
     /// again with the message boxes as mocks (their windows are WPF) and the main-thread dispatcher
     /// (WPF's) posting to the stand-in's main thread.

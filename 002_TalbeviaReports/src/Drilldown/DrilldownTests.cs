@@ -15,7 +15,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports.Drilldown
 {
     /// <summary>
-    /// Drilldown (R15) from the ribbon and from the Vba object, on a cell of a workbook signed in
+    /// Drilldown from the ribbon and from the Vba object, on a cell of a workbook signed in
     /// to the ERP stand-in: the cell's precedents are followed, their Talbevia formulas computed
     /// again while the collector runs, and the records behind the figures written on the
     /// drilldown sheet.
@@ -48,7 +48,7 @@ namespace Talbevia.Reports.Drilldown
         }
 
         [TestMethod]
-        public void R15_Ribbon_Drilldown__A_Block_Per_Kind_Of_Record__Each_Totalling_Its_Cell()
+        public void Ribbon_Drilldown__A_Block_Per_Kind_Of_Record__Each_Totalling_Its_Cell()
         {
             _host.Run("set Sheet1!A1 =ACCOUNTENDINGBALANCE(\"Demo\",\"ACTUAL\",,\"10100\",,,\"03-2024\")",
                 "set Sheet1!A2 =PROJECTENDINGAMOUNT(\"Demo\",\"PRJ001\",,\"LABOR\",,,\"06-2024\")",
@@ -77,7 +77,7 @@ namespace Talbevia.Reports.Drilldown
         }
 
         [TestMethod]
-        public void R15_Vba_GetGLDrilldownSummary__The_GL_Lines_Behind_The_Cell__None_Without_A_Talbevia_Formula()
+        public void Vba_GetGLDrilldownSummary__The_GL_Lines_Behind_The_Cell__None_Without_A_Talbevia_Formula()
         {
             _host.Run("set Sheet1!A1 =ACCOUNTTURNOVER(\"Demo\",\"ACTUAL\",,\"10100\",,,\"01-2024\",\"03-2024\")",
                 "set Sheet1!A2 =PROJECTENDINGAMOUNT(\"Demo\",\"PRJ001\",,\"LABOR\",,,\"06-2024\")",
@@ -93,7 +93,7 @@ namespace Talbevia.Reports.Drilldown
         }
 
         [TestMethod]
-        public void R15_Periods_Of_A_Key_Merge_Into_One_Row_Ending_With_The_Latest_Period_Across_Years()
+        public void Periods_Of_A_Key_Merge_Into_One_Row_Ending_With_The_Latest_Period_Across_Years()
         {
             _host.Run("set Sheet1!A1 =ACCOUNTTURNOVER(\"Demo\",\"ACTUAL\",,\"10100\",,\"MAIN\",\"11-2024\",\"02-2025\")");
             _host.Application.get_Range("Sheet1!A1").Select();
@@ -110,7 +110,7 @@ namespace Talbevia.Reports.Drilldown
         }
 
         [TestMethod]
-        public void R15_No_Talbevia_Formula__Several_Cells__A_Protected_Sheet__The_Users_Are_Told()
+        public void No_Talbevia_Formula__Several_Cells__A_Protected_Sheet__The_Users_Are_Told()
         {
             _host.Run("set Sheet1!A1 =ACCOUNTENDINGBALANCE(\"Demo\",\"ACTUAL\",,\"10100\",,,\"03-2024\")",
                 "set Sheet1!B1 =SUM(A1:A1)",

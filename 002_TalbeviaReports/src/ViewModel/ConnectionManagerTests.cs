@@ -32,7 +32,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports.ViewModel
 {
     /// <summary>
-    /// R17: the connection manager's view model driven as its window drives it, its editor's view
+    /// The connection manager's view model driven as its window drives it, its editor's view
     /// model as the editor's window drives it (the fields typed, Connect clicked), against the
     /// Excel and ERP stand-ins. The message boxes are mocks (their windows are WPF).
     /// </summary>

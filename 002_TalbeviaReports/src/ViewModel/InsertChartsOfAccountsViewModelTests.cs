@@ -18,7 +18,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports.ViewModel
 {
     /// <summary>
-    /// Insert chart of accounts (R18) as its window drives it (its window can't open under Mono):
+    /// Insert chart of accounts as its window drives it (its window can't open under Mono):
     /// the view model from the container, its one connection chosen, the active-accounts box
     /// ticked, its command run on the active cell of a workbook signed in to the ERP stand-in.
     /// </summary>
@@ -58,7 +58,7 @@ namespace Talbevia.Reports.ViewModel
         }
 
         [TestMethod]
-        public void R18_With_Dynamic_Arrays__The_Expanding_Formula_Spills_The_Active_Accounts()
+        public void With_Dynamic_Arrays__The_Expanding_Formula_Spills_The_Active_Accounts()
         {
             _host.Application.get_Range("Sheet1!B2").Select();
             var viewModel = Common.Container.Resolve<IInsertChartOfAccountsViewModel>();
@@ -71,7 +71,7 @@ namespace Talbevia.Reports.ViewModel
         }
 
         [TestMethod]
-        public void R18_Without_Dynamic_Arrays__The_Codes_Are_Written_As_Text()
+        public void Without_Dynamic_Arrays__The_Codes_Are_Written_As_Text()
         {
             ExcelDnaHost.SetSupportsDynamicArrays(false);
             _host.Application.get_Range("Sheet1!C3").Select();
@@ -86,7 +86,7 @@ namespace Talbevia.Reports.ViewModel
         }
 
         [TestMethod]
-        public void R18_Without_A_Connection_Chosen__A_Warning_And_Nothing_Written()
+        public void Without_A_Connection_Chosen__A_Warning_And_Nothing_Written()
         {
             var viewModel = Common.Container.Resolve<IInsertChartOfAccountsViewModel>();
             viewModel.SelectedConnection = null;

@@ -21,7 +21,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports.ViewModel
 {
     /// <summary>
-    /// R17: the options dialog's view model driven as its window drives it (bound properties, OK) in
+    /// The options dialog's view model driven as its window drives it (bound properties, OK) in
     /// the Excel stand-in; the message boxes are mocks (their windows are WPF), the refresh it
     /// starts is watched.
     /// </summary>

@@ -26,7 +26,7 @@ using Application = Microsoft.Office.Interop.Excel.Application;
 namespace Talbevia.Reports.Writeback
 {
     /// <summary>
-    /// R14: project forecast lines typed into cells (WRITEBACKPROJECTFORECAST and
+    /// Project forecast lines typed into cells (WRITEBACKPROJECTFORECAST and
     /// WRITEBACKPROJECTUPDATEBUDGET) imported from the ribbon and through the Vba object into the ERP stand-in, read
     /// back from its forecast and budget rows. The progress dialog can't open under Mono: its view
     /// model runs the worker as the window would; message boxes are recorded.
@@ -68,7 +68,7 @@ namespace Talbevia.Reports.Writeback
         }
 
         [TestMethod]
-        public void R14_Lines_Imported_From_The_Ribbon_Reach_The_Forecast_Rows__The_Budget_Takes_The_Revised_Totals__The_Cells_Show_Their_Status()
+        public void Lines_Imported_From_The_Ribbon_Reach_The_Forecast_Rows__The_Budget_Takes_The_Revised_Totals__The_Cells_Show_Their_Status()
         {
             _host.Run(
                 "set Sheet1!A1 =WRITEBACKPROJECTFORECAST(\"Demo\",\"PRJ001\",\"R5\",\"BUILD\",\"MATERIAL\",\"02-200\",\"CEMENT\",\"01-2025\",10,150,12,180,\"Cement\")",
@@ -102,7 +102,7 @@ namespace Talbevia.Reports.Writeback
         }
 
         [TestMethod]
-        public void R14_Lines_Go_In_Batches_Of_Ten__A_Batch_The_Server_Refuses_Shows_Its_Error__Later_Steps_Are_Not_Sent__A_Line_Failing_Its_Checks_Stays_Out()
+        public void Lines_Go_In_Batches_Of_Ten__A_Batch_The_Server_Refuses_Shows_Its_Error__Later_Steps_Are_Not_Sent__A_Line_Failing_Its_Checks_Stays_Out()
         {
             // Lines 11 and 12 name a task of another project: the add-in's task cache holds the code, the server refuses it.
             for (var line = 1; line <= 12; line++)
@@ -129,7 +129,7 @@ namespace Talbevia.Reports.Writeback
         }
 
         [TestMethod]
-        public void R14_New_Worksheet_As_Its_Dialogs_Command_Writes_It__A_Typed_Line_And_The_Budget_Update_Show_Pending()
+        public void New_Worksheet_As_Its_Dialogs_Command_Writes_It__A_Typed_Line_And_The_Budget_Update_Show_Pending()
         {
             // The dialog's list holds the workbook's one connection, preselected; OK runs the command (the view model is internal: read as its binding reads it).
             var dialog = (BasicDialogViewModel)Common.Container.Resolve(typeof(AddIn).Assembly.GetType("Talbevia.Reports.Service.INewProjectForecastWorksheetViewModel", true));

@@ -23,7 +23,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports.Writeback
 {
     /// <summary>
-    /// R12 GL journal writeback and R13 GL budget writeback, from the ribbon and the Vba object of
+    /// GL journal writeback and GL budget writeback, from the ribbon and the Vba object of
     /// the Excel stand-in to the ERP stand-in's store. The Reports container is built again with
     /// the dialogs replaced (message boxes recorded, the progress dialog running its worker).
     /// </summary>
@@ -70,7 +70,7 @@ namespace Talbevia.Reports.Writeback
         private const string Sheet = "'Source Sheet'!";
 
         [TestMethod]
-        public void R12_Journal_Via_Soap__New_Worksheet_From_The_Ribbon__Vba_Import__Batch_Released__Its_Number_On_The_Sheet__Asked_Before_Again()
+        public void Journal_Via_Soap__New_Worksheet_From_The_Ribbon__Vba_Import__Batch_Released__Its_Number_On_The_Sheet__Asked_Before_Again()
         {
             SignInAsync(oAuth: false).GetAwaiter().GetResult();
             _host.Run("ribbon GLNewWorksheet", $"print {Sheet}O8");
@@ -100,7 +100,7 @@ namespace Talbevia.Reports.Writeback
         }
 
         [TestMethod]
-        public void R12_Journal_Via_Rest_For_An_OAuth_Connection__Batch_Put__Released_After_Polling()
+        public void Journal_Via_Rest_For_An_OAuth_Connection__Batch_Put__Released_After_Polling()
         {
             SignInAsync(oAuth: true).GetAwaiter().GetResult();
             _host.Run("ribbon GLNewWorksheet");
@@ -134,7 +134,7 @@ namespace Talbevia.Reports.Writeback
         }
 
         [TestMethod]
-        public void R13_Budget__New_Worksheet_As_Its_Dialogs_Command_Writes_It__Vba_Import__Lines_Saved_And_Released()
+        public void Budget__New_Worksheet_As_Its_Dialogs_Command_Writes_It__Vba_Import__Lines_Saved_And_Released()
         {
             var connection = SignInAsync(oAuth: false).GetAwaiter().GetResult();
             // The window (WPF) can't open under Mono, nor its view model be made (its base class is

@@ -15,7 +15,7 @@ using Talbevia.Reports.WinApi;
 namespace Talbevia.Reports.ExcelInterop.IntelliSense
 {
     /// <summary>
-    /// R16: while a Reports formula is typed into a cell of the Excel stand-in, IntelliSense's events
+    /// While a Reports formula is typed into a cell of the Excel stand-in, IntelliSense's events
     /// reach the provider the start resolved, and the argument's tooltip gets the best matches from
     /// the data of the workbook's connection, signed in to the ERP stand-in.
     /// </summary>

@@ -8,7 +8,7 @@ using Talbevia.Reports.Tests;
 namespace Talbevia.Reports.Functions.RangeExpansion
 {
     /// <summary>
-    /// R11: TEXTSPLIT, COLLATE and UNIQUEBYPATTERN typed into cells of the Excel stand-in (they
+    /// TEXTSPLIT, COLLATE and UNIQUEBYPATTERN typed into cells of the Excel stand-in (they
     /// need no connection); their arrays spill, or, where Excel has no dynamic arrays, the
     /// add-in's resizer enters them again as array formulas as large as the result.
     /// </summary>
