@@ -66,7 +66,7 @@ namespace Talbevia.Reports
 		public static string ParseRestApiErrorMessage(this ApiException ex) =>
 			TryReturn(() => ((dynamic)JToken.Parse(ex.ErrorContent)).exceptionMessage.ToString())
 			?? TryReturn(() => ((dynamic)JToken.Parse(ex.ErrorContent)).message.ToString())
-			?? TryReturn(() => ((dynamic)ex.ErrorContent).ExceptionMessage) // AC-80056
+			?? TryReturn(() => ((dynamic)ex.ErrorContent).ExceptionMessage)
 			?? ex.Message;
 
 		private static TResult TryReturn<TResult>(Func<TResult> getter) where TResult: class

@@ -26,7 +26,7 @@ namespace Talbevia.Reports.Distribution
 
             foreach (var customColumnName in blueprint.CustomColumnNames) // Iterates over each parameter (custom column) in the source worksheet name square brackets
             {
-                // Ignore case here, but also allow blueprint parameter as contained (#7363)
+                // Ignore case here, but also allow blueprint parameter as contained
                 var dataSourceColumnNameCorrespondingToBlueprintParameter =
                     customColumns.Keys
                         .Where(x => x.Trim().Equals(customColumnName, StringComparison.OrdinalIgnoreCase))

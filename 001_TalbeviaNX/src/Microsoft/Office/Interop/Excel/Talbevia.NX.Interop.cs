@@ -350,7 +350,7 @@ namespace Microsoft.Office.Interop.Excel{
     }
 }
 // XlReferenceStyle (xlA1, the default ReferenceStyle of Range.Address above) is declared once, in
-// 002's Excel.cs, which the Office stand-in compiles beside this file.
+// 002_TalbeviaReports/src/Microsoft/Office/Interop/Excel/Excel.cs.
 namespace Microsoft.Office.Interop.Excel{
     using System;
     using System.Runtime.InteropServices;
