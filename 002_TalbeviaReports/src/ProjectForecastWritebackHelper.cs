@@ -26,13 +26,13 @@ public class ProjectForecastWritebackHelper
     private readonly Func<ExcelInterop.IManualExcelCalculationScope> _manualExcelCalculationScopeFactory;
     private readonly Func<ExcelInterop.ISynchronousFunctionCalculationScope> _synchronousCalculationScopeFactory;
     private readonly IProjectForecastUpload _projectForecastUpload;
-    private readonly ISwitchToMacroContext _switchToMainThread;
+    private readonly ISwitchToMacroContext _switchToMacroContext;
 
     public ProjectForecastWritebackHelper(IWritebackDataCollector dataCollector,
         IStartLongRunningProcess longRunningProcess, IMessageBoxService messageBoxService,
         Func<ExcelInterop.IManualExcelCalculationScope> manualCalculationScopeFactory,
         Func<ExcelInterop.ISynchronousFunctionCalculationScope> synchronousCalculationScopeFactory,
-        IProjectForecastUpload projectForecastUpload, ISwitchToMacroContext switchToMainThread)
+        IProjectForecastUpload projectForecastUpload, ISwitchToMacroContext switchToMacroContext)
     {
         _dataCollector = dataCollector;
         _longRunningProcess = longRunningProcess;
@@ -40,7 +40,7 @@ public class ProjectForecastWritebackHelper
         _manualExcelCalculationScopeFactory = manualCalculationScopeFactory;
         _synchronousCalculationScopeFactory = synchronousCalculationScopeFactory;
         _projectForecastUpload = projectForecastUpload;
-        _switchToMainThread = switchToMainThread;
+        _switchToMacroContext = switchToMacroContext;
     }
 
     public Task ImportAsync(IEnumerable<Range> ranges)

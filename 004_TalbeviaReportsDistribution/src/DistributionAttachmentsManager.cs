@@ -16,9 +16,9 @@ namespace Talbevia.Reports.Distribution
 
 		private readonly string _attachmentsNamespace = "https://app.reporting.example/namespaces/attachments";
 
-		public DistributionAttachmentsManager(ISwitchToMacroContext switchToMainThread)
+		public DistributionAttachmentsManager(ISwitchToMacroContext switchToMacroContext)
 		{
-			_switchToMacroContext = switchToMainThread;
+			_switchToMacroContext = switchToMacroContext;
 		}
 
 		public async Task<IReadOnlyDictionary<string, IReadOnlyCollection<DistributionAttachment>>> GetAttachmentsByWorksheetNameAsync(Workbook workbook)

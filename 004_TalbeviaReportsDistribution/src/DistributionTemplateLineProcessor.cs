@@ -53,7 +53,7 @@ namespace Talbevia.Reports.Distribution
 
         public DistributionTemplateLineProcessor(
             ISwitchToBackgroundThread switchToBackgroundThread,
-            ISwitchToMacroContext switchToMainThread,
+            ISwitchToMacroContext switchToMacroContext,
             IDistributionEmailSender distributionEmailSender,
             IAutoHideZeroRangesProcessor autoHideZeroRanges,
             ISanitizeFilename sanitizeFilename,
@@ -83,7 +83,7 @@ namespace Talbevia.Reports.Distribution
             IExportWorkbookAndItsAttachmentsToPdf exportWorkbookAndItsAttachmentsToPdf)
         {
             _switchToBackgroundThread = switchToBackgroundThread;
-            _switchToMacroContext = switchToMainThread;
+            _switchToMacroContext = switchToMacroContext;
             _distributionEmailSender = distributionEmailSender;
             _autoHideZeroRanges = autoHideZeroRanges;
             _sanitizeFilename = sanitizeFilename;

@@ -40,7 +40,7 @@ namespace Talbevia.Reports.Distribution
             IMessageBoxService messageBoxService,
             IDistributionTemplateLineProcessor distributionTemplateLineProcessor,
             ISwitchToBackgroundThread switchToBackgroundThread,
-            ISwitchToMacroContext switchToMainThread,
+            ISwitchToMacroContext switchToMacroContext,
             IGetLoadedConnections getLoadedConnections,
             ICancellationManager cancellationManager,
             Func<Microsoft.Office.Interop.Excel.Worksheet, IDistributionTemplate> distributionTemplateFactory, Func<IDisableBackgroundOperationsScope> disableBackgroundOperationsScopeFactory, Func<IGentleProgressResetScope> gentleProgressResetScopeFactory)
@@ -52,7 +52,7 @@ namespace Talbevia.Reports.Distribution
             _messageBoxService = messageBoxService;
             _distributionTemplateLineProcessor = distributionTemplateLineProcessor;
             _switchToBackgroundThread = switchToBackgroundThread;
-            _switchToMacroContext = switchToMainThread;
+            _switchToMacroContext = switchToMacroContext;
             _getLoadedConnections = getLoadedConnections;
             _cancellationManager = cancellationManager;
             _distributionTemplateFactory = distributionTemplateFactory;

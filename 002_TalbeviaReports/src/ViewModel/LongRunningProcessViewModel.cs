@@ -22,10 +22,10 @@ namespace Talbevia.Reports.ViewModel
     /// </summary>
     class LongRunningProcessViewModel : BasicDialogViewModel, ILongRunningProcessViewModel
     {
-        public LongRunningProcessViewModel(ISwitchToMacroContext switchToMainThread, IThrottledGentleProgressObservableFactory throttledGentleProgressObservableFactory,
+        public LongRunningProcessViewModel(ISwitchToMacroContext switchToMacroContext, IThrottledGentleProgressObservableFactory throttledGentleProgressObservableFactory,
                                            IMessageBoxErrorHandler messageBoxErrorHandler, Func<IIndicateLongExcelOperationScope> indicateLongExcelOperationScopeFactory)
         {
-            _switchToMacroContext = switchToMainThread;
+            _switchToMacroContext = switchToMacroContext;
             _messageBoxErrorHandler = messageBoxErrorHandler;
             _indicateLongExcelOperationScopeFactory = indicateLongExcelOperationScopeFactory;
 

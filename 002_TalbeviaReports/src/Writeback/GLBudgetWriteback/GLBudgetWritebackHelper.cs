@@ -33,7 +33,7 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
             }
 
             // The worksheet is read in the macro context.
-            await _switchToMainThread.Value.YieldAsync();
+            await _switchToMacroContext.Value.YieldAsync();
             var data = template.ReadData(selectedRows);
 
             var connection = Common.Container.Resolve<IFindConnection>().FindByName(worksheet.Parent.Name as string, data.Header.ConnectionName);
@@ -115,6 +115,6 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
             return amounts.Count > 0 ? amounts.ToArray() : null;
         }
 
-        private static Lazy<ISwitchToMacroContext> _switchToMainThread = new Lazy<ISwitchToMacroContext>(() => Common.Container.Resolve<ISwitchToMacroContext>());
+        private static Lazy<ISwitchToMacroContext> _switchToMacroContext = new Lazy<ISwitchToMacroContext>(() => Common.Container.Resolve<ISwitchToMacroContext>());
     }
 }

@@ -47,7 +47,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
             var lastBatchNbr = template.GetLastBatchNbr();
             // Switching to the macro context here comes before the dialog and the Excel object
             // model calls that follow.
-            await _switchToMainThread.Value.YieldAsync();
+            await _switchToMacroContext.Value.YieldAsync();
             if (!string.IsNullOrEmpty(lastBatchNbr))
             {
                 // When Excel alerts are off, the re-upload confirmation is skipped and the upload
@@ -89,7 +89,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                     throw new TalbeviaException(Resources.LicenseFeatureRestricted) { Title = Resources.GLWritebackSheet, ShouldOfferStackTraceDetails = false };
                 }
 
-                var up = Common.Container.Resolve<IConnectionScopeResolver>().Resolve<IGLTransactionUpload>(connection);
+                var upload = Common.Container.Resolve<IConnectionScopeResolver>().Resolve<IGLTransactionUpload>(connection);
                 var transactions = new System.Collections.Generic.List<GLTransaction>();
                 var transaction = data.ToGLTransaction();
 
@@ -99,7 +99,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
                 // progress.
                 await Common.Container.Resolve<IStartLongRunningProcess>()
                     .ExecuteAsync(progress =>
-                        up.UploadAsync(transactions)
+                        upload.UploadAsync(transactions)
                             .WaitOrCancel(progress.CancellationToken)
                     );
 
@@ -138,7 +138,7 @@ namespace Talbevia.Reports.Writeback.GLWriteback
 
         private static Lazy<INonThreadSafeShowMessageBox> _showConfirmationDialog = new Lazy<INonThreadSafeShowMessageBox>(() => Common.Container.Resolve<INonThreadSafeShowMessageBox>());
         private static Lazy<IMessageBoxService> _messageBoxService = new Lazy<IMessageBoxService>(() => Common.Container.Resolve<IMessageBoxService>());
-        private static Lazy<ISwitchToMacroContext> _switchToMainThread = new Lazy<ISwitchToMacroContext>(() => Common.Container.Resolve<ISwitchToMacroContext>());
+        private static Lazy<ISwitchToMacroContext> _switchToMacroContext = new Lazy<ISwitchToMacroContext>(() => Common.Container.Resolve<ISwitchToMacroContext>());
         private static Lazy<IMessageBoxErrorHandler> _messageBoxErrorHandler = new Lazy<IMessageBoxErrorHandler>(() => Common.Container.Resolve<IMessageBoxErrorHandler>());
         #endregion
     }
