@@ -55,7 +55,7 @@ namespace Talbevia.Reports.Distribution
 				string[] attachments = templateDetail.HtmlBodyAttachments.Split(';');
 				foreach (string att in attachments)
 				{
-					var mailItem = oMsg.Attachments.Add(
+					var attachment = oMsg.Attachments.Add(
 					  att,
 					  Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue,
 					  0,
@@ -64,7 +64,7 @@ namespace Talbevia.Reports.Distribution
 					// The value must equal the cid written into the body by
 					// DistributionEmailProcessingScope, which is the URL-encoded file name, or the
 					// image will not render.
-					mailItem.PropertyAccessor.SetProperty(_prAttachContentID, HttpUtility.UrlEncode(Path.GetFileName(att))); // Images are used in the body of the email; therefore we need to set the content id to the same content id that was set in the image src.
+					attachment.PropertyAccessor.SetProperty(_prAttachContentID, HttpUtility.UrlEncode(Path.GetFileName(att))); // Images are used in the body of the email; therefore we need to set the content id to the same content id that was set in the image src.
 				}
 			}
 

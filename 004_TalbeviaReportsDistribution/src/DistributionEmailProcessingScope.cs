@@ -65,10 +65,10 @@ namespace Talbevia.Reports.Distribution
 				{
 					var directory = Path.GetDirectoryName(filelistArray[0]); // Get the directory of the "filelist.xml" file.
 					var folderName = new DirectoryInfo(directory).Name; // Get the folder name in the directory.
-					var folders = Directory.GetFiles(directory); // Get the files in this folder.
+					var files = Directory.GetFiles(directory); // Get the files in this folder.
 
 					// Update the src of the images to point to the attachment cid instead of the sub folder from the Excel export.
-					foreach (var file in folders)
+					foreach (var file in files)
 					{
 						// Excel's src uses %20 for spaces, while UrlEncode gives "+". The
 						// replacement therefore matches on %20, and the cid keeps the plain
@@ -78,7 +78,7 @@ namespace Talbevia.Reports.Distribution
 
 					// Every file in the folder is listed, filelist.xml included, and the sender
 					// attaches each one.
-					item.HtmlBodyAttachments = folders.JoinBy(";");
+					item.HtmlBodyAttachments = files.JoinBy(";");
 				}
 
 				item.EmailBody = bod;

@@ -77,11 +77,11 @@ namespace Talbevia.Reports.Distribution
                 // TabSelection decides which blueprints can supply them.
                 foreach (var item in templateData.Detail[0].CustomColumns)
                 {
-                    var customColumnName = _findNamedRange.FindSingleWorkbookScoped(Worksheet.Parent, item.Key);
+                    var customColumnRange = _findNamedRange.FindSingleWorkbookScoped(Worksheet.Parent, item.Key);
 
                     // A name with no workbook-scoped range is still acceptable when a blueprint in
                     // the first row's selection declares it, compared without regard to case.
-                    if (customColumnName == null &&
+                    if (customColumnRange == null &&
                         _parseWorksheetSelection
                             .Parse(templateData.Detail[0].TabSelection)
                             .OfType<Blueprint>()
@@ -99,7 +99,7 @@ namespace Talbevia.Reports.Distribution
                         continue;
                     }
 
-                    if (customColumnName == null)
+                    if (customColumnRange == null)
                     {
                         errors.AddValidationError
                         (
@@ -178,7 +178,7 @@ namespace Talbevia.Reports.Distribution
 
                     //email
                     if (!string.IsNullOrWhiteSpace(detail.EmailTo) &&
-                        !IsValidEmailCommaSeparatedString(detail.EmailTo))
+                        !IsValidEmailSemicolonSeparatedString(detail.EmailTo))
                     {
                         errors.AddValidationError
                         (
@@ -340,7 +340,7 @@ namespace Talbevia.Reports.Distribution
             range.Value2 = Resources.DistributionUnsafePasswordDisclaimer;
         }
 
-        private static bool IsValidEmailCommaSeparatedString(string emailList)
+        private static bool IsValidEmailSemicolonSeparatedString(string emailList)
         {
             try
             {

@@ -70,7 +70,7 @@ namespace Talbevia.Reports.Distribution
             var application = _getExcelApplication.Application;
             var workbook = application.ActiveWorkbook;
             // Saved so the finally block restores the user's interactive setting whatever happens.
-            var initialInterface = application.Interactive;
+            var initialInteractive = application.Interactive;
             try
             {
                 // Distribution waits for a running calculation to finish first, showing a progress
@@ -124,7 +124,7 @@ namespace Talbevia.Reports.Distribution
                 // The macro context is entered again because the awaits above may have left it
                 // before Interactive is set.
                 await _switchToMacroContext.YieldAsync();
-                application.Interactive = initialInterface;
+                application.Interactive = initialInteractive;
             }
         }
     }

@@ -14,13 +14,12 @@ namespace Talbevia.Reports.ExcelInterop {
     }
 
     public Worksheet Create(string initialWorksheetName) {
-      // Despite its name, this variable holds the first worksheet of the new workbook, not the
-      // workbook itself. Worksheets are indexed from 1.
-      var workbook = _getExcelApplication.Application.Workbooks.Add().Worksheets[1];
+      // The first worksheet of the new workbook; worksheets are indexed from 1.
+      var worksheet = _getExcelApplication.Application.Workbooks.Add().Worksheets[1];
       // The requested name passes through sanitization before assignment, so the caller's raw text
       // is never set directly.
-      workbook.Name = _sanitizeWorksheetName.Sanitize(initialWorksheetName);
-      return workbook;
+      worksheet.Name = _sanitizeWorksheetName.Sanitize(initialWorksheetName);
+      return worksheet;
     }
   }
 }

@@ -14,8 +14,8 @@ namespace Talbevia.Reports.ExcelInterop
 		{
 			// Only worksheet-range sources yield a reference; external, consolidated and other
 			// source types return null.
-			bool isType = pivotCache.SourceType == XlPivotTableSourceType.xlDatabase;
-			if (!isType)
+			bool isWorksheetRangeSource = pivotCache.SourceType == XlPivotTableSourceType.xlDatabase;
+			if (!isWorksheetRangeSource)
 			{
 				return null;
 			}

@@ -21,10 +21,9 @@ namespace Talbevia.Reports.ExcelInterop.Concurrency
 		/// <summary>
 		/// Create an instance of <see cref="BackgroundOperationOptions"/>.
 		/// </summary>
-		public BackgroundOperationOptions(TimeSpan intervalMilliseconds, Func<Task> workerFactory)
+		public BackgroundOperationOptions(TimeSpan interval, Func<Task> workerFactory)
 		{
-			// Despite the parameter name, this is a TimeSpan, so any unit works.
-			Interval = intervalMilliseconds;
+			Interval = interval;
 			WorkerFactory = workerFactory;
 		}
 	}

@@ -23,19 +23,19 @@ namespace Talbevia.Reports.ExcelInterop.Versioning
         {
             if (_version != null) { return _version; }
 
-            var getVersionActivity = "Unknown";
+            var fileVersion = "Unknown";
             // Takes the first process named EXCEL, which need not be the host if several are
             // running.
             var process = Process.GetProcessesByName("EXCEL").FirstOrDefault();
             if (process?.MainModule != null)
             {
-                getVersionActivity = process.MainModule.FileVersionInfo.FileVersion;
+                fileVersion = process.MainModule.FileVersionInfo.FileVersion;
             }
 
             // Pointer size of 8 bytes means a 64-bit process, otherwise 32-bit.
             var bitVersion = Marshal.SizeOf(_getExcelApplication.Application.HinstancePtr) == 8 ? 64 : 32;
 
-            _version = $"{getVersionActivity} ({bitVersion} bit)";
+            _version = $"{fileVersion} ({bitVersion} bit)";
             return _version;
         }
     }

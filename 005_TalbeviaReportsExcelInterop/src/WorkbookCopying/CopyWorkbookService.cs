@@ -394,12 +394,12 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
             }
 
             var tabsThatShouldBeRemoved = new List<string>();
-            var tabsToInclude2 = new List<string>();
+            var selectedVisibleTabs = new List<string>();
             foreach (var visibleSheetName in GetVisibleSheetNames(sourceWorkbook))
             {
                 if (tabsToInclude.Contains(visibleSheetName, StringComparer.CurrentCultureIgnoreCase))
                 {
-                    tabsToInclude2.Add(visibleSheetName);
+                    selectedVisibleTabs.Add(visibleSheetName);
                 }
                 else
                 {
@@ -407,7 +407,7 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
                 }
             }
 
-            if (tabsToInclude2.Count == 0)
+            if (selectedVisibleTabs.Count == 0)
             {
                 throw new ShouldSelectAtLeastOneVisibleTabException();
             }
