@@ -145,11 +145,11 @@ namespace Talbevia.Reports
                 throw new ArgumentException(Resources.NoAccountOrAccountClass);
             }
 
-            var ledgers = await GetLedgers(args.Ledger, _ledgersRangeCache, Resources.NoMatchedLedger);
+            var ledgers = await GetRangeItems(args.Ledger, _ledgersRangeCache, Resources.NoMatchedLedger);
             IEnumerable<RangeItem<AccountClass>> accountClasses = null;
             if (!_isArgumentMissing.IsMissing(args.AccountClass))
             {
-                accountClasses = await GetLedgers(args.AccountClass, _accountClassesRangeCache, Resources.NoMatchedAccountClass);
+                accountClasses = await GetRangeItems(args.AccountClass, _accountClassesRangeCache, Resources.NoMatchedAccountClass);
             }
 
             // accountClasses is null when no class was given, and null?.Any() == false is false.
@@ -175,8 +175,8 @@ namespace Talbevia.Reports
                 throw new ArgumentException(string.Format(Resources.NoMatchedAccount, args.Account));
             }
 
-            var subaccounts = await GetLedgers(args.Subaccount, _subaccountsRangeCache, Resources.NoMatchedSubAccount);
-            var branches = await GetLedgers(args.Branch, _branchesRangeCache, Resources.NoMatchedBranch);
+            var subaccounts = await GetRangeItems(args.Subaccount, _subaccountsRangeCache, Resources.NoMatchedSubAccount);
+            var branches = await GetRangeItems(args.Branch, _branchesRangeCache, Resources.NoMatchedBranch);
 
             // Net income accounts cannot be combined with unposted amounts. The first offending
             // account is named in the error.
@@ -281,15 +281,15 @@ namespace Talbevia.Reports
 
             // Used for ledgers, account classes, subaccounts and branches alike. Unless
             // IgnoreNoMatchRange is set, it throws when nothing matches the range.
-            async Task<IEnumerable<RangeItem<T>>> GetLedgers<T>(string range, IGetItemsInRange<T> cache, string noMatchedFormat)
+            async Task<IEnumerable<RangeItem<T>>> GetRangeItems<T>(string range, IGetItemsInRange<T> cache, string noMatchedFormat)
             {
-                var ledgers = await cache.GetItemsInRange(range);
-                if (ledgers.Any() == false && !options.IgnoreNoMatchRange)
+                var items = await cache.GetItemsInRange(range);
+                if (items.Any() == false && !options.IgnoreNoMatchRange)
                 {
                     throw new ArgumentException(string.Format(noMatchedFormat, range));
                 }
 
-                return ledgers;
+                return items;
             }
         }
 
@@ -355,7 +355,7 @@ namespace Talbevia.Reports
                     // Works on a local reference so that the date adjustments below only ever
                     // replace it with clones. The GLHistory object held in the cache is not
                     // modified.
-                    var history1 = history;
+                    var adjustedHistory = history;
                     DateTime? adjustedFromDate = null;
                     DateTime? adjustedToDate = null;
                     // ByDate is null when the by-date history was not loaded, as in the
@@ -366,23 +366,23 @@ namespace Talbevia.Reports
                         // skipped for ending balances, which do not depend on the start.
                         if (balanceType != BalanceType.EndingBalance
                             && balanceType != BalanceType.CuryEndingBalance
-                            && history1.FinPeriodID == from.Period.FinPeriodID)
+                            && adjustedHistory.FinPeriodID == from.Period.FinPeriodID)
                         {
                             adjustedFromDate = from.Date;
-                            history1 = CloneAndAdjustBeginningBalanceForDate(history1, hist.ByDate, account.Value, from.Period.StartDate, from.Date);
+                            adjustedHistory = CloneAndAdjustBeginningBalanceForDate(adjustedHistory, hist.ByDate, account.Value, from.Period.StartDate, from.Date);
                         }
                         // The end-date cut applies only to the last requested period. When from
                         // and to fall in the same period, both cuts apply in turn to the same
                         // clone chain.
                         if (balanceType != BalanceType.BeginningBalance
                             && balanceType != BalanceType.CuryBeginningBalance
-                            && history1.FinPeriodID == to.Period.FinPeriodID)
+                            && adjustedHistory.FinPeriodID == to.Period.FinPeriodID)
                         {
                             adjustedToDate = to.Date;
-                            history1 = CloneAndAdjustEndingBalanceForDate(history1, hist.ByDate, account.Value, to.Period.EndDate, to.Date);
+                            adjustedHistory = CloneAndAdjustEndingBalanceForDate(adjustedHistory, hist.ByDate, account.Value, to.Period.EndDate, to.Date);
                         }
                     }
-                    var amount = GetAmountFromGLHistory(balanceType, postStatus, options.AccountBalanceSign, account.Value, history1, takeLast);
+                    var amount = GetAmountFromGLHistory(balanceType, postStatus, options.AccountBalanceSign, account.Value, adjustedHistory, takeLast);
                     if (invertSign)
                     {
                         totalAmount -= amount;
@@ -394,9 +394,9 @@ namespace Talbevia.Reports
 
                     // Drilldown rows are built from the date-adjusted copy, so they match the
                     // amount actually added.
-                    if (_drillDownDataCollector.IsActive && ShouldAddToDrillDown(from.Period.HistoryKey, to.Period.HistoryKey, postStatus, history1))
+                    if (_drillDownDataCollector.IsActive && ShouldAddToDrillDown(from.Period.HistoryKey, to.Period.HistoryKey, postStatus, adjustedHistory))
                     {
-                        _drillDownDataCollector.Collect(history1.ToDrilldownRow(adjustedFromDate, adjustedToDate, from.Period, to.Period, postStatus, invertSign));
+                        _drillDownDataCollector.Collect(adjustedHistory.ToDrilldownRow(adjustedFromDate, adjustedToDate, from.Period, to.Period, postStatus, invertSign));
                     }
                 }
             });

@@ -400,8 +400,8 @@ namespace Talbevia.Reports
                                                 // A null result means no budget row exists for this
                                                 // exact combination, and that combination is
                                                 // skipped.
-                                                var t = await _pmBudget.GetAsync(itemKey);
-                                                if (t != null)
+                                                var budget = await _pmBudget.GetAsync(itemKey);
+                                                if (budget != null)
                                                 {
                                                     // A row counts negatively when any one of its
                                                     // dimensions came from an excluded range. Two
@@ -413,7 +413,7 @@ namespace Talbevia.Reports
                                                                         costCode.ShouldSubtract ||
                                                                         project.ShouldSubtract ||
                                                                         inventoryItem.ShouldSubtract;
-                                                    decimal amount = GetAmountFromPMBudget(balanceType, t);
+                                                    decimal amount = GetAmountFromPMBudget(balanceType, budget);
                                                     if (accountGroup.ShouldSubtract ||
                                                         costCode.ShouldSubtract ||
                                                         project.ShouldSubtract ||
@@ -428,7 +428,7 @@ namespace Talbevia.Reports
 
                                                     if (_drillDownDataCollector.IsActive)
                                                     {
-                                                        _drillDownDataCollector.Collect(t.ToDrilldownRow(shouldSubtract));
+                                                        _drillDownDataCollector.Collect(budget.ToDrilldownRow(shouldSubtract));
                                                     }
                                                 }
                                             }
@@ -492,15 +492,15 @@ namespace Talbevia.Reports
                                             foreach (var inventoryItem in inventoryItems)
                                             {
                                                 var itemKey = new PMForecastDetailKey(revision, project.Value.ProjectID, task.TaskID, costCode.Value.CostCodeID, accountGroup.Value.AccountGroupID, inventoryItem.Value.InventoryID);
-                                                var t = await _pmForecastDetail.GetAsync(itemKey);
-                                                if (t != null)
+                                                var forecastsByPeriod = await _pmForecastDetail.GetAsync(itemKey);
+                                                if (forecastsByPeriod != null)
                                                 {
                                                     // Keeps only the forecast periods between fromPeriod
                                                     // and toPeriod inclusive, using culture-sensitive
                                                     // string comparison on the period key. The bounds
                                                     // were reordered to year-first form before this
                                                     // call.
-                                                    foreach (var forecast in t
+                                                    foreach (var forecast in forecastsByPeriod
                                                         .Where(p => string.Compare(p.Key, fromPeriod) >= 0 && string.Compare(p.Key, toPeriod) <= 0)
                                                         .Select(p => p.Value))
                                                     {

@@ -86,8 +86,8 @@ namespace Talbevia.NX.Tools
                             // Reusing the source relationship id keeps the
                             // WebExtensionPartReference ids in the cloned Taskpanes pointing at
                             // these new parts.
-                            var copiedWebExPart = copiedPart.AddNewPart<DocumentFormat.OpenXml.Packaging.WebExtensionPart>(id);
-                            copiedWebExPart.WebExtension = (DocumentFormat.OpenXml.Office2013.WebExtension.WebExtension)originalWebExtensionPart.WebExtension.CloneNode(true);
+                            var copiedWebExtensionPart = copiedPart.AddNewPart<DocumentFormat.OpenXml.Packaging.WebExtensionPart>(id);
+                            copiedWebExtensionPart.WebExtension = (DocumentFormat.OpenXml.Office2013.WebExtension.WebExtension)originalWebExtensionPart.WebExtension.CloneNode(true);
                         }
                     }
                 }

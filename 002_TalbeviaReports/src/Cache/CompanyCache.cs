@@ -17,10 +17,10 @@ namespace Talbevia.Reports.Cache
 		private Dictionary<string, Branch[]> _branchesByCompany;
 		private bool _cacheWarm;
 
-		public CompanyCache(ICache<string, Branch> accounts)
+		public CompanyCache(ICache<string, Branch> branches)
 		{
 			HasSegmentedKey = false;
-			_branches = accounts;
+			_branches = branches;
 		}
 
 		public bool HasSegmentedKey { get; private set; }

@@ -224,22 +224,22 @@ namespace Talbevia.Reports.Drilldown
 
 			// Rows marked Subtract are shown with every amount negated, so the footer totals net
 			// them out.
-			var flamp = entity.Subtract ? -1 : 1;
+			var sign = entity.Subtract ? -1 : 1;
 
 			SetValue(DrilldownColumns.Debit, AmountFormat,
-				flamp * entity.History.GetFinPtdDebitForPostStatus(entity.PostStatus));
+				sign * entity.History.GetFinPtdDebitForPostStatus(entity.PostStatus));
 
 			SetValue(DrilldownColumns.Credit, AmountFormat,
-				flamp * entity.History.GetFinPtdCreditForPostStatus(entity.PostStatus));
+				sign * entity.History.GetFinPtdCreditForPostStatus(entity.PostStatus));
 
 			// Reversed balance sign flips only the beginning and ending balances; debit and credit
 			// keep their natural sign.
 			SetValue(DrilldownColumns.BegBalance, AmountFormat,
-				flamp * entity.History.GetFinBegBalanceForPostStatus(entity.PostStatus) *
+				sign * entity.History.GetFinBegBalanceForPostStatus(entity.PostStatus) *
 				(data.Options.AccountBalanceSign == ExcelInterop.WorkbookSettings.BalanceSign.Reversed ? -1 : 1));
 
 			SetValue(DrilldownColumns.EndingBalance, AmountFormat,
-				flamp * entity.History.GetFinYtdBalanceForPostStatus(entity.PostStatus) *
+				sign * entity.History.GetFinYtdBalanceForPostStatus(entity.PostStatus) *
 				(data.Options.AccountBalanceSign == ExcelInterop.WorkbookSettings.BalanceSign.Reversed ? -1 : 1));
 
 			if (_hasUnpostedDataInDrilldown)

@@ -179,19 +179,19 @@ namespace Talbevia.Reports.Inquiry
 
 			var commands = new List<Command>();
 
-			var siteMapNode = doc.SelectSingleNode("//data-set/data/GIDesign/row");
+			var designNode = doc.SelectSingleNode("//data-set/data/GIDesign/row");
 			commands.Add(new Key {ObjectName = "Designs", FieldName = "Name", Value = "=[Designs.Name]"});
 			commands.Add(new Action {ObjectName = "Designs", FieldName = "Cancel"});
-			commands.Add(new Value {ObjectName = "Designs", FieldName = "Name", Value = siteMapNode.Attributes["Name"].Value, Commit = true});
+			commands.Add(new Value {ObjectName = "Designs", FieldName = "Name", Value = designNode.Attributes["Name"].Value, Commit = true});
 			// Places the inquiry under a fixed hidden site map node so it does not show in the
 			// normal menu.
 			commands.Add(new Value {ObjectName = "Designs", FieldName = nameof(AcumaticaCustomInquiry.SitemapParent), Value = SiteMapHiddenNodeID});
-			commands.Add(new Value {ObjectName = "Designs", FieldName = nameof(AcumaticaCustomInquiry.ExposeViaOData), Value = siteMapNode.Attributes["ExposeViaOData"].Value});
+			commands.Add(new Value {ObjectName = "Designs", FieldName = nameof(AcumaticaCustomInquiry.ExposeViaOData), Value = designNode.Attributes["ExposeViaOData"].Value});
 			// Visibility deliberately copies ExposeViaOData, so an OData-exposed inquiry is also
 			// visible.
-			commands.Add(new Value {ObjectName = "Designs", FieldName = nameof(AcumaticaCustomInquiry.Visible), Value = siteMapNode.Attributes["ExposeViaOData"].Value});
+			commands.Add(new Value {ObjectName = "Designs", FieldName = nameof(AcumaticaCustomInquiry.Visible), Value = designNode.Attributes["ExposeViaOData"].Value});
 
-			foreach (XmlNode tableNode in siteMapNode.SelectNodes("GITable"))
+			foreach (XmlNode tableNode in designNode.SelectNodes("GITable"))
 			{
 				commands.Add(new NewRow {ObjectName = "Tables"});
 				commands.Add(new Value {ObjectName = "Tables", FieldName = nameof(AcumaticaTableJoin.Alias), Value = tableNode.Attributes["Alias"].Value});
@@ -201,7 +201,7 @@ namespace Talbevia.Reports.Inquiry
 			// Relations are gathered from every table and sorted by LineNbr across the whole
 			// template, so the server receives them in template line order regardless of which
 			// table holds them.
-			foreach (XmlNode relationNode in siteMapNode.SelectNodes("GITable/GIRelation")
+			foreach (XmlNode relationNode in designNode.SelectNodes("GITable/GIRelation")
 			                                            .OfType<XmlNode>()
 			                                            .OrderBy(n => int.Parse(n.Attributes["LineNbr"].Value)))
 			{
@@ -235,7 +235,7 @@ namespace Talbevia.Reports.Inquiry
 				}
 			}
 
-			foreach (XmlNode resultNode in siteMapNode.SelectNodes("GITable/GIResult")
+			foreach (XmlNode resultNode in designNode.SelectNodes("GITable/GIResult")
 			                                          .OfType<XmlNode>()
 			                                          .OrderBy(n => int.Parse(n.Attributes["LineNbr"].Value)))
 			{
@@ -262,7 +262,7 @@ namespace Talbevia.Reports.Inquiry
 				commands.Add(new Value {ObjectName = "Results", FieldName = nameof(AcumaticaFieldAlias.Caption), Value = captionValue, Commit = true});
 			}
 
-			foreach (XmlNode whereNode in siteMapNode.SelectNodes("GIWhere")
+			foreach (XmlNode whereNode in designNode.SelectNodes("GIWhere")
 			                                         .OfType<XmlNode>()
 			                                         .OrderBy(n => int.Parse(n.Attributes["LineNbr"].Value)))
 			{
@@ -293,7 +293,7 @@ namespace Talbevia.Reports.Inquiry
 				commands.Add(new Value {ObjectName = "Wheres", FieldName = nameof(AcumaticaFilterCondition.Operation), Value = whereNode.Attributes["Operation"].Value, Commit = true});
 			}
 
-			foreach (XmlNode gIGroupByNode in siteMapNode.SelectNodes("GIGroupBy")
+			foreach (XmlNode gIGroupByNode in designNode.SelectNodes("GIGroupBy")
 			                                             .OfType<XmlNode>()
 			                                             .OrderBy(n => int.Parse(n.Attributes["LineNbr"].Value)))
 			{
@@ -302,7 +302,7 @@ namespace Talbevia.Reports.Inquiry
 				commands.Add(new Value {ObjectName = "GroupBy", FieldName = nameof(AcumaticaGroupBy.DataFieldName), Value = gIGroupByNode.Attributes["DataFieldName"].Value, Commit = true});
 			}
 
-			foreach (XmlNode gISortNode in siteMapNode.SelectNodes("GISort")
+			foreach (XmlNode gISortNode in designNode.SelectNodes("GISort")
 			                                          .OfType<XmlNode>()
 			                                          .OrderBy(n => int.Parse(n.Attributes["LineNbr"].Value)))
 			{

@@ -78,9 +78,9 @@ namespace Talbevia.Reports.Util
             if (propertyType == typeof(string))
             {
                 ConstructorInfo jsonConverterAttributeCtor = typeof(JsonConverterAttribute).GetConstructor(new[] { typeof(Type) });
-                var columnAttribute = new CustomAttributeBuilder(jsonConverterAttributeCtor, new object[] { typeof(GITrimmingConverter) });
+                var jsonConverterAttribute = new CustomAttributeBuilder(jsonConverterAttributeCtor, new object[] { typeof(GITrimmingConverter) });
 
-                propertyBuilder.SetCustomAttribute(columnAttribute);
+                propertyBuilder.SetCustomAttribute(jsonConverterAttribute);
             }
 
             // Add original column name attribute

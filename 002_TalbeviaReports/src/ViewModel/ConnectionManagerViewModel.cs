@@ -338,12 +338,12 @@ namespace Talbevia.Reports.ViewModel
 								// rerun has already handled.
 								if (_connectionEditor.IsSamePasswordForAllTenants)
 								{
-									foreach (IConnectionListViewModel connections in Connections)
+									foreach (IConnectionListViewModel connectionViewModel in Connections)
 									{
-										connections.Connection.Username = item.Connection.Username;
-										connections.Connection.Password = item.Connection.Password;
-										connections.Connection.RememberMe = item.Connection.RememberMe;
-										connections.Connection.SaveCredentialsToRegistry();
+										connectionViewModel.Connection.Username = item.Connection.Username;
+										connectionViewModel.Connection.Password = item.Connection.Password;
+										connectionViewModel.Connection.RememberMe = item.Connection.RememberMe;
+										connectionViewModel.Connection.SaveCredentialsToRegistry();
 									}
 									await AutoConnect();
 									allConnected = false;

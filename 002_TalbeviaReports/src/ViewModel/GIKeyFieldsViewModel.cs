@@ -165,13 +165,13 @@ namespace Talbevia.Reports.ViewModel
         }
 
         /// <summary>
-        /// withf maps the selected index to its neighbour. Callers check that the result is in
+        /// getNeighbourIndex maps the selected index to its neighbour. Callers check that the result is in
         /// range. The selection follows the moved item.
         /// </summary>
-        private void SwapSelectedKeyField(Func<int, int> withf)
+        private void SwapSelectedKeyField(Func<int, int> getNeighbourIndex)
         {
             int index1 = SelectedKeyFieldIndex;
-            int index2 = withf(index1);
+            int index2 = getNeighbourIndex(index1);
             var temp = KeyFieldItems[index2];
             KeyFieldItems[index2] = KeyFieldItems[index1];
             KeyFieldItems[index1] = temp;

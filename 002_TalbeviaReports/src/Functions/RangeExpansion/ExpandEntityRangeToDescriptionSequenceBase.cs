@@ -22,9 +22,9 @@ namespace Talbevia.Reports.Functions.RangeExpansion
         public async Task<IEnumerable<(RangeItem<TEntity> Item, string Result)>> ComputeAsync(string range, 
             Func<TEntity, string> getDescription)
         {
-            var dirtyRangeItems = await _itemsGetter.GetItemsInRange(range);
+            var rangeItems = await _itemsGetter.GetItemsInRange(range);
 
-            var sortableDescriptions = dirtyRangeItems.Select(item => (item, getDescription(item.Value).Trim().PrependIf(item.ShouldSubtract, "-")));
+            var sortableDescriptions = rangeItems.Select(item => (item, getDescription(item.Value).Trim().PrependIf(item.ShouldSubtract, "-")));
             // The ordering uses the default string comparer, and subtracted items sort by their
             // "-" prefix.
             return sortableDescriptions.OrderBy(pair => pair.Item2);

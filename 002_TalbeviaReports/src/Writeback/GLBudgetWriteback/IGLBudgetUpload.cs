@@ -8,6 +8,6 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 	/// </summary>
 	interface IGLBudgetUpload
 	{
-		Task UploadAsync(GLBudget budgets, IReportProgress progress);
+		Task UploadAsync(GLBudget budget, IReportProgress progress);
 	}
 }

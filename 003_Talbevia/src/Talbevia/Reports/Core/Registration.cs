@@ -57,10 +57,10 @@ namespace Talbevia.Reports.Core
                 {
                     if (valueName.StartsWith("OPEN"))
                     {
-                        var valueValue = openRegEntriesKey.GetValue(valueName).ToString();
-                        if (!addInNameRegex.IsMatch(valueValue))
+                        var openEntry = openRegEntriesKey.GetValue(valueName).ToString();
+                        if (!addInNameRegex.IsMatch(openEntry))
                         {
-                            newRegEntries.Add(valueValue);
+                            newRegEntries.Add(openEntry);
                         }
 
                         openRegEntriesKey.DeleteValue(valueName);

@@ -89,9 +89,9 @@ namespace Talbevia.Reports.Core.Persistence
         /// </summary>
         private object GetValue(string name)
         {
-            using (var selectedTemplateKey = Registry.CurrentUser.OpenSubKey(_fullPath, false))
+            using (var key = Registry.CurrentUser.OpenSubKey(_fullPath, false))
             {
-                return selectedTemplateKey?.GetValue(name);
+                return key?.GetValue(name);
             }
         }
     }
