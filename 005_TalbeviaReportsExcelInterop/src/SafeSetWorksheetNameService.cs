@@ -38,7 +38,7 @@ namespace Talbevia.Reports.ExcelInterop
 					var suffixID = $"({counter})";
 					// Trims the base so the name with its suffix stays within 31 characters; "(2)"
 					// leaves 28 characters and "(10)" leaves 27.
-					var actualName = sanitizedName.Substring(0, Math.Min(sanitizedName.Length, 31 - suffixID.ToString().Length));
+					var actualName = sanitizedName.Substring(0, Math.Min(sanitizedName.Length, 31 - suffixID.Length));
 					potentialName = $"{actualName}{suffixID}";
 					counter++;
 				} while (_findWorksheet.Find(workbook, potentialName) != null);

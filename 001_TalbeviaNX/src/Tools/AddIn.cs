@@ -98,9 +98,7 @@ namespace Talbevia.NX.Tools
 							.TalbeviaIsRunningWithoutVbaSupportUserAccessRights);
 				}
 
-				var excelApp = Resolve<IGetExcelApplication>();
-
-				excelApp.Application = application;
+				Resolve<IGetExcelApplication>().Application = application;
 
 				EnsureReasonableRtdThrottleInterval();
 

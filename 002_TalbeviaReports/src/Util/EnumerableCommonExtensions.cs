@@ -201,9 +201,7 @@ namespace Talbevia.Reports.Core.Util
             }
 
             // The sequence is enumerated a second time here, so it must be repeatable.
-            var result = nullableNonMatchingTailLength.HasValue ? sequence.Take(nullableNonMatchingTailLength.Value) : sequence;
-
-            return result;
+            return nullableNonMatchingTailLength.HasValue ? sequence.Take(nullableNonMatchingTailLength.Value) : sequence;
         }
     }
 }

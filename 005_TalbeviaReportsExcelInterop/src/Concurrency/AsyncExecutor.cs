@@ -15,15 +15,13 @@ namespace Talbevia.Reports.ExcelInterop.Concurrency
 		{
 			// Task.Run unwraps the returned task, so the result completes when the async work
 			// finishes, not when it starts.
-			var task = Task.Run(taskFactory);
-			return task;
+			return Task.Run(taskFactory);
 		}
 
 		/// <inheritdoc />
 		public Task ExecuteAsync(Action action)
 		{
-			var task = Task.Run(action);
-			return task;
+			return Task.Run(action);
 		}
 	}
 }

@@ -95,7 +95,6 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
 						return doesOnlyContainZeroOrBlankValues ? resultToReturn : null;
 					})
 					.Where(info => info != null)
-					.Select(info => info)
 					.ToArray();
 
 				// When every hidden state already matches, nothing is unhidden or recalculated,

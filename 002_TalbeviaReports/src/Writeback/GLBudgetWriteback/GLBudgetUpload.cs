@@ -143,10 +143,10 @@ namespace Talbevia.Reports.Writeback.GLBudgetWriteback
 
                 // Each batch is saved on its own, so amounts from earlier batches stay stored if a
                 // later one fails.
-                Command[] arr = commands.Append(new AcumaticaSoap.Action { ObjectName = HeaderView, FieldName = "Save" })
+                Command[] batchCommands = commands.Append(new AcumaticaSoap.Action { ObjectName = HeaderView, FieldName = "Save" })
                                         .ToArray();
 
-                await screen.SubmitAsync(GLBudgetScreenID, arr);
+                await screen.SubmitAsync(GLBudgetScreenID, batchCommands);
 
                 // Progress assumes every batch holds 10 details, so it overshoots on single-entry
                 // batches and is capped at 100. Example: 25 details, third batch gives 30/25*100 =

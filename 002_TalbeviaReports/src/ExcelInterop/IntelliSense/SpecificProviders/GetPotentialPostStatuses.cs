@@ -10,9 +10,9 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
     {
         public IEnumerable<IPotentialArgumentValue> GetAllPossibleValues()
         {
-            yield return new PotentialArgumentValue($"{1}", Resources.PostStatusPostedOnly);
-            yield return new PotentialArgumentValue($"{2}", Resources.PostStatusUnpostedOnly);
-            yield return new PotentialArgumentValue($"{3}", Resources.PostStatusPostedAndUnposted);
+            yield return new PotentialArgumentValue($"{(int)PostStatus.Posted}", Resources.PostStatusPostedOnly);
+            yield return new PotentialArgumentValue($"{(int)PostStatus.Unposted}", Resources.PostStatusUnpostedOnly);
+            yield return new PotentialArgumentValue($"{(int)PostStatus.PostedAndUnposted}", Resources.PostStatusPostedAndUnposted);
         }
     }
 }

@@ -2,6 +2,7 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
 {
     using System.Collections.Generic;
     using Talbevia.Reports.Properties;
+    using Talbevia.Reports.Util;
 
     /// <summary>
     /// 1 means ascending and -1 means descending.
@@ -10,8 +11,8 @@ namespace Talbevia.Reports.ExcelInterop.IntelliSense.SpecificProviders
     {
         public IEnumerable<IPotentialArgumentValue> GetAllPossibleValues()
         {
-            yield return new PotentialArgumentValue($"{1}", Resources.Ascending);
-            yield return new PotentialArgumentValue($"{-1}", Resources.Descending);
+            yield return new PotentialArgumentValue($"{(int)TalbeviaSortOrder.Ascending}", Resources.Ascending);
+            yield return new PotentialArgumentValue($"{(int)TalbeviaSortOrder.Descending}", Resources.Descending);
         }
     }
 }
