@@ -106,13 +106,8 @@ namespace Talbevia.Reports.ExcelInterop.WorkbookCopying
                 return (RemoveDynamicArrayFormulaStrategy.SeparateWorksheet, columnsCount, null);
             }
 
-            object rawSpillingValue = spillingToRange.Value2;
-            // A single-cell range gives a scalar Value2, not an array.
-            if (!(rawSpillingValue is object[,] rawSpillingValues))
-            {
-                rawSpillingValues = (object[,])Array.CreateInstance(typeof(object), new[] { 1, 1 }, new[] { 1, 1 });
-                rawSpillingValues[1, 1] = rawSpillingValue;
-            }
+            // A single-cell range gives a scalar Value2; the matrix form holds it at [1, 1].
+            object[,] rawSpillingValues = spillingToRange.GetValue2AsMatrix();
 
             var valueList = new List<List<string>>(rowsCount);
             for (var rowNr = 1; rowNr <= rowsCount; rowNr++)
