@@ -58,10 +58,10 @@ namespace Talbevia.Reports.Cache
 				{
 					if (!_tasksLinkedToProjects)
 					{
-						// Set before the loading finishes, so a failure in task warmup is not
-						// retried on a later call.
-						_tasksLinkedToProjects = true;
 						await _projectTasks.WarmupAsync();
+						// Set once the tasks are loaded, so a failed task warmup is retried on a later
+						// call, and the tasks are attached only once.
+						_tasksLinkedToProjects = true;
 
 						foreach (var pt in _projectTasks.Values)
 						{
