@@ -143,15 +143,15 @@ public class AutoHideZeroRangesProcessor : IAutoHideZeroRangesProcessor
 				// A key never seen before yields null, so the first pass over any marked area
 				// always counts as changed.
 				var isChanged = rangeDigest != _lastRangeDigest.GetValueOrDefault((worksheetName, orientation));
-				// The digest is stored before processing, so if hiding then fails, the next
-				// Forbid-mode run treats the area as unchanged and skips it.
-				_lastRangeDigest[(worksheetName, orientation)] = rangeDigest;
 				if (!isChanged && unchangedRangesRepeatedProcessing == HideZeroRangesSameRangeRepeatedProcessingMode.Forbid)
 				{
 					continue;
 				}
 
 				await _hideZeroRanges.ProcessAsync(range, orientation, cancellationToken);
+				// The digest is stored only once hiding has succeeded, so an area whose hiding fails
+				// or is cancelled is processed again on the next Forbid-mode run.
+				_lastRangeDigest[(worksheetName, orientation)] = rangeDigest;
 			}
 			catch (Exception ex)
 			{

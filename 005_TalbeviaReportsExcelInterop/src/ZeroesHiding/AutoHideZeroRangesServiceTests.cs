@@ -4,6 +4,7 @@ using System.Reactive;
 using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Threading;
 using System.Threading.Tasks;
 using Autofac.Extras.Moq;
 using FluentAssertions;
@@ -197,7 +198,7 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
         }
 
         [TestMethod]
-        public async Task ProcessAutoHideRangesInActiveWorkbook_When_Repeated_Processing_Forbidden_Processes_Range_Only_Once_If_Its_Digest_Does_Not_Change()
+        public async Task ProcessAutoHideRangesInActiveWorkbook_When_Repeated_Processing_Forbidden_Processes_Range_Only_Once_If_Its_Digest_Does_Not_Change__Again_After_Its_Hiding_Failed()
         {
             var nameMock = new Mock<Name>();
             _findNamedRangeMock.Setup(x => x.FindAll(_activeWorkbook, new string[] { "TalbeviaAutoHideZeroRows", "TalbeviaAutoHideZeroColumns" }))
@@ -218,6 +219,23 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
             // In Forbid mode the second run sees digest 42 again, equal to the stored 42, so the
             // range is skipped: one call in total.
             _hideZeroRangesMock.Verify(x => x.ProcessAsync(rangeMock.Object, RowsOrColumnsOrientation.Rows, null), Times.Exactly(1));
+
+            // A hiding that is cancelled, as a later calculation does, leaves the range to be hidden
+            // on the next run, by a new processor and by the Reports add-in's own service alike.
+            _hideZeroRangesMock.SetupSequence(x => x.ProcessAsync(rangeMock.Object, RowsOrColumnsOrientation.Rows, null))
+                               .ThrowsAsync(new OperationCanceledException())
+                               .Returns(Task.CompletedTask)
+                               .ThrowsAsync(new OperationCanceledException())
+                               .Returns(Task.CompletedTask);
+            var processor = Mocker.Create<AutoHideZeroRangesProcessor>();
+            var reportsService = Mocker.Create<AutoHideZeroRangesService>();
+            foreach (var process in new Func<HideZeroRangesSameRangeRepeatedProcessingMode, CancellationToken?, Task>[] { processor.ProcessAutoHideRangesInActiveWorkbookAsync, reportsService.ProcessAutoHideRangesInActiveWorkbookAsync })
+            {
+                await process.Invoking(p => p(HideZeroRangesSameRangeRepeatedProcessingMode.Forbid, null)).Should().ThrowAsync<AggregateException>();
+                await process(HideZeroRangesSameRangeRepeatedProcessingMode.Forbid, null);
+            }
+
+            _hideZeroRangesMock.Verify(x => x.ProcessAsync(rangeMock.Object, RowsOrColumnsOrientation.Rows, null), Times.Exactly(5));
         }
 
 

@@ -164,13 +164,13 @@ namespace Talbevia.Reports.ExcelInterop.ZeroesHiding
                     // time is always processed.
                     this._lastRangeDigest.TryGetValue((worksheetName, orientation), out var lastRangeDigest);
                     var rangeNotChanged = newRangeDigest == lastRangeDigest;
-                    // The digest is stored before processing, so a range whose processing fails is
-                    // still treated as unchanged on the next Forbid pass.
-                    _lastRangeDigest[(worksheetName, orientation)] = newRangeDigest;
                     if (rangeNotChanged && repeatedProcessingMode == HideZeroRangesSameRangeRepeatedProcessingMode.Forbid)
                         continue;
 
                     await _hideZeroRanges.ProcessAsync(range, orientation, cancellationToken);
+                    // The digest is stored only once processing has succeeded, so a range whose
+                    // processing fails or is cancelled is processed again on the next Forbid pass.
+                    _lastRangeDigest[(worksheetName, orientation)] = newRangeDigest;
                 }
                 catch (Exception ex)
                 {
