@@ -94,7 +94,7 @@ namespace Talbevia.NX.Tools.Distribution
             {
                 OdataType = "#microsoft.graph.fileAttachment",
                 Name = attachmentName ?? Path.GetFileName(attachmentFilePath),
-                ContentType = "text/html",
+                ContentType = System.Web.MimeMapping.GetMimeMapping(attachmentFilePath),
                 ContentBytes = File.ReadAllBytes(attachmentFilePath)
             };
 
