@@ -80,6 +80,8 @@ namespace Talbevia.Reports.Distribution
         public async Task Does_Not_Invoke_Distribution_List_Processing_And_Traces_Info_When_Distribution_List_Is_Not_Found()
         {
             MockSettings(_distributionListName);
+            // The active workbook has no worksheet of that name, so the list is missing.
+            Mocker.Mock<IFindWorksheet>().Setup(m => m.Find(_activeWorkbook.Object, _distributionListName)).Returns((Worksheet)null);
             await Mocker.Create<RunDistributionListOnStartupIfNeeded>().RunAsync();
             _distributionTemplateManager.Verify(m => m.ApplyDistributionList(_distributionListName, _targetWorksheet.Object), Times.Never);
         }
