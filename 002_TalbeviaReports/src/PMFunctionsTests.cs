@@ -92,14 +92,14 @@ namespace Talbevia.Reports
         [TestMethod]
         public void A_Task_Figure_Once_The_Tasks_Load__After_Their_First_Load_Failed()
         {
+            const string taskFormula = "=PROJECTBEGINNINGQUANTITY(\"Demo\",\"PRJ001\",\"DESIGN\",\"LABOR\",,,\"06-2024\")";
             // The tenant's project tasks inquiry is hidden for the first computation only.
             var data = File.ReadAllText(_erp.DataFile);
             File.WriteAllText(_erp.DataFile, data.Replace("\"hidden\": []", "\"hidden\": [\"TalbeviaReportsPro-ProjectTasks\"]"));
-            var failed = Compute("=PROJECTBEGINNINGQUANTITY(\"Demo\",\"PRJ001\",\"DESIGN\",\"LABOR\",,,\"06-2024\")");
+            var failed = Compute(taskFormula);
             File.WriteAllText(_erp.DataFile, data);
 
-            Compute("=PROJECTBEGINNINGQUANTITY(\"Demo\",\"PRJ001\",\"DESIGN\",\"LABOR\",,,\"06-2024\")")
-                .Should().Equal(new[] { "156" }, "the first result was {0}", failed[0]);
+            Compute(taskFormula).Should().Equal(new[] { "156" }, "the first result was {0}", failed[0]);
         }
 
         [TestMethod]
